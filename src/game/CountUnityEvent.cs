@@ -1,0 +1,12 @@
+namespace game
+{
+	using UnityEngine.Events;
+
+	/// <summary>
+	/// A UnityEvent that carries an int.
+	/// </summary>
+	public class CountUnityEvent : UnityEvent<int>
+	{
+		
+	}
+}

@@ -1,0 +1,15 @@
+using game;
+using UnityEngine;
+
+namespace game
+{
+    public class KillAllSpell : MonoBehaviour
+    {
+        public void Activate()
+        {
+            // 1000 damage is applied to each enemy; null entries are skipped.
+            foreach (var c in CLevelController.Instance.GetUnitController().GetEnemies())
+                c?.DealDamage(1000f);
+        }
+    }
+}

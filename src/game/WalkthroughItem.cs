@@ -1,0 +1,84 @@
+using RotaryHeart.Lib.SerializableDictionary;
+using System;
+using System.Collections.Generic;
+using System.Text;
+using UnityEngine;
+
+namespace game
+{
+    [CreateAssetMenu(fileName = "WalkthroughItem", menuName = "WalkthroughItem", order = 58)]
+    public class WalkthroughItem : ScriptableObject
+    {
+        [SerializeField]
+        public int LevelNumber;
+        [SerializeField]
+        public Sprite LevelScreenshot;
+        [SerializeField]
+        public ObjectivesDictionary LevelObjectives;
+
+        /// <summary>
+        /// Built once and cached; an empty result is rebuilt on every call.
+        /// </summary>
+        private string _walkthroughText;
+        private const string StepKey = "guide";
+
+        public string GetWalkthroughText()
+        {
+            if (!string.IsNullOrEmpty(_walkthroughText))
+            {
+                return _walkthroughText;
+            }
+
+            _walkthroughText = PrepareWalkthroughText();
+            return _walkthroughText;
+        }
+
+        private string PrepareWalkthroughText()
+        {
+            // Needs GameController.Instance at call time.
+            var controller = GameController.Instance.GetTextReplaceController();
+            var sb = new StringBuilder();
+            sb.AppendLine(controller.GetLevelNameText(LevelNumber));
+            sb.AppendLine();
+            if (LevelObjectives.Count > 0)
+            {
+                sb.AppendLine(controller.GetTextByKey("Goals"));
+            }
+            foreach (var o in LevelObjectives)
+            {
+                sb.Append(" - ");
+                // The key is a translation key, and the value is passed as its parameter.
+                sb.AppendLine(controller.GetTextWithParameter<int>(o.Key, o.Value));
+            }
+            sb.AppendLine();
+            // Finds the strings whose key contains "guide_<level>_"; with level 3 that matches
+            // "guide_3_".
+            List<string> list = controller.GetStringsContains(String.Format("{0}_{1}_", StepKey, LevelNumber));
+            if (list.Count == 0)
+            {
+                return sb.ToString();
+            }
+            sb.AppendLine(controller.GetTextByKey("Manual_advice"));
+            // When any guide string exists, at least two are expected: advice, then hint.
+            sb.AppendLine(list[0]);
+            sb.AppendLine();
+            sb.AppendLine(controller.GetTextByKey("Manual_hint"));
+            sb.AppendLine(list[1]);
+            sb.AppendLine();
+            sb.AppendLine(controller.GetTextByKey("Manual_strategy"));
+            // The rest are numbered strategy steps starting at 1.
+            for (int i = 2; i < list.Count; i++)
+            {
+                sb.Append(i - 1);
+                sb.Append(") ");
+                sb.AppendLine(list[i]);
+            }
+
+            return sb.ToString();
+        }
+    }
+
+    [Serializable]
+    public class ObjectivesDictionary : SerializableDictionaryBase<string, int> { }
+
+}
