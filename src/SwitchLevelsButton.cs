@@ -1,6 +1,5 @@
 using game;
 using UnityEngine;
-using UnityEngine.Serialization;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 

@@ -8,7 +8,7 @@ namespace Interactable
     /// Turns pointer events into four click and hover events and lets the object's 2D or 3D
     /// collider switch interaction on and off.
     /// </summary>
-    public class InteractionController : MonoBehaviour, IMouseEvents
+    public class InteractionController : MonoBehaviour, IMouseEvents, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler
     {
         public UnityEngine.Events.UnityEvent OnMouseEnterInteraction { get; } = new UnityEngine.Events.UnityEvent();
         public UnityEngine.Events.UnityEvent OnMouseLeftDownInteraction { get; } = new UnityEngine.Events.UnityEvent();

@@ -1,10 +1,8 @@
 using System;
 using game;
 using PathCreation;
-using Sirenix.OdinInspector;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.Serialization;
 using Random = UnityEngine.Random;
 
 namespace Interactable

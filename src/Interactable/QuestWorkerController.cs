@@ -2,10 +2,8 @@ using System.Collections.Generic;
 using System.Linq;
 using game;
 using PathCreation;
-using Sirenix.OdinInspector;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.Serialization;
 using Random = UnityEngine.Random;
 
 namespace Interactable

@@ -54,7 +54,7 @@ namespace game
                 _sceneManager.MoveToScene("MainMenuScene", true);
                 return;
             }
-            _sceneManager.MoveToScene(_sceneManager.GetAfterCartoonScene());
+            _sceneManager.MoveToScene(_sceneManager.GetAfterCartoonScene(), immediately: false);
         }
         
         public void Skip()

@@ -172,7 +172,7 @@ namespace game
 
             foreach (var objParam in ObjectsToPoint)
             {
-                bool disableByDifficulty = DisableForEasyMode && GameController.Instance.Profile.Difficulty == DIFFICULTY_NAMES.EASY;
+                bool disableByDifficulty = DisableForEasyMode && GameController.Instance.Profile.Difficulty == Difficulty.Easy;
                 // A null or inactive target, or easy difficulty when DisableForEasyMode is set,
                 // hides the whole hint at once. Arrows already created for earlier targets are
                 // still in the list and Hide deactivates them.

@@ -69,7 +69,7 @@ namespace game
 
         public void AddTarget(WorkerTarget target)
         {
-            if (target.Type == WorkerTarget.TargetType.INTERACTABLE)
+            if (target.Type == WorkerTarget.TargetType.OBJECT)
             {
                 TargetObject = target.TargetObject;
 

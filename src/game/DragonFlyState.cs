@@ -30,9 +30,9 @@ namespace game
             _dragon.Animator.Play("start_fly");
             yield return null;
 
-            // Bad dragons show their boxes three seconds later without pausing the flight; others
+            // Flying dragons show their boxes three seconds later without pausing the flight; others
             // wait one second before moving.
-            if (_dragon.Type == Dragon.DragonType.BAD)
+            if (_dragon.Type == Dragon.DragonBehaviorType.FLYING)
             {
                 _dragon.ExecAfterDelay(() =>
                 {

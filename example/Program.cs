@@ -1,0 +1,90 @@
+using System;
+using System.IO;
+using System.Linq;
+using game;
+using Interactable;
+using UnityEngine;
+
+namespace Example
+{
+    // The start: builds the game's services and a small level, runs frames, sends a player's clicks and prints what
+    // happens (Debug.Log goes to standard output).
+    public static class Program
+    {
+        private static LevelScene.Level _level;
+
+        public static void Main()
+        {
+            Host.DataPath = Path.Combine(Path.GetTempPath(), "example_" + Guid.NewGuid().ToString("N"));
+            _level = LevelScene.Build(l =>
+            {
+                l.Config.LevelStartAnimationTimeout = 1f;
+                l.Config.StartDialogSprites = new[] { new Sprite { name = "hero" }, new Sprite { name = "wife" } };
+                l.Config.CutsceneDirector = l.Cutscene;
+                l.Cutscene.duration = 10;
+            });
+            var level = _level.Controller;
+            level.OnLevelStarted.AddListener(() => Say("the level has started; the clock runs"));
+            level.OnResourceCountChange.AddListener(() => Say("resources: " + Show(level.Resources)));
+            foreach (var obj in new[] { _level.Tree, _level.House })
+            {
+                obj.StatesApi.OnNewCurrentState.AddListener(s => Say($"{obj.name} is now in state '{s.State.StateName}'"));
+                obj.StatesApi.OnAllStatesFinished.AddListener(() => Say($"{obj.name} has finished all its states"));
+            }
+
+            Host.Run(0.5f);
+            Say($"start animation: interface locked = {_level.UiLock.activeSelf}");
+            Host.Run(0.6f);
+            Say($"start dialog open = {_level.Dialog.transform.GetChild(0).gameObject.activeSelf}, time scale {Time.timeScale}");
+            Player("clicks Next in the dialog", _level.DialogNext.gameObject);
+            Player("clicks Next in the dialog", _level.DialogNext.gameObject);
+            Host.Run(1f);
+            Say($"cutscene playing: skip button shown = {_level.SkipCutsceneButton.gameObject.activeSelf}");
+            Player("skips the cutscene", _level.SkipCutsceneButton.gameObject);
+            Host.Run(0.5f);
+            foreach (var worker in _level.Units.GetWorkers())
+                Say($"a worker stands at road point {worker.CurrentRoadPoint} by the door (point {_level.Units.DoorPoint})");
+
+            Player("clicks the house (it needs 5 wood)", _level.House.gameObject);
+            Host.Run(0.5f);
+            Player("clicks the tree", _level.Tree.gameObject);
+            RunUntil(() => level.GetResourceCount(_level.Wood) > 0);
+            Player("clicks the tree again", _level.Tree.gameObject);
+            RunUntil(() => _level.Tree.CurrentStateData == null && _level.Units.GetWorkers().All(w => w.Bag == null) && w0Idle());
+            Player("clicks the finished tree", _level.Tree.gameObject);
+            Player("clicks the house", _level.House.gameObject);
+            RunUntil(() => _level.House.CurrentStateData?.StateName == "upgrade" && w0Idle());
+            Player("clicks the house to upgrade it", _level.House.gameObject);
+            RunUntil(() => level.GetResourceCount(_level.Gold) > 0);
+
+            Say($"level time {_level.Timing.GameMainTimer:0.0} s, medal {_level.Timing.CurrentMedal} (3 gold, 2 silver, 1 bronze)");
+            Say("resources at the end: " + Show(level.Resources));
+            Host.Reset();
+            Directory.Delete(Host.DataPath, true);
+        }
+
+        private static bool w0Idle() => _level.Units.GetWorkers().All(w => w.IsFree());
+
+        private static void Player(string what, GameObject target)
+        {
+            Say("player " + what);
+            LevelScene.Click(target);
+        }
+
+        private static void RunUntil(Func<bool> done, float seconds = 60f)
+        {
+            for (var t = 0f; t < seconds && !done(); t += 0.05f)
+                Host.Frame(0.05f);
+        }
+
+        private static string Show(ResourceList resources)
+        {
+            return string.Join(", ", resources.Select(r => $"{r.Key.name} {r.Value}"));
+        }
+
+        private static void Say(string text)
+        {
+            Console.WriteLine($"[{Time.time,6:0.00} s] {text}");
+        }
+    }
+}

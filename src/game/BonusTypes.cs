@@ -1,0 +1,7 @@
+namespace game
+{
+    public enum BonusTypes
+    {
+        NEGATIVE_EFFECTS_COOLDOWN_DOWN
+    }
+}

@@ -1,0 +1,10 @@
+namespace game
+{
+    public enum BuildLang
+    {
+        ENG,
+        RUS,
+        GER,
+        KOR
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace game
+{
+    /// <summary>
+    /// The level's objectives panel, under CLevelController.
+    /// </summary>
+    public class CObjectivesController : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace game
+{
+    public enum Difficulty
+    {
+        Easy,
+        Normal
+    }
+}

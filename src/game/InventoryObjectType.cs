@@ -1,0 +1,10 @@
+namespace game
+{
+    public enum InventoryObjectType
+    {
+        BaseResource,
+        SpendableItem,
+        NonSpendableItem,
+        Hero
+    }
+}

@@ -1,0 +1,10 @@
+// Stand-in for UnityEngine.SpriteRenderer (Unity engine).
+namespace UnityEngine
+{
+    public sealed class SpriteRenderer : Renderer
+    {
+        public Sprite sprite { get; set; }
+        public Color color { get; set; } = Color.white;
+        public Vector2 size { get; set; }
+    }
+}

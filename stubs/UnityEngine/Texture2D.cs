@@ -1,0 +1,12 @@
+// Stand-in for UnityEngine.Texture2D (Unity engine): its pixels are blank (transparent black).
+namespace UnityEngine
+{
+    public sealed class Texture2D : Texture
+    {
+        public Texture2D(int width, int height)
+        {
+            this.width = width;
+            this.height = height;
+        }
+    }
+}
