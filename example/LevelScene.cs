@@ -6,7 +6,6 @@ using game;
 using Interactable;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.EventSystems;
 using UnityEngine.Playables;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -99,7 +98,7 @@ namespace Example
             l.Units = Root(l, "Units").AddComponent<CUnitController>();
             Child("waypoint", l.Units.transform);
             var worker = Child("Worker", l.Prefabs, typeof(SphereCollider), typeof(CharacterStateMachine));
-            Child("image", worker.transform, typeof(Animator));
+            Child("image", worker.transform, typeof(Animator)).GetComponent<Animator>().SetStateLength("work", 1f);
             l.WorkerPrefab = l.Units.WorkerPrefab = worker.AddComponent<CWorker>();
             l.WorkerPrefab.WorkerType = E_PEOPLE_TYPE.E_WORKER;
 

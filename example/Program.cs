@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using game;
 using Interactable;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Example
 {
@@ -12,6 +14,7 @@ namespace Example
     public static class Program
     {
         private static LevelScene.Level _level;
+        private static readonly HashSet<CIncomeText> _shownTexts = new HashSet<CIncomeText>();
 
         public static void Main()
         {
@@ -38,22 +41,27 @@ namespace Example
             Say($"start dialog open = {_level.Dialog.transform.GetChild(0).gameObject.activeSelf}, time scale {Time.timeScale}");
             Player("clicks Next in the dialog", _level.DialogNext.gameObject);
             Player("clicks Next in the dialog", _level.DialogNext.gameObject);
-            Host.Run(1f);
+            Say($"start dialog open = {_level.Dialog.transform.GetChild(0).gameObject.activeSelf}, time scale {Time.timeScale}");
+            Run(1f);
             Say($"cutscene playing: skip button shown = {_level.SkipCutsceneButton.gameObject.activeSelf}");
             Player("skips the cutscene", _level.SkipCutsceneButton.gameObject);
-            Host.Run(0.5f);
+            Run(0.5f);
             foreach (var worker in _level.Units.GetWorkers())
                 Say($"a worker stands at road point {worker.CurrentRoadPoint} by the door (point {_level.Units.DoorPoint})");
 
             Player("clicks the house (it needs 5 wood)", _level.House.gameObject);
-            Host.Run(0.5f);
+            Run(0.5f);
+            Say("player points at the tree");
+            Host.PointerEnter(_level.Tree.gameObject);
+            Say($"bubble '{_level.Bubble.Title.text}': needs {string.Join(", ", _level.Bubble.NeedRow.GetComponentsInChildren<Text>().Skip(1).Select(t => t.text))}, gives {string.Join(", ", _level.Bubble.IncomeRow.GetComponentsInChildren<Text>().Skip(1).Select(t => t.text))}");
             Player("clicks the tree", _level.Tree.gameObject);
+            Host.PointerExit(_level.Tree.gameObject);
             RunUntil(() => level.GetResourceCount(_level.Wood) > 0);
             Player("clicks the tree again", _level.Tree.gameObject);
-            RunUntil(() => _level.Tree.CurrentStateData == null && _level.Units.GetWorkers().All(w => w.Bag == null) && w0Idle());
+            RunUntil(() => _level.Tree.CurrentStateData == null && WorkersFree());
             Player("clicks the finished tree", _level.Tree.gameObject);
             Player("clicks the house", _level.House.gameObject);
-            RunUntil(() => _level.House.CurrentStateData?.StateName == "upgrade" && w0Idle());
+            RunUntil(() => _level.House.CurrentStateData?.StateName == "upgrade" && WorkersFree());
             Player("clicks the house to upgrade it", _level.House.gameObject);
             RunUntil(() => level.GetResourceCount(_level.Gold) > 0);
 
@@ -63,7 +71,7 @@ namespace Example
             Directory.Delete(Host.DataPath, true);
         }
 
-        private static bool w0Idle() => _level.Units.GetWorkers().All(w => w.IsFree());
+        private static bool WorkersFree() => _level.Units.GetWorkers().All(w => w.IsFree());
 
         private static void Player(string what, GameObject target)
         {
@@ -74,8 +82,14 @@ namespace Example
         private static void RunUntil(Func<bool> done, float seconds = 60f)
         {
             for (var t = 0f; t < seconds && !done(); t += 0.05f)
+            {
                 Host.Frame(0.05f);
+                foreach (var text in UnityEngine.Object.FindObjectsOfType<CIncomeText>().Where(_shownTexts.Add))
+                    Say($"floating text '{text.CountText.text} {text.ResourceImage.sprite.name}' at {text.transform.position}");
+            }
         }
+
+        private static void Run(float seconds) => RunUntil(() => false, seconds);
 
         private static string Show(ResourceList resources)
         {

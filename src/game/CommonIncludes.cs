@@ -47,7 +47,7 @@ namespace game
         }
 
         /// <summary>
-        /// Passes a value going from `from` to `to` over `time` seconds to the setter, once a frame, ending at `to`.
+        /// Passes a value going from `from` to `to` over `time` unscaled seconds to the setter, once a frame, ending at `to`.
         /// </summary>
         public static IEnumerator UniversalTimeLerp(float from, float to, float time, Action<float> setter)
         {
@@ -56,7 +56,7 @@ namespace game
             {
                 setter(Mathf.Lerp(from, to, passed / time));
                 yield return null;
-                passed += Time.deltaTime;
+                passed += Time.unscaledDeltaTime;
             }
             setter(to);
         }

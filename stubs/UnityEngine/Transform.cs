@@ -150,44 +150,8 @@ namespace UnityEngine
 
         public void LookAt(Vector3 worldPosition, Vector3 worldUp)
         {
-            var f = Normalized(worldPosition - position);
-            if (f.sqrMagnitude == 0f) return;
-            var r = Normalized(Cross(worldUp, f));
-            if (r.sqrMagnitude == 0f) r = Normalized(Cross(Math.Abs(f.x) < 0.9f ? new Vector3(1f, 0f, 0f) : new Vector3(0f, 1f, 0f), f));
-            var u = Cross(f, r);
-            // Rotation whose columns are right, up, forward.
-            float trace = r.x + u.y + f.z;
-            Quaternion q;
-            if (trace > 0f)
-            {
-                float s = (float)Math.Sqrt(trace + 1f) * 2f;
-                q = new Quaternion((u.z - f.y) / s, (f.x - r.z) / s, (r.y - u.x) / s, 0.25f * s);
-            }
-            else if (r.x > u.y && r.x > f.z)
-            {
-                float s = (float)Math.Sqrt(1f + r.x - u.y - f.z) * 2f;
-                q = new Quaternion(0.25f * s, (u.x + r.y) / s, (f.x + r.z) / s, (u.z - f.y) / s);
-            }
-            else if (u.y > f.z)
-            {
-                float s = (float)Math.Sqrt(1f + u.y - r.x - f.z) * 2f;
-                q = new Quaternion((u.x + r.y) / s, 0.25f * s, (f.y + u.z) / s, (f.x - r.z) / s);
-            }
-            else
-            {
-                float s = (float)Math.Sqrt(1f + f.z - r.x - u.y) * 2f;
-                q = new Quaternion((f.x + r.z) / s, (f.y + u.z) / s, 0.25f * s, (r.y - u.x) / s);
-            }
-            rotation = q;
-        }
-
-        private static Vector3 Cross(Vector3 a, Vector3 b)
-            => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
-
-        private static Vector3 Normalized(Vector3 v)
-        {
-            float m = v.magnitude;
-            return m > 1e-5f ? v / m : Vector3.zero;
+            var forward = worldPosition - position;
+            if (forward.sqrMagnitude > 0f) rotation = Quaternion.LookRotation(forward, worldUp);
         }
     }
 }
