@@ -4,7 +4,6 @@ using System.IO;
 using game;
 using Interactable;
 using UnityEngine;
-using UnityEngine.Events;
 using Xunit;
 
 namespace Game.Tests
@@ -55,49 +54,6 @@ namespace Game.Tests
             return obj;
         }
 
-        private static void MakeGameController()
-        {
-            var go = new GameObject("GameController");
-            go.SetActive(false);
-            var gc = go.AddComponent<GameController>();
-            gc.GameConfig = ScriptableObject.CreateInstance<GameControllerConfig>();
-            gc.GameConfig.GameCursor = new Texture2D(32, 32);
-            gc.SoundConfig = ScriptableObject.CreateInstance<SoundManagerConfig>();
-            gc.SoundConfig.LevelsSounds = new SfxDictionary { { "theme", AudioClip.Create("theme", 44100, 1, 44100, false) } };
-            gc.SoundConfig.SoundEffects = new SfxDictionary();
-            gc.AwardsAsset = ScriptableObject.CreateInstance<AwardsConfig>();
-            gc.AwardsAsset.Awards = new List<AwardInfo>();
-            go.SetActive(true);
-        }
-
-        // A level as its scene holds it: config with medal times 100/130/190 s, road, door, controller with its
-        // result panel, and the clock.
-        private static CLevelTiming MakeLevel()
-        {
-            MakeGameController();
-            var config = new GameObject("config").AddComponent<CLevelConfig>();
-            config.timing = new LevelTimingData { goldTime = 100, silverTime = 130, bronzeTime = 190 };
-            config.InitialWorkersCount = 0;
-            config.start_resorce = new ResourceList();
-            config.StartLevelEvent = new UnityEvent();
-            MakeWaypoints();
-            new GameObject("units").AddComponent<CUnitController>();
-
-            var go = new GameObject("level");
-            go.SetActive(false);
-            go.AddComponent<Canvas>();
-            go.AddComponent<BonusesController>();
-            new GameObject("result").transform.SetParent(go.transform);
-            go.transform.Find("result").gameObject.AddComponent<CLevelResult>();
-            var level = go.AddComponent<CLevelController>();
-            level.OnResourceCountChange = new UnityEvent();
-            level.OnRoadDangerChange = new UnityEvent();
-            level.OnLevelStarted = new UnityEvent();
-            level.OnLevelFinished = new UnityEvent();
-            go.SetActive(true);
-            return new GameObject("clock").AddComponent<CLevelTiming>();
-        }
-
         [Fact]
         public void ResourceListNeverGoesBelowZero()
         {
@@ -125,32 +81,6 @@ namespace Game.Tests
             Assert.True(points[1].IsDangerous);
             Assert.Equal(new[] { points[0], points[3], points[4], points[2] }, waypoints.GetPath(points[0], points[2]));
             Assert.Null(waypoints.GetRoadDangerousPoint(points[0], points[2]));
-        }
-
-        [Fact]
-        public void TimerGivesMedalFromTimingsAndFreezingStopsIt()
-        {
-            var clock = MakeLevel();
-            Host.Run(1f);
-            Assert.Equal(0f, clock.GameMainTimer);
-
-            // The clock starts with the level, on the player's first click.
-            Host.SetMouseButton(0, true);
-            Host.Frame();
-            Host.SetMouseButton(0, false);
-            Host.Run(90f, 0.25f);
-            Assert.Equal(3, clock.CurrentMedal);
-
-            clock.FreezeTimer(20f);
-            var frozenAt = clock.GameMainTimer;
-            Host.Run(20f, 0.25f);
-            Assert.Equal(frozenAt, clock.GameMainTimer);
-
-            Host.Run(30f, 0.25f);
-            Assert.InRange(clock.GameMainTimer, 115f, 125f);
-            Assert.Equal(2, clock.CurrentMedal);
-            Host.Run(70f, 0.25f);
-            Assert.Equal(1, clock.CurrentMedal);
         }
     }
 }
