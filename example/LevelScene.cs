@@ -49,6 +49,9 @@ namespace Example
             CommonIncludes.LastClickFrameNumber = CommonIncludes.LastMouseEnterFrameNumber = -1;
             var l = new Level { Food = Sprite("food"), Wood = Sprite("wood"), Gold = Sprite("gold"), Mana = Sprite("mana") };
             l.Game = GameController.Instance ? GameController.Instance : CreateGameController();
+            // The player's profile, as the main menu leaves it loaded.
+            if (!l.Game.GetProfileManager().IsProfileLoaded)
+                l.Game.GetProfileManager().CreateProfile("Player");
             UnityAction<Scene, LoadSceneMode> onLoaded = (scene, mode) => BuildLevel(l, configure);
             SceneManager.sceneLoaded += onLoaded;
             SceneManager.LoadScene(SceneName);
@@ -57,21 +60,20 @@ namespace Example
             return l;
         }
 
-        public static GameController CreateGameController()
+        // The persistent object as the main menu scene brings it, with its configs.
+        public static GameController CreateGameController(List<AwardInfo> awards = null)
         {
             var go = new GameObject("GameController");
             go.SetActive(false);
             var game = go.AddComponent<GameController>();
             game.GameConfig = ScriptableObject.CreateInstance<GameControllerConfig>();
+            game.GameConfig.GameCursor = new Texture2D(32, 32);
             game.SoundConfig = ScriptableObject.CreateInstance<SoundManagerConfig>();
             game.SoundConfig.LevelsSounds = new SfxDictionary { { "theme", AudioClip.Create("theme", 44100, 1, 44100, false) } };
             game.SoundConfig.SoundEffects = new SfxDictionary();
             game.AwardsAsset = ScriptableObject.CreateInstance<AwardsConfig>();
-            game.AwardsAsset.Awards = new List<AwardInfo>();
+            game.AwardsAsset.Awards = awards ?? new List<AwardInfo>();
             go.SetActive(true);
-            // The player's profile, as the main menu leaves it loaded.
-            if (!game.GetProfileManager().IsProfileLoaded)
-                game.GetProfileManager().CreateProfile("Player");
             return game;
         }
 

@@ -261,6 +261,7 @@ namespace UnityEngine
                 ActiveScene = ++_lastScene;
                 ActiveSceneName = name;
                 Time._levelLoadTime = Time._time;
+                Time._levelLoaded = true;
                 if (op != null)
                 {
                     op._progress = 1f;

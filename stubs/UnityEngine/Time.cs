@@ -6,6 +6,8 @@ namespace UnityEngine
         internal static double _time, _unscaledTime, _levelLoadTime;
         internal static float _deltaTime, _unscaledDeltaTime, _timeScale = 1f;
         internal static int _frameCount;
+        // The new level's time starts with the first frame after its load.
+        internal static bool _levelLoaded;
 
         public static float time => (float)_time;
         public static float deltaTime => _deltaTime;
@@ -26,6 +28,8 @@ namespace UnityEngine
             _deltaTime = unscaledDelta * _timeScale;
             _unscaledTime += unscaledDelta;
             _time += _deltaTime;
+            if (_levelLoaded) _levelLoadTime = _time;
+            _levelLoaded = false;
         }
 
         internal static void Reset()
@@ -34,6 +38,7 @@ namespace UnityEngine
             _deltaTime = _unscaledDeltaTime = 0f;
             _timeScale = 1f;
             _frameCount = 0;
+            _levelLoaded = false;
         }
     }
 }

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using CardGame;
+using Example;
 using game;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -75,28 +76,12 @@ namespace Game.Tests
             return go.AddComponent<Button>();
         }
 
-        private static GameController StartGame(List<AwardInfo> awards = null)
-        {
-            var go = new GameObject("GameController");
-            go.SetActive(false);
-            var gc = go.AddComponent<GameController>();
-            gc.GameConfig = ScriptableObject.CreateInstance<GameControllerConfig>();
-            gc.GameConfig.GameCursor = new Texture2D(32, 32);
-            gc.SoundConfig = ScriptableObject.CreateInstance<SoundManagerConfig>();
-            gc.SoundConfig.LevelsSounds = new SfxDictionary();
-            gc.SoundConfig.SoundEffects = new SfxDictionary();
-            gc.AwardsAsset = ScriptableObject.CreateInstance<AwardsConfig>();
-            gc.AwardsAsset.Awards = awards ?? new List<AwardInfo>();
-            go.SetActive(true);
-            return gc;
-        }
-
         private static GameController RestartGame()
         {
             var dataPath = Host.DataPath;
             Host.Reset();
             Host.DataPath = dataPath;
-            return StartGame();
+            return LevelScene.CreateGameController();
         }
 
         private static Menu BuildMenu()
@@ -168,7 +153,7 @@ namespace Game.Tests
         [Fact]
         public void CreatingTheFirstProfileFiltersTheNameAndCannotBeLeft()
         {
-            var gc = StartGame();
+            var gc = LevelScene.CreateGameController();
             var menu = BuildMenu();
 
             Assert.True(menu.Create.gameObject.activeSelf);
@@ -194,7 +179,7 @@ namespace Game.Tests
         [Fact]
         public void ANameTakenInAnyCaseOrASeventhProfileIsRefused()
         {
-            var gc = StartGame();
+            var gc = LevelScene.CreateGameController();
             var pm = gc.GetProfileManager();
             foreach (var name in new[] { "Anna", "Bert", "Cleo", "Dora", "Emil" })
             {
@@ -229,7 +214,7 @@ namespace Game.Tests
         [Fact]
         public void ASelectedProfileLoadsAndIsLoadedAgainAtTheNextStart()
         {
-            var gc = StartGame();
+            var gc = LevelScene.CreateGameController();
             gc.GetProfileManager().CreateProfile("Anna");
             gc.GetProfileManager().CreateProfile("Bert");
             var menu = BuildMenu();
@@ -251,7 +236,7 @@ namespace Game.Tests
         [Fact]
         public void ASelectedProfileIsDeleted()
         {
-            var gc = StartGame();
+            var gc = LevelScene.CreateGameController();
             var pm = gc.GetProfileManager();
             pm.CreateProfile("Anna");
             pm.CreateProfile("Bert");
@@ -271,7 +256,7 @@ namespace Game.Tests
         [Fact]
         public void ADamagedProfileIsReportedAndRemoved()
         {
-            var gc = StartGame();
+            var gc = LevelScene.CreateGameController();
             gc.GetProfileManager().CreateProfile("Anna");
             gc.GetProfileManager().CreateProfile("Bert");
             File.WriteAllText(ProfileFile("Bert"), "Sound\tloud\n");
@@ -291,7 +276,7 @@ namespace Game.Tests
         [Fact]
         public void SettingsChangeVolumesCursorHintsAndFullScreenAndAreKept()
         {
-            var gc = StartGame();
+            var gc = LevelScene.CreateGameController();
             gc.GetProfileManager().CreateProfile("Anna");
             new GameObject("Screen").AddComponent<CScreenResolutionController>();
             var go = new GameObject("Settings");
@@ -336,7 +321,7 @@ namespace Game.Tests
         [Fact]
         public void EveryProfileValueIsKeptWhenSavedAndLoaded()
         {
-            var gc = StartGame();
+            var gc = LevelScene.CreateGameController();
             gc.GetProfileManager().CreateProfile("Anna");
             var p = (PlayerProfile)gc.Profile;
             p.SetLevelStats(3, new LevelStatistics(3) { Medal = 2, BestScore = 35000 });
@@ -369,7 +354,7 @@ namespace Game.Tests
             award.Name = AwardType.PUMPKIN_COACH;
             award.AwardCollectableType = AwardCollectableType.KILL_X_BOARS;
             award.CollectableAmount = 3;
-            var gc = StartGame(new List<AwardInfo> { award });
+            var gc = LevelScene.CreateGameController(new List<AwardInfo> { award });
             gc.GetProfileManager().CreateProfile("Anna");
             var awards = gc.GetAwardsController();
 
@@ -384,7 +369,7 @@ namespace Game.Tests
         [Fact]
         public void TheCreditsScrollAndStartOverAtTheEnd()
         {
-            StartGame();
+            LevelScene.CreateGameController();
             var panel = Ui("Credits", null);
             var content = Ui("Content", panel.transform).GetComponent<RectTransform>();
             var header = Ui("Header", content).AddComponent<Text>();
@@ -419,7 +404,7 @@ namespace Game.Tests
         [Fact]
         public void TheCheatKeyReachesTheLoadedScenesListener()
         {
-            var gc = StartGame();
+            var gc = LevelScene.CreateGameController();
             CheatListener listener = null;
             SceneManager.sceneLoaded += (scene, mode) =>
             {
@@ -439,7 +424,7 @@ namespace Game.Tests
         [Fact]
         public void TheMainMenuOpensTheExtrasWhenAskedToOnLoad()
         {
-            StartGame();
+            LevelScene.CreateGameController();
             var root = MakePanel("MainMenu", null, null);
             root.gameObject.SetActive(true);
             var extras = MakePanel("Extras", root.transform, root);
