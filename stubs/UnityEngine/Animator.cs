@@ -50,7 +50,7 @@ namespace UnityEngine
         {
             float length = _stateLengths.TryGetValue(_stateHash, out float l) && l > 0f ? l : 1f;
             float t = _startNormalizedTime + (Time.time - _stateStart) * speed / length;
-            return new AnimatorStateInfo(_stateHash, t, length);
+            return new AnimatorStateInfo(t, length);
         }
 
         public AnimatorControllerParameter[] parameters
@@ -77,8 +77,6 @@ namespace UnityEngine
         public void SetTrigger(int id) => _parameters[id] = true;
         public void ResetTrigger(int id) => _parameters[id] = false;
 
-        public bool GetBool(string name) => _parameters.TryGetValue(StringToHash(name), out object v) && v is bool b && b;
         public float GetFloat(string name) => _parameters.TryGetValue(StringToHash(name), out object v) && v is float f ? f : 0f;
-        public int GetInteger(string name) => _parameters.TryGetValue(StringToHash(name), out object v) && v is int i ? i : 0;
     }
 }

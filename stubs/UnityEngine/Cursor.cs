@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Cursor and CursorMode (Unity engine): keeps the cursor texture that was set.
+// Stand-in for UnityEngine.Cursor and CursorMode (Unity engine): there is no screen, so setting a cursor does nothing.
 namespace UnityEngine
 {
     public enum CursorMode
@@ -9,11 +9,8 @@ namespace UnityEngine
 
     public static class Cursor
     {
-        public static Texture2D Current { get; private set; }
-
         public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode)
         {
-            Current = texture;
         }
     }
 }

@@ -35,8 +35,6 @@ namespace UnityEngine
             File.WriteAllLines(FilePath, _values.Select(p => p.Key + "\t" + p.Value));
         }
 
-        public static int GetInt(string key, int defaultValue) => Values().TryGetValue(key, out var v) ? v : defaultValue;
-
         internal static void Reset() => _values = null;
     }
 }

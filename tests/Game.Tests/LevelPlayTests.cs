@@ -240,6 +240,14 @@ namespace Game.Tests
             Assert.Equal(1, profile.GetCollectable(AwardCollectableType.CLOCK_X_USAGES));
             Assert.True(profile.IsAwardCompleted(AwardType.FOOD_X_ON_LEVEL_Y));
             Assert.False(profile.IsAwardCompleted(AwardType.GOLD_X));
+
+            // Continue leaves for the cartoon the map named for after this level, through the loading scene.
+            var scenes = l.Game.GetSceneManager();
+            scenes.AfterLevelCartoonScene = "Cartoon_2";
+            l.Result.Continue();
+            Host.Frame();
+            Assert.Equal("LoadingScene", scenes.GetActiveSceneName());
+            Assert.Equal("Cartoon_2", scenes.NextScene);
         }
     }
 }
