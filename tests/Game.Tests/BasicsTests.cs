@@ -15,15 +15,12 @@ namespace Game.Tests
 {
 	// The jobs of the first files brought into the build, through the real classes on the stand-in.
 	[Collection("engine")]
-	public class BasicsTests : IDisposable
+	public class BasicsTests : EngineTest
 	{
 		public BasicsTests()
 		{
-			Host.Reset();
 			CommonIncludes.LastClickFrameNumber = CommonIncludes.LastMouseEnterFrameNumber = -1;
 		}
-
-		public void Dispose() => Host.Reset();
 
 		private static GameObject Go(string name, Transform parent = null, bool active = true, params Type[] types)
 		{

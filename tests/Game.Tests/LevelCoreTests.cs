@@ -8,21 +8,8 @@ using static Example.LevelScene;
 namespace Game.Tests
 {
     [Collection("engine")]
-    public class LevelCoreTests : IDisposable
+    public class LevelCoreTests : EngineTest
     {
-        public LevelCoreTests()
-        {
-            Host.Reset();
-            Host.DataPath = Path.Combine(Path.GetTempPath(), "LevelCoreTests_" + Guid.NewGuid().ToString("N"));
-        }
-
-        public void Dispose()
-        {
-            Host.Reset();
-            if (Directory.Exists(Host.DataPath))
-                Directory.Delete(Host.DataPath, true);
-        }
-
         [Fact]
         public void ResourceListNeverGoesBelowZero()
         {

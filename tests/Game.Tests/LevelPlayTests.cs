@@ -14,20 +14,8 @@ namespace Game.Tests
 {
     // A level built by the start's LevelScene: building and upgrading, danger on the road, the clock and the level's end.
     [Collection("engine")]
-    public class LevelPlayTests : IDisposable
+    public class LevelPlayTests : EngineTest
     {
-        public LevelPlayTests()
-        {
-            Host.Reset();
-            Host.DataPath = Path.Combine(Path.GetTempPath(), "LevelPlayTests_" + Guid.NewGuid().ToString("N"));
-        }
-
-        public void Dispose()
-        {
-            Host.Reset();
-            Directory.Delete(Host.DataPath, true);
-        }
-
         private static void Until(Func<bool> done)
         {
             for (var i = 0; i < 2000 && !done(); i++)
@@ -175,14 +163,6 @@ namespace Game.Tests
             award.CollectableAmount = amount;
             award.IntParam = level;
             return award;
-        }
-
-        private static void PressKey(KeyCode key)
-        {
-            Host.SetKey(key, true);
-            Host.Frame();
-            Host.SetKey(key, false);
-            Host.Frame();
         }
 
         [Fact]

@@ -12,20 +12,8 @@ namespace Game.Tests
 {
     // A level built by the start's LevelScene: it starts, and its objects are gathered from.
     [Collection("engine")]
-    public class LevelStartTests : IDisposable
+    public class LevelStartTests : EngineTest
     {
-        public LevelStartTests()
-        {
-            Host.Reset();
-            Host.DataPath = Path.Combine(Path.GetTempPath(), "LevelStartTests_" + Guid.NewGuid().ToString("N"));
-        }
-
-        public void Dispose()
-        {
-            Host.Reset();
-            Directory.Delete(Host.DataPath, true);
-        }
-
         [Fact]
         public void LevelStartsThroughLockDialogAndCutscene()
         {

@@ -14,21 +14,11 @@ using Xunit;
 namespace Game.Tests
 {
     [Collection("engine")]
-    public class ServicesTests : IDisposable
+    public class ServicesTests : EngineTest
     {
-        private readonly string _dataPath = Path.Combine(Path.GetTempPath(), "ServicesTests_" + Guid.NewGuid().ToString("N"));
-
         public ServicesTests()
         {
-            Host.Reset();
-            Host.DataPath = _dataPath;
             Screen.fullScreen = true;
-        }
-
-        public void Dispose()
-        {
-            Host.Reset();
-            Directory.Delete(_dataPath, true);
         }
 
         private class CheatListener : MonoBehaviour, ICheat
@@ -140,15 +130,7 @@ namespace Game.Tests
             return m;
         }
 
-        private static void PressKey(KeyCode key)
-        {
-            Host.SetKey(key, true);
-            Host.Frame();
-            Host.SetKey(key, false);
-            Host.Frame();
-        }
-
-        private string ProfileFile(string name) => Path.Combine(_dataPath, "profiles", name + ".txt");
+        private string ProfileFile(string name) => Path.Combine(Host.DataPath, "profiles", name + ".txt");
 
         [Fact]
         public void CreatingTheFirstProfileFiltersTheNameAndCannotBeLeft()

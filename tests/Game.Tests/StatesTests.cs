@@ -10,22 +10,10 @@ namespace Game.Tests
 {
     // An object's states on a LevelScene level: timed stages, the end of its states and its price.
     [Collection("engine")]
-    public class StatesTests : IDisposable
+    public class StatesTests : EngineTest
     {
         // The road's free end above the door.
         private static readonly Vector3 FreeEnd = new Vector3(0, 2);
-
-        public StatesTests()
-        {
-            Host.Reset();
-            Host.DataPath = Path.Combine(Path.GetTempPath(), "StatesTests_" + Guid.NewGuid().ToString("N"));
-        }
-
-        public void Dispose()
-        {
-            Host.Reset();
-            Directory.Delete(Host.DataPath, true);
-        }
 
         [Fact]
         public void TransitionFinishesAfterWorkTimeAndMovesToNextState()
