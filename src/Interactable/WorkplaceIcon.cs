@@ -1,24 +1,11 @@
 using game;
-using UnityEngine;
 
 namespace Interactable
 {
     /// <summary>
-    /// A workplace slot's icon: bright while a worker works there, dimmed otherwise.
+    /// A workplace slot's icon: bright while a worker works there, dimmed otherwise, as a building icon.
     /// </summary>
-    public class WorkplaceIcon : MonoBehaviour
+    public class WorkplaceIcon : BuildingIcon
     {
-        public Color DarkenColor = CommonIncludes.ConvertColor(160, 160, 160, 170);
-        public Color LightenColor = CommonIncludes.ConvertColor(255, 255, 255, 255);
-
-        public void Darken()
-        {
-            GetComponent<SpriteRenderer>().color = DarkenColor;
-        }
-
-        public void Lighten()
-        {
-            GetComponent<SpriteRenderer>().color = LightenColor;
-        }
     }
 }
