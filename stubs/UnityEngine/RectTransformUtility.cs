@@ -11,5 +11,14 @@ namespace UnityEngine
             worldPoint.z = z;
             return true;
         }
+
+        // The rectangle as the screen shows it with no camera (screen-space overlay), not rotated.
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint)
+        {
+            var corners = new Vector3[4];
+            rect.GetWorldCorners(corners);
+            return screenPoint.x >= corners[0].x && screenPoint.x <= corners[2].x
+                && screenPoint.y >= corners[0].y && screenPoint.y <= corners[2].y;
+        }
     }
 }
