@@ -205,6 +205,7 @@ namespace tournament
             {
                 yield return new WaitForSeconds(0);
             }
+            yield return null;
 
 
             knightLeft.Play("run");
