@@ -303,17 +303,14 @@ namespace Game.Tests
             LevelScene.Click(buttons[0].gameObject);
             Assert.Equal("john_desc", text.text);
             PressKey(KeyCode.Escape);
-            PressKey(KeyCode.Escape);
             Panel extras = null;
             Load("MainMenuScene", root =>
             {
                 var menu = root.gameObject.AddComponent<CMainMenuScene>();
                 menu.ExtrasPanel = extras = MakePanel<Panel>("Extras", root, root.gameObject.AddComponent<Panel>());
                 extras.gameObject.SetActive(false);
-            });
+            }, () => PressKey(KeyCode.Escape));
             Assert.Equal("MainMenuScene", SceneManager.GetActiveScene().name);
-            Host.Frame();
-            Host.Frame();
             Assert.True(extras.gameObject.activeSelf);
         }
 
