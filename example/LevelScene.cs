@@ -60,6 +60,24 @@ namespace Example
             return l;
         }
 
+        // The level as the engine builds it when its scene is loaded later (chosen on the map, through the loading
+        // scene): the next load of the level scene builds it.
+        public static Level BuildOnLoad(Action<Level> configure = null)
+        {
+            CommonIncludes.LastClickFrameNumber = CommonIncludes.LastMouseEnterFrameNumber = -1;
+            var l = new Level { Food = Sprite("food"), Wood = Sprite("wood"), Gold = Sprite("gold"), Mana = Sprite("mana"), Game = GameController.Instance };
+            UnityAction<Scene, LoadSceneMode> onLoaded = null;
+            onLoaded = (scene, mode) =>
+            {
+                if (scene.name != SceneName)
+                    return;
+                SceneManager.sceneLoaded -= onLoaded;
+                BuildLevel(l, configure);
+            };
+            SceneManager.sceneLoaded += onLoaded;
+            return l;
+        }
+
         // The persistent object as the main menu scene brings it, with its configs.
         public static GameController CreateGameController(List<AwardInfo> awards = null)
         {

@@ -5,27 +5,42 @@ using System.Linq;
 using game;
 using Interactable;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 namespace Example
 {
-    // The start: builds the game's services and a small level, runs frames, sends a player's clicks and prints what
-    // happens (Debug.Log goes to standard output).
+    // The start: builds the game's services and the map of levels, chooses a small level on the map, plays it with a
+    // player's clicks, goes back to the map and prints what happens (Debug.Log goes to standard output).
     public static class Program
     {
         private static LevelScene.Level _level;
+        private static Button _continue;
         private static readonly HashSet<CIncomeText> _shownTexts = new HashSet<CIncomeText>();
 
         public static void Main()
         {
             Host.DataPath = Path.Combine(Path.GetTempPath(), "example_" + Guid.NewGuid().ToString("N"));
-            _level = LevelScene.Build(l =>
+            // The engine builds the map and the loading scene when they load, and level 1 when it is chosen.
+            var scenes = MapScene.Register(3);
+            _level = LevelScene.BuildOnLoad(l =>
             {
                 l.Config.LevelStartAnimationTimeout = 1f;
                 l.Config.StartDialogSprites = new[] { new Sprite { name = "hero" }, new Sprite { name = "wife" } };
                 l.Config.CutsceneDirector = l.Cutscene;
                 l.Cutscene.duration = 10;
+                // The level is won when the house is built and upgraded; the result panel has a Continue button.
+                l.House.StatesApi.OnAllStatesFinished.AddListener(l.Controller.SetLevelComplete);
+                _continue = LevelScene.Child("Continue", l.Result.transform, typeof(Button)).GetComponent<Button>();
+                _continue.onClick.AddListener(l.Result.Continue);
             });
+            SceneManager.sceneLoaded += (scene, mode) => Say($"scene '{scene.name}' loaded");
+            SceneManager.LoadScene(MapScene.SceneName);
+            Host.Frame();
+            Host.Frame();
+            ShowMap(scenes.Map);
+            Player("clicks level 1 on the map", scenes.Map.Level(1).gameObject);
+            RunUntil(() => _level.Built);
             var level = _level.Controller;
             level.OnLevelStarted.AddListener(() => Say("the level has started; the clock runs"));
             level.OnResourceCountChange.AddListener(() => Say("resources: " + Show(level.Resources)));
@@ -67,8 +82,19 @@ namespace Example
 
             Say($"level time {_level.Timing.GameMainTimer:0.0} s, medal {_level.Timing.CurrentMedal} (3 gold, 2 silver, 1 bronze)");
             Say("resources at the end: " + Show(level.Resources));
+            RunUntil(() => _level.Result.gameObject.activeSelf);
+            Say($"result panel: score {_level.Result.ScoreText.text}, time {_level.Result.TimeText.text}");
+            Player("clicks Continue", _continue.gameObject);
+            RunUntil(() => SceneManager.GetActiveScene().name == MapScene.SceneName);
+            Host.Frame();
+            ShowMap(scenes.Map);
             Host.Reset();
             Directory.Delete(Host.DataPath, true);
+        }
+
+        private static void ShowMap(MapScene.Map map)
+        {
+            Say($"map: {string.Join(", ", map.Levels.Select(b => $"level {b.LevelNumber} {(b.gameObject.activeSelf ? b.GetComponent<Image>().sprite.name : "locked")}"))}; completed {map.CompleteSe.text}");
         }
 
         private static bool WorkersFree() => _level.Units.GetWorkers().All(w => w.IsFree());

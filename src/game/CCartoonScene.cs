@@ -99,6 +99,7 @@ namespace game
             _soundManager = _gameController.GetSoundManager();
             _textReplaceController = _gameController.GetTextReplaceController();
             _sceneManager = _gameController.GetSceneManager();
+            _gameController.Profile.SetCartoonShown(_sceneManager.GetActiveSceneName());
             // Scenarios are flattened in list order; frame index runs across all of them.
             foreach (var scenario in FramesAssets)
             {

@@ -28,5 +28,6 @@ namespace game
         int GetIntParam(string name);
         void SetIntParam(string name, int value);
         bool IsCartoonShown(string cartoonName);
+        void SetCartoonShown(string cartoonName);
     }
 }

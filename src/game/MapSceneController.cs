@@ -61,6 +61,7 @@ namespace game
             Instance = this;
             _gc = GameController.Instance;
             _profile = _gc.Profile;
+            _gc.GetSceneManager().LastMapScene = _gc.GetSceneManager().GetActiveSceneName();
             // Requires GameController.Instance to exist already; map buttons and bubbles also read
             // it.
             _mapBubble = new MapBubble(Bubble, Map, gameObject);

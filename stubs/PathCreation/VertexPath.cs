@@ -9,12 +9,15 @@ namespace PathCreation
     {
         private readonly Vector3[] _points;
         private readonly float[] _cumulative;
+        private readonly Transform _space;
 
         public readonly float length;
 
-        // Host/test call: the polyline through these points, in world space.
-        public VertexPath(IEnumerable<Vector3> points)
+        // Host/test call: the polyline through these points, in world space, or in the space of a transform
+        // (the path creator's) which it then moves with.
+        public VertexPath(IEnumerable<Vector3> points, Transform space = null)
         {
+            _space = space;
             _points = points.ToArray();
             _cumulative = new float[_points.Length];
             for (int i = 1; i < _points.Length; i++)
@@ -26,7 +29,7 @@ namespace PathCreation
 
         public Vector3 GetPointAtDistance(float dst, EndOfPathInstruction endOfPathInstruction = EndOfPathInstruction.Loop)
         {
-            if (_points.Length == 1 || length <= 0f) return _points[0];
+            if (_points.Length == 1 || length <= 0f) return World(_points[0]);
             float t = dst / length;
             switch (endOfPathInstruction)
             {
@@ -48,12 +51,15 @@ namespace PathCreation
             while (i < _points.Length - 1 && _cumulative[i] < d) i++;
             float segment = _cumulative[i] - _cumulative[i - 1];
             float f = segment > 0f ? (d - _cumulative[i - 1]) / segment : 0f;
-            return Vector3.Lerp(_points[i - 1], _points[i], f);
+            return World(Vector3.Lerp(_points[i - 1], _points[i], f));
         }
+
+        private Vector3 World(Vector3 p) => _space == null ? p : _space.TransformPoint(p);
 
         public float GetClosestDistanceAlongPath(Vector3 worldPoint)
         {
             if (_points.Length == 1) return 0f;
+            if (_space != null) worldPoint = _space.InverseTransformPoint(worldPoint);
             float best = float.MaxValue;
             float result = 0f;
             for (int i = 0; i < _points.Length - 1; i++)
