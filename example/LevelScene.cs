@@ -280,7 +280,7 @@ namespace Example
         }
 
         // A serialized private field, as the scene file sets it.
-        private static void Set(object target, string field, object value)
+        public static void Set(object target, string field, object value)
         {
             target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
         }

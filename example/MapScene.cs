@@ -42,10 +42,10 @@ namespace Example
             public CLoadingScene Loading;
         }
 
-        // From now on each load of the map scene builds the map (configure sees it before it wakes), and each load
-        // of the loading scene its script. The GameController and the player's profile are there, as the main menu
-        // leaves them.
-        public static Loader Register(int standardLevels, int collectorLevels = 0, Action<Map> configure = null)
+        // From now on each load of the map scene (of that name) builds the map (configure sees it before it wakes),
+        // and each load of the loading scene its script. The GameController and the player's profile are there, as
+        // the main menu leaves them.
+        public static Loader Register(int standardLevels, int collectorLevels = 0, Action<Map> configure = null, string sceneName = SceneName)
         {
             var game = GameController.Instance ? GameController.Instance : LevelScene.CreateGameController();
             if (!game.GetProfileManager().IsProfileLoaded)
@@ -53,7 +53,7 @@ namespace Example
             var loader = new Loader();
             SceneManager.sceneLoaded += (scene, mode) =>
             {
-                if (scene.name == SceneName)
+                if (scene.name == sceneName)
                     loader.Map = Build(standardLevels, collectorLevels, configure);
                 else if (scene.name == LoadingSceneName)
                     loader.Loading = new GameObject("Loading").AddComponent<CLoadingScene>();
