@@ -90,12 +90,20 @@ namespace Game.Tests
             Host.PointerExit(map.Level(1).gameObject);
             Assert.False(map.Bubble.activeSelf);
 
-            // The map's scroll speed is raised once; the scroll panel names a level.
+            // The map's scroll speed is raised once; the scroll panel names a level; the animated rak and cloud move.
             Assert.Equal(25f, map.Scroll.scrollSensitivity);
             Assert.Null(map.Scroll.GetComponent<ScrollViewSettings>());
             var panel = map.Controller.GetComponentInChildren<ScrollPanelMap>(true);
             panel.SetText("Level_1");
             Assert.Equal("Gather food and wood, and build a house before the time runs out.", panel.transform.Find("Text").GetComponent<Text>().text);
+            var rak = map.Content.GetComponentInChildren<MapRakPosition>();
+            rak.nextPosition();
+            Assert.Equal(new Vector2(50, 20), ((RectTransform)rak.transform).anchoredPosition);
+            rak.nextPosition();
+            Assert.Equal(Vector2.zero, ((RectTransform)rak.transform).anchoredPosition);
+            var cloud = map.Content.GetComponentInChildren<MapCloudPosition>();
+            cloud.nextPosition();
+            Assert.InRange(cloud.transform.localPosition.y, 100f, 200f);
 
             // Play plays the first level without a medal, through the loading scene.
             LevelScene.Click(map.Play.gameObject);
