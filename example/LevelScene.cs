@@ -196,13 +196,19 @@ namespace Example
         // its InteractionController, states, a worker controller and an image.
         public static InteractableObject AddObject(Level l, string name, string tag, Vector3 position, params StateData[] states)
         {
+            return AddObject<WorkerController>(l, name, tag, position, states);
+        }
+
+        // The same with another worker controller (a workshop, a quest, a bonfire...).
+        public static InteractableObject AddObject<T>(Level l, string name, string tag, Vector3 position, params StateData[] states) where T : WorkerController
+        {
             var go = Root(l, name, typeof(Collider2D), typeof(InteractionController), typeof(StateController));
             go.transform.position = position;
             go.GetComponent<StateController>().States.AddRange(states);
             var obj = go.AddComponent<InteractableObject>();
             Set(obj, "_tag", tag);
             Set(obj, "_nameTitle", name);
-            go.AddComponent<WorkerController>();
+            go.AddComponent<T>();
             var image = Child("image", go.transform, typeof(SpriteRenderer));
             image.GetComponent<SpriteRenderer>().material = new Material { name = "hit_material" };
             image.AddComponent<HitImage>();
@@ -245,7 +251,7 @@ namespace Example
         public static GameObject Child(string name, Transform parent, params Type[] components)
         {
             var go = new GameObject(name);
-            go.transform.SetParent(parent);
+            go.transform.SetParent(parent, false);
             foreach (var type in components)
                 go.AddComponent(type);
             return go;
@@ -262,7 +268,7 @@ namespace Example
         }
 
         // A serialized private field, as the scene file sets it.
-        private static void Set(object target, string field, object value)
+        public static void Set(object target, string field, object value)
         {
             target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
         }
