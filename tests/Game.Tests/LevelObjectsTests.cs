@@ -153,5 +153,140 @@ namespace Game.Tests
             Assert.False(shop.GetComponent<InteractionController>().IsInteractionDisabled);
             Assert.False(mill.IsCaptured);
         }
+
+        [Fact]
+        public void ClickObjectAdvancesByClicksButNotWhileItsTimeRuns()
+        {
+            InteractableObject bush = null;
+            var l = Build(c => bush = AddObject<ClickWorkerController>(c, "Bush", "bush", new Vector3(0, 2),
+                State("ripen", 2f, Res(), Res((c.Food, 2)), E_PEOPLE_TYPE.E_TIME),
+                State("pick", 1f, Res(), Res()),
+                State("dig", 1f, Res(), Res())));
+            Host.Run(0.5f);
+            var ripen = bush.CurrentStateData;
+            Assert.True(ripen.Transition.InProgress);
+
+            // While the time runs, a click adds nothing and the bubble stays hidden.
+            Click(bush.gameObject);
+            Assert.Same(ripen, bush.CurrentStateData);
+            Assert.True(ripen.Transition.Progress < 0.5f);
+            Until(() => bush.CurrentStateData.StateName == "pick");
+            Assert.Equal(5, l.Controller.GetResourceCount(l.Food));
+
+            // Each click then finishes a stage.
+            Click(bush.gameObject);
+            Assert.Equal("dig", bush.CurrentStateData.StateName);
+            Click(bush.gameObject);
+            Assert.Null(bush.CurrentStateData);
+        }
+
+        // A quest on the spot above the door with two workplaces: its stage costs 4 food paid step by step.
+        private static QuestWorkerController Quest(Level l, int workers = 2)
+        {
+            var w = E_PEOPLE_TYPE.E_WORKER;
+            var quest = AddObject<QuestWorkerController>(l, "Quest", "quest", new Vector3(0, 2),
+                State("feed", 2f, Res((l.Food, 4)), Res((l.Gold, 3)), w, w),
+                State("thank", 1f, Res((l.Food, 1)), Res(), w)).GetComponent<QuestWorkerController>();
+            l.Config.InitialWorkersCount = workers;
+            l.Config.start_resorce.AddResource(l.Food, 5);
+            quest.WorkplaceIconPrefab = Child("Workplace", l.Prefabs, typeof(SpriteRenderer)).AddComponent<WorkplaceIcon>();
+            quest.WorkplaceIconPrefab.Darken();
+            Child("offset1", quest.transform).transform.localPosition = new Vector3(-0.5f, 0);
+            Child("offset2", quest.transform).transform.localPosition = new Vector3(0.5f, 0);
+            return quest;
+        }
+
+        private static Color[] Icons(QuestWorkerController quest)
+        {
+            return quest.GetComponentsInChildren<WorkplaceIcon>().Select(i => i.GetComponent<SpriteRenderer>().color).ToArray();
+        }
+
+        [Fact]
+        public void QuestWorkersFillSlotsAndPayStepByStep()
+        {
+            QuestWorkerController quest = null;
+            var l = Build(c => quest = Quest(c));
+            Host.Run(0.5f);
+            var go = quest.gameObject;
+            var icon = quest.WorkplaceIconPrefab;
+            int Food() => l.Controller.GetResourceCount(l.Food);
+            var feed = quest.GetComponent<InteractableObject>().CurrentStateData;
+
+            // One worker per click takes the first slot and pays 1 food a second: a quarter of the stage.
+            Click(go);
+            Until(() => Icons(quest)[0].Equals(icon.LightenColor));
+            Assert.Equal(icon.DarkenColor, Icons(quest)[1]);
+            Assert.Equal(8, Food());
+            Host.Run(1.05f);
+            Assert.Equal(7, Food());
+            Assert.Equal(0.25f, feed.Transition.Progress);
+
+            // Right click frees the last slot taken.
+            RightClick(go);
+            Assert.Equal(new[] { icon.DarkenColor, icon.DarkenColor }, Icons(quest));
+            Assert.True(l.Units.GetWorkers().All(w => w.IsFree()));
+            Host.Run(1.05f);
+            Assert.Equal(7, Food());
+
+            // Both slots: two payments a step, until the price is paid; the workers go and the income comes.
+            Click(go);
+            Host.Frame();
+            Click(go);
+            Until(() => Icons(quest).All(c => c.Equals(icon.LightenColor)));
+            Until(() => l.Controller.GetResourceCount(l.Gold) == 3);
+            Assert.Equal(4, Food());
+            Assert.Equal("thank", quest.GetComponent<InteractableObject>().CurrentStateData.StateName);
+            Host.Frame();
+            Assert.True(l.Units.GetWorkers().All(w => w.IsFree()));
+        }
+
+        [Fact]
+        public void QuestOnWorkTimeAndItsRefusals()
+        {
+            QuestWorkerController quest = null;
+            var l = Build(c =>
+            {
+                quest = Quest(c, 3);
+                quest.UseWorkTime = true;
+            });
+            Host.Run(0.5f);
+            var go = quest.gameObject;
+            var obj = go.GetComponent<InteractableObject>();
+            int Food() => l.Controller.GetResourceCount(l.Food);
+            bool Waiting() => l.Units.GetWorkers().Any(w => !w.IsFree());
+            var refused = 0;
+            obj.FailedInteractionDelegates.Add(() => refused++);
+
+            // Two slots take two workers; a third click finds no slot and the third worker stays.
+            Click(go);
+            Host.Frame();
+            Click(go);
+            Host.Frame();
+            Click(go);
+            Host.Frame();
+            Assert.Equal(1, refused);
+            Assert.Single(l.Units.GetWorkers(), w => w.IsFree());
+
+            // On work time two workers end the 2 s stage in a second, without paying.
+            var feed = obj.CurrentStateData;
+            Until(() => Icons(quest).All(c => c.Equals(quest.WorkplaceIconPrefab.LightenColor)));
+            var progress = feed.Transition.Progress;
+            Host.Run(0.25f);
+            Assert.InRange(feed.Transition.Progress - progress, 0.24f, 0.28f);
+            Until(() => obj.CurrentStateData != feed);
+            Assert.Equal(8, Food());
+            Host.Frame();
+            Assert.False(Waiting());
+
+            // No food for a step, then no worker: the click is refused.
+            l.Controller.PayPrice(Res((l.Food, 8)));
+            Click(go);
+            Assert.Equal(2, refused);
+            l.Controller.AddResources(Res((l.Food, 1)));
+            foreach (var worker in l.Units.GetWorkers().ToArray())
+                l.Units.UnregisterWorker(worker);
+            Click(go);
+            Assert.Equal(3, refused);
+        }
     }
 }
