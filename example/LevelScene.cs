@@ -105,6 +105,8 @@ namespace Example
             l.WorkerPrefab.WorkerType = E_PEOPLE_TYPE.E_WORKER;
 
             var ui = Root(l, "Level", typeof(RectTransform), typeof(Canvas), typeof(BonusesController));
+            // The level's canvas spans the screen, so a bubble stays by its object.
+            ui.GetComponent<RectTransform>().sizeDelta = new Vector2(1920, 1080);
             l.UiLock = Child("ui_lock", ui.transform);
             l.UiLock.SetActive(false);
             l.SkipCutsceneButton = Child("SkipCutscene", ui.transform, typeof(Button)).GetComponent<Button>();

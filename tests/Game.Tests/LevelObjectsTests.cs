@@ -44,6 +44,7 @@ namespace Game.Tests
             BuildingWorkerController shop = null;
             BuildingWorkEventTrigger started = null;
             BuildingWorkFinishedEventTrigger stopped = null;
+            BuildingIcon icon = null;
             var l = Build(c =>
             {
                 shop = Workshop(c);
@@ -51,7 +52,9 @@ namespace Game.Tests
                 started.BuildingWorkerController = shop;
                 stopped = shop.gameObject.AddComponent<BuildingWorkFinishedEventTrigger>();
                 stopped.BuildingWorkerController = shop;
+                icon = Child("icon", shop.transform, typeof(SpriteRenderer)).AddComponent<BuildingIcon>();
             });
+            Color Icon() => icon.GetComponent<SpriteRenderer>().color;
             started.Init();
             stopped.Init();
             Host.Run(0.5f);
@@ -65,13 +68,15 @@ namespace Game.Tests
                 return title;
             }
             Assert.Equal("add_worker", Title());
+            Assert.Equal(icon.DarkenColor, Icon());
 
-            // A left click brings the worker, who works inside, hidden.
+            // A left click brings the worker, who works inside; the icon lights up.
             Click(go);
             Until(() => worker.StateMachine.CurrentState is BuildingWorkingState);
             Assert.True(started.IsTriggered);
             Assert.False(stopped.IsTriggered);
             Assert.Equal("stop_working", Title());
+            Assert.Equal(icon.LightenColor, Icon());
 
             // Another click stops the work.
             Click(go);
@@ -79,6 +84,7 @@ namespace Game.Tests
             Assert.True(stopped.IsTriggered);
             Assert.True(worker.IsFree());
             Assert.Equal("add_worker", Title());
+            Assert.Equal(icon.DarkenColor, Icon());
 
             // A right click drops a pending request: the worker stays free.
             Click(go);
@@ -86,6 +92,19 @@ namespace Game.Tests
             Host.Run(2f);
             Assert.True(worker.IsFree());
             Assert.Equal("add_worker", Title());
+            Assert.Equal(icon.DarkenColor, Icon());
+        }
+
+
+        [Fact]
+        public void ObjectsImageAndBubbleSitOnTheObject()
+        {
+            var l = Build();
+            Host.Run(0.5f);
+            Assert.Equal(new Vector3(4, 2), l.Tree.MainImage.transform.position);
+            Host.PointerEnter(l.Tree.gameObject);
+            Host.Frame();
+            Assert.Equal(new Vector3(4, 2, -25), l.Bubble.transform.position);
         }
 
         // A road point 6 left of the door, for another object.
@@ -287,6 +306,192 @@ namespace Game.Tests
                 l.Units.UnregisterWorker(worker);
             Click(go);
             Assert.Equal(3, refused);
+        }
+
+        [Fact]
+        public void BonfireBurnsWoodWhileAWorkerTendsIt()
+        {
+            BonfireWorkerController fire = null;
+            BuildingIcon icon = null;
+            var l = Build(c =>
+            {
+                var weather = new GameObject("Weather");
+                weather.SetActive(false);
+                weather.AddComponent<WeatherController>().WeatherTimebar = Child("bar", weather.transform, typeof(Image)).GetComponent<Image>();
+                weather.GetComponent<WeatherController>().WeatherData = new WeathersDictionary();
+                var camp = new GameObject("Camp");
+                camp.SetActive(false);
+                c.Roots.Add(weather);
+                c.Roots.Add(camp);
+                Child("fire_halo", camp.transform, typeof(Animator));
+                fire = AddObject<BonfireWorkerController>(c, "Bonfire", "bonfire", new Vector3(0, 2),
+                    State("burn", 1f, Res((c.Wood, 1)), Res(), E_PEOPLE_TYPE.E_WORKER)).GetComponent<BonfireWorkerController>();
+                fire.transform.SetParent(camp.transform);
+                fire.AttackRadius = 2;
+                fire.PayTimeout = 1;
+                fire.BorderRenderer = Child("border", fire.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+                fire.BonfireHotzone = Child("hotzone", fire.transform, typeof(Collider2D)).AddComponent<MouseEvents>();
+                fire.HitCircle = Child("circle", fire.transform, typeof(SpriteRenderer)).AddComponent<HitCircle>();
+                icon = Child("icon", fire.transform, typeof(SpriteRenderer)).AddComponent<BuildingIcon>();
+                c.Config.start_resorce.AddResource(c.Wood, 2);
+            });
+            Host.Run(0.5f);
+            var worker = l.Units.GetWorkers().Single();
+            var go = fire.gameObject;
+            var spent = new List<int>();
+            fire.OnWorkStarted.AddListener(() => spent.Add(0));
+
+            // Pointing at its hot zone shows the range and what it burns a second.
+            Host.SendMouse(fire.BonfireHotzone.gameObject, "OnMouseEnter");
+            Assert.True(fire.BorderRenderer.enabled);
+            Assert.Equal(new Vector2(4, 4), fire.BorderRenderer.size);
+            Assert.Equal("bonfire", l.Bubble.Title.text);
+            Host.SendMouse(fire.BonfireHotzone.gameObject, "OnMouseExit");
+            Assert.False(fire.BorderRenderer.enabled);
+
+            // A click calls a worker; while he tends it the fire burns 1 wood a second, until none is left.
+            Click(go);
+            Until(() => worker.StateMachine.CurrentState is WorkingState);
+            Assert.Single(spent);
+            Assert.Equal(icon.LightenColor, icon.GetComponent<SpriteRenderer>().color);
+            Host.Run(1.1f);
+            Assert.Equal(1, l.Controller.GetResourceCount(l.Wood));
+            Until(() => worker.IsFree());
+            Assert.Equal(0, l.Controller.GetResourceCount(l.Wood));
+            Assert.Equal(icon.DarkenColor, icon.GetComponent<SpriteRenderer>().color);
+        }
+
+        [Fact]
+        public void SignsFollowWhetherTheHousesPriceCanBePaid()
+        {
+            Sprite enough = new Sprite(), lack = new Sprite(), green = new Sprite();
+            SpriteRenderer sign = null, ground = null;
+            StateEnoughResourcesTrigger trigger = null;
+            var l = Build(c =>
+            {
+                var h = c.House.transform;
+                sign = Child("sign", h, typeof(SpriteRenderer), typeof(Animator)).GetComponent<SpriteRenderer>();
+                var swap = sign.gameObject.AddComponent<OnEnoughResourcesSpriteSwap>();
+                swap.EnoughResourcesSprite = enough;
+                swap.LackResourcesSprite = lack;
+                trigger = Child("hint", h).AddComponent<StateEnoughResourcesTrigger>();
+                trigger.InteractableObject = c.House;
+                trigger.TargetStateName = "build";
+                trigger.TriggerOn = new UnityEngine.Events.UnityEvent();
+                trigger.TriggerOff = new UnityEngine.Events.UnityEvent();
+                ground = Child("ground", h, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+                var grounds = new GroundTypeToSpriteDict { { BuildingGround.GroundTypes.GREEN, green } };
+                Set(ground.gameObject.AddComponent<BuildingGround>(), "_groundTypeToSprite", grounds);
+            });
+            var on = new List<bool>();
+            trigger.TriggerOn.AddListener(() => on.Add(true));
+            trigger.TriggerOff.AddListener(() => on.Add(false));
+            Host.Run(0.5f);
+            Assert.Same(lack, sign.sprite);
+
+            // 5 wood pay the building: the sign turns and the hint's trigger fires once.
+            l.Controller.AddResources(Res((l.Wood, 5)));
+            l.Controller.AddResources(Res((l.Wood, 3)));
+            Assert.Same(enough, sign.sprite);
+            Assert.Equal(new[] { true }, on);
+
+            // Building pays it: 3 wood left, the sign and the hint turn back.
+            Click(l.House.gameObject);
+            Assert.Same(lack, sign.sprite);
+            Assert.Equal(new[] { true, false }, on);
+            Until(() => l.House.CurrentStateData.StateName == "upgrade");
+            Click(l.House.gameObject);
+
+            // With all states done the sign goes.
+            Until(() => l.House.CurrentStateData == null);
+            Assert.False(sign.gameObject.activeSelf);
+
+            // The ground takes the level's ground type as the level's config gives it; an unknown one keeps it.
+            var b = ground.GetComponent<BuildingGround>();
+            b.SetGroundSprite(BuildingGround.GroundTypes.GREEN);
+            b.SetGroundSprite(BuildingGround.GroundTypes.BLUE);
+            Assert.Same(green, ground.sprite);
+        }
+
+        private static Text Holder(Transform row, int i) => row.GetChild(i).GetComponent<InventoryObject>().CountText;
+
+        [Fact]
+        public void HudShowsCountsTooltipsAndSpawnsWorkers()
+        {
+            Sprite clock = new Sprite { name = "clock" }, workerIcon = new Sprite();
+            Transform bases = null, items = null, heroes = null;
+            Tooltip tip = null;
+            ButtonBubble button = null;
+            WorkerSpawnPoint spawn = null;
+            var l = Build(c =>
+            {
+                c.Config.start_resorce.AddResource(clock, 1);
+                var hud = new GameObject("Hud");
+                hud.SetActive(false);
+                c.Roots.Add(hud);
+                var item = Child("Item", c.Prefabs).AddComponent<InventoryObject>();
+                item.Icon = Child("icon", item.transform, typeof(Image)).GetComponent<Image>();
+                item.CountText = Child("count", item.transform, typeof(Text)).GetComponent<Text>();
+                var panel = Child("Resources", hud.transform).AddComponent<ResourcesPanel>();
+                (bases, items, heroes) = (Child("base", panel.transform).transform, Child("items", panel.transform).transform, Child("heroes", panel.transform).transform);
+                Set(panel, "_inventoryObjectPrefab", item);
+                Set(panel, "_baseResourcesTransform", bases);
+                Set(panel, "_inventoryTransform", items);
+                Set(panel, "_heroesTransform", heroes);
+                panel.PeopleTypesToShow = new PeopleTypeToSpriteDict { { E_PEOPLE_TYPE.E_WORKER, workerIcon } };
+                panel.ApplicableResources = new SpriteToActionDict { { clock, "ApplyTimeFreeze" } };
+                panel.NonSpendableResources = new SpriteToActionDict();
+                var sign = Child("sign", hud.transform, typeof(Collider2D), typeof(InteractionController));
+                sign.transform.position = new Vector3(2, 1);
+                tip = sign.AddComponent<Tooltip>();
+                Set(tip, "tooltipTitle", "sign");
+                button = Child("button", hud.transform, typeof(Button)).AddComponent<ButtonBubble>();
+                Set(button, "title", "menu");
+                spawn = Child("spawn", hud.transform).AddComponent<WorkerSpawnPoint>();
+                spawn.transform.position = new Vector3(4, 0.5f);
+                spawn.CharacterToSpawn = c.WorkerPrefab;
+            });
+            Host.Run(0.5f);
+
+            // The panel holds the base resources and the clock apart, and the workers; each count follows.
+            Assert.Equal(new[] { "3", "0", "0", "0" }, bases.Cast<Transform>().Select(t => t.GetComponent<InventoryObject>().CountText.text));
+            Assert.Equal("1", Holder(items, 0).text);
+            Assert.Equal("1", Holder(heroes, 0).text);
+            l.Controller.AddResources(Res((l.Wood, 6)));
+            Assert.Equal("6", Holder(bases, 1).text);
+            Host.Click(items.GetChild(0).gameObject);
+            Assert.Equal("0", Holder(items, 0).text);
+
+            // A spawned worker stands on the free road point nearest to the spawn point, and is counted.
+            spawn.Spawn();
+            Host.Run(0.5f);
+            var worker = l.Units.GetWorkers().Last();
+            Assert.Equal(2, l.Units.GetWorkers().Count);
+            Assert.Equal(l.Waypoints.Points[2], worker.HomePoint);
+            Assert.Same(worker.StayIdlePoint, worker.CurrentRoadPoint);
+            Assert.Contains(worker.CurrentRoadPoint, new[] { 1, 3, 4 }.Select(i => l.Waypoints.Points[i]));
+            Assert.Equal("2", Holder(heroes, 0).text);
+
+            // A tooltip shows its title over its object while pointed at, or for a while when asked.
+            Host.PointerEnter(tip.gameObject);
+            Host.Frame();
+            Assert.Equal("sign", l.Bubble.Title.text);
+            Assert.Equal(new Vector3(2, 1, -25), l.Bubble.transform.position);
+            Host.PointerExit(tip.gameObject);
+            Assert.Equal(-100, l.Bubble.transform.position.z);
+            tip.ShowManually(1f);
+            Host.Run(0.5f);
+            Assert.Equal(-25, l.Bubble.transform.position.z);
+            Host.Run(0.6f);
+            Assert.Equal(-100, l.Bubble.transform.position.z);
+
+            // A button's bubble follows a title changed while it is shown.
+            button.ShowBubble();
+            button.Title = "back";
+            Assert.Equal("back", l.Bubble.Title.text);
+            button.HideBubble();
+            button.Title = "menu";
+            Assert.Equal("back", l.Bubble.Title.text);
         }
     }
 }
