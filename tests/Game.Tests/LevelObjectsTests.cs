@@ -32,9 +32,9 @@ namespace Game.Tests
         }
 
         // A workshop on the spot above the door (road point 5), worked by one worker.
-        private static BuildingWorkerController Workshop(Level l, string name = "Workshop", float x = 0, float y = 2)
+        private static BuildingWorkerController Workshop(Level l)
         {
-            return AddObject<BuildingWorkerController>(l, name, "workshop", new Vector3(x, y),
+            return AddObject<BuildingWorkerController>(l, "Workshop", "workshop", new Vector3(0, 2),
                 State("work", 1f, Res(), Res(), E_PEOPLE_TYPE.E_WORKER)).GetComponent<BuildingWorkerController>();
         }
 
@@ -95,7 +95,7 @@ namespace Game.Tests
             Assert.Equal(icon.DarkenColor, Icon());
         }
 
-
+        // Job 8: an object's image and its bubble sit on the object.
         [Fact]
         public void ObjectsImageAndBubbleSitOnTheObject()
         {
@@ -107,7 +107,7 @@ namespace Game.Tests
             Assert.Equal(new Vector3(4, 2, -25), l.Bubble.transform.position);
         }
 
-        // A road point 6 left of the door, for another object.
+        // A new road point joined to point `from`, for another object.
         private static void Road(Level l, float x, float y, int from)
         {
             l.Graph.Points.Add(new Graph.GraphPoint { Point = new Vector3(x, y) });
@@ -160,7 +160,7 @@ namespace Game.Tests
             Until(() => !bar.gameObject.activeSelf);
             Assert.Equal(new[] { 7, 8, 11 }, counts);
 
-            // Captured: the work stops, the timers stand and clicks are off; freed, clicks come back.
+            // Captured: the work stops, no more wood comes and clicks are off; freed, clicks come back.
             mill.CaptureBuilding();
             Host.Frame();
             Assert.False(mill.IsWorking);
@@ -185,7 +185,7 @@ namespace Game.Tests
             var ripen = bush.CurrentStateData;
             Assert.True(ripen.Transition.InProgress);
 
-            // While the time runs, a click adds nothing and the bubble stays hidden.
+            // While the time runs, a click adds nothing; the time's income comes by itself.
             Click(bush.gameObject);
             Assert.Same(ripen, bush.CurrentStateData);
             Assert.True(ripen.Transition.Progress < 0.5f);
@@ -471,6 +471,10 @@ namespace Game.Tests
             Assert.Same(worker.StayIdlePoint, worker.CurrentRoadPoint);
             Assert.Contains(worker.CurrentRoadPoint, new[] { 1, 3, 4 }.Select(i => l.Waypoints.Points[i]));
             Assert.Equal("2", Holder(heroes, 0).text);
+            foreach (var w in l.Units.GetWorkers().ToArray())
+                l.Units.UnregisterWorker(w);
+            Host.Frame();
+            Assert.Equal(0, heroes.childCount);
 
             // A tooltip shows its title over its object while pointed at, or for a while when asked.
             Host.PointerEnter(tip.gameObject);
