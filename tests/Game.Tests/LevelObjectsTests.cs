@@ -231,7 +231,7 @@ namespace Game.Tests
             int Food() => l.Controller.GetResourceCount(l.Food);
             var feed = quest.GetComponent<InteractableObject>().CurrentStateData;
 
-            // One worker per click takes the first slot and pays 1 food a second: a quarter of the stage.
+            // One worker per click takes the first slot and pays 1 food a second: a quarter of the stage; 3 food to go.
             Click(go);
             Until(() => Icons(quest)[0].Equals(icon.LightenColor));
             Assert.Equal(icon.DarkenColor, Icons(quest)[1]);
@@ -239,6 +239,10 @@ namespace Game.Tests
             Host.Run(1.05f);
             Assert.Equal(7, Food());
             Assert.Equal(0.25f, feed.Transition.Progress);
+            Host.PointerEnter(go);
+            Assert.Equal("Stage 1", l.Bubble.AdditionalText.text);
+            Assert.Equal("3", l.Bubble.NeedRow.GetComponentsInChildren<Text>()[1].text);
+            Host.PointerExit(go);
 
             // Right click frees the last slot taken.
             RightClick(go);
