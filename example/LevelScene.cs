@@ -123,6 +123,8 @@ namespace Example
             l.WorkerPrefab.WorkerType = E_PEOPLE_TYPE.E_WORKER;
 
             var ui = Root(l, "Level", typeof(RectTransform), typeof(Canvas), typeof(BonusesController));
+            // The level's canvas spans the screen, so a bubble stays by its object.
+            ui.GetComponent<RectTransform>().sizeDelta = new Vector2(1920, 1080);
             l.UiLock = Child("ui_lock", ui.transform);
             l.UiLock.SetActive(false);
             l.SkipCutsceneButton = Child("SkipCutscene", ui.transform, typeof(Button)).GetComponent<Button>();
@@ -214,13 +216,19 @@ namespace Example
         // its InteractionController, states, a worker controller and an image.
         public static InteractableObject AddObject(Level l, string name, string tag, Vector3 position, params StateData[] states)
         {
+            return AddObject<WorkerController>(l, name, tag, position, states);
+        }
+
+        // The same with another worker controller (a workshop, a quest, a bonfire...).
+        public static InteractableObject AddObject<T>(Level l, string name, string tag, Vector3 position, params StateData[] states) where T : WorkerController
+        {
             var go = Root(l, name, typeof(Collider2D), typeof(InteractionController), typeof(StateController));
             go.transform.position = position;
             go.GetComponent<StateController>().States.AddRange(states);
             var obj = go.AddComponent<InteractableObject>();
             Set(obj, "_tag", tag);
             Set(obj, "_nameTitle", name);
-            go.AddComponent<WorkerController>();
+            go.AddComponent<T>();
             var image = Child("image", go.transform, typeof(SpriteRenderer));
             image.GetComponent<SpriteRenderer>().material = new Material { name = "hit_material" };
             image.AddComponent<HitImage>();
@@ -263,7 +271,7 @@ namespace Example
         public static GameObject Child(string name, Transform parent, params Type[] components)
         {
             var go = new GameObject(name);
-            go.transform.SetParent(parent);
+            go.transform.SetParent(parent, false);
             foreach (var type in components)
                 go.AddComponent(type);
             return go;
