@@ -1,0 +1,290 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Example;
+using game;
+using Interactable;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+using Xunit;
+using static Example.LevelScene;
+
+namespace Game.Tests
+{
+    // Spells cast from their altars, status effects, a trap, a teleport and the weather, on a LevelScene level.
+    [Collection("engine")]
+    public class SpellsTests : EngineTest
+    {
+        private const E_PEOPLE_TYPE Time = E_PEOPLE_TYPE.E_TIME, Manual = E_PEOPLE_TYPE.E_TIME_MANUAL;
+
+        // A spell's altar as a level holds one: paid with 2 mana, the spell lasts "cast_duration", then the altar
+        // cools down. The scene wires the spell to the start (and end) of the cast and the altar back to "cast".
+        private static T Altar<T>(Level c, Vector3 at, float duration, Func<T, UnityAction> cast, Func<T, UnityAction> end = null,
+            string tag = "altar") where T : Component
+        {
+            var altar = AddObject(c, "Altar", tag, at, State("cast", 0f, Res((c.Mana, 2)), Res()),
+                State("cast_duration", duration, Res(), Res(), Time), State("cooldown", 5f, Res(), Res(), Time));
+            var spell = altar.gameObject.AddComponent<T>();
+            On(altar, "cast_duration", 0f, cast(spell));
+            if (end != null)
+                On(altar, "cast_duration", 1f, end(spell));
+            On(altar, "cooldown", 1f, () => altar.StatesApi.SetStateByName("cast"));
+            return spell;
+        }
+
+        private static void On(InteractableObject obj, string state, float progress, UnityAction action)
+        {
+            var on = Child("on_" + state, obj.transform).AddComponent<OnStateProgressInvoke>();
+            on.TargetStateName = state;
+            on.TargetProgress = progress;
+            on.OnProgressReached.AddListener(action);
+        }
+
+        // The level with 10 mana; its one worker waits at its idle place (the door's neighbour) all the while.
+        private static Level Play(Action<Level> configure)
+        {
+            var l = Build(c =>
+            {
+                c.Config.start_resorce.AddResource(c.Mana, 10);
+                c.WorkerPrefab.IdleWaitTime = 1000f;
+                configure(c);
+            });
+            Host.Run(1f);
+            return l;
+        }
+
+        // A level object with a GameObject tag, as the spells find their targets.
+        private static InteractableObject Tagged(Level c, string tag, Vector3 at, params StateData[] states)
+        {
+            var obj = AddObject(c, tag, tag.ToLower(), at, states);
+            obj.gameObject.tag = tag;
+            return obj;
+        }
+
+        private static StateData Work(string name) => State(name, 1f, Res(), Res(), E_PEOPLE_TYPE.E_WORKER);
+
+        private static CWorker Worker => CUnitController.Instance.GetWorkers().Single();
+
+        // The least an enemy needs: it patrols its own place and has an "iceblock" to be frozen in.
+        private static CEnemy Enemy(Level c, Vector3 at)
+        {
+            var go = Root(c, "Enemy", typeof(SphereCollider), typeof(CharacterStateMachine), typeof(Collider2D), typeof(InteractionController));
+            go.transform.position = at;
+            go.AddComponent<Graph>().Points.Add(new Graph.GraphPoint());
+            Child("image", go.transform, typeof(Animator));
+            Child("iceblock", go.transform, typeof(Animator)).SetActive(false);
+            var enemy = go.AddComponent<CEnemy>();
+            enemy.Config = new EnemyConfig { BaseHp = 10, SetTargetPrice = new ResourceList() };
+            return enemy;
+        }
+
+        [Fact]
+        public void FreezeEnemiesFreezesTheEnemiesForTheCast()
+        {
+            CEnemy enemy = null;
+            FreezeEnemiesSpell spell = null;
+            var l = Play(c =>
+            {
+                enemy = Enemy(c, new Vector3(4, 0));
+                spell = Altar<FreezeEnemiesSpell>(c, new Vector3(0, 2), 2f, s => s.Activate);
+            });
+            Assert.Equal(typeof(EnemyPatrolState), enemy.StateMachine.CurrentState.Type);
+
+            Click(spell.gameObject);
+            Host.Run(0.5f);
+            Assert.Equal(8, l.Controller.GetResourceCount(l.Mana));
+            Assert.Equal(typeof(EnemyFrozenState), enemy.StateMachine.CurrentState.Type);
+            Assert.True(enemy.transform.Find("iceblock").gameObject.activeSelf);
+            Assert.Empty(CUnitController.Instance.GetEnemies());
+
+            Host.Run(3f);
+            Assert.Equal(typeof(EnemyPatrolState), enemy.StateMachine.CurrentState.Type);
+            Assert.False(enemy.transform.Find("iceblock").gameObject.activeSelf);
+            Assert.Single(CUnitController.Instance.GetEnemies());
+        }
+    
+        [Fact]
+        public void KillAllDefeatsEveryEnemy()
+        {
+            CEnemy enemy = null;
+            KillAllSpell spell = null;
+            var l = Play(c =>
+            {
+                enemy = Enemy(c, new Vector3(4, 0));
+                enemy.transform.Find("image").GetComponent<Animator>().SetStateLength("die", 100f);
+                spell = Altar<KillAllSpell>(c, new Vector3(0, 2), 2f, s => s.Activate);
+            });
+            var defeated = new List<CEnemy>();
+            l.Controller.OnEnemyDefeated.AddListener(defeated.Add);
+
+            Click(spell.gameObject);
+            Host.Run(0.5f);
+            Assert.Equal(typeof(EnemyDieState), enemy.StateMachine.CurrentState.Type);
+            Assert.True(enemy.CurrentHp <= 0);
+            Assert.Equal(new[] { enemy }, defeated);
+            Assert.Empty(CUnitController.Instance.GetEnemies());
+        }
+
+        [Fact]
+        public void GrowSpellsStartTheirTaggedObjects()
+        {
+            InteractableObject tree = null, goldTree = null, busy = null;
+            GrowSpell grow = null;
+            GrowGoldSpell gold = null;
+            Play(c =>
+            {
+                tree = Tagged(c, "Tree", new Vector3(4, 2), State("grow", 2f, Res(), Res(), Manual), Work("cut"));
+                goldTree = Tagged(c, "GrowGold", new Vector3(6, 0), Work("pick"), State("grow", 2f, Res(), Res(), Manual), Work("gold"));
+                busy = Tagged(c, "GrowGold", new Vector3(0, 2), State("grow", 5f, Res(), Res(), Time), Work("gold"));
+                grow = Altar<GrowSpell>(c, new Vector3(2, 0), 1f, s => s.Cast);
+                gold = Altar<GrowGoldSpell>(c, new Vector3(2, 0), 1f, s => s.Cast);
+            });
+            Assert.False(tree.CurrentStateData.Transition.InProgress);
+
+            Click(grow.gameObject);
+            Click(gold.gameObject);
+            Host.Run(0.5f);
+            Assert.True(tree.CurrentStateData.Transition.InProgress);
+            Assert.Equal("grow", goldTree.CurrentStateData.StateName);
+            Assert.True(goldTree.CurrentStateData.Transition.InProgress);
+            // A tagged object already growing is left to its own time.
+            Assert.Equal("grow", busy.CurrentStateData.StateName);
+
+            Host.Run(2f);
+            Assert.Equal("cut", tree.CurrentStateData.StateName);
+            Assert.Equal("gold", goldTree.CurrentStateData.StateName);
+        }
+
+        [Fact]
+        public void FreezeWaterFreezesTheLakesForTheCast()
+        {
+            InteractableObject lake = null;
+            FreezeWaterSpell spell = null;
+            Play(c =>
+            {
+                lake = Tagged(c, "FrozenLake", new Vector3(4, 2), State("frozen", 1f, Res(), Res(), Manual), Work("water"));
+                spell = Altar<FreezeWaterSpell>(c, new Vector3(0, 2), 3f, s => s.Activate);
+            });
+
+            Click(spell.gameObject);
+            Host.Run(2.5f);
+            Assert.Equal("frozen", lake.CurrentStateData.StateName);
+            Assert.Equal(3f, lake.CurrentStateData.WorkTime);
+            Host.Run(1f);
+            Assert.Equal("water", lake.CurrentStateData.StateName);
+        }
+
+        [Fact]
+        public void ShieldIsCastWithManaAndNotWhileCoolingDown()
+        {
+            ShieldSpell spell = null;
+            var l = Play(c =>
+            {
+                Child("shield", c.WorkerPrefab.transform).SetActive(false);
+                spell = Altar<ShieldSpell>(c, new Vector3(0, 2), 2f, s => s.Activate, s => s.Deactivate);
+            });
+            var altar = spell.GetComponent<InteractableObject>();
+            var shield = Worker.transform.Find("shield").gameObject;
+
+            Click(altar.gameObject);
+            Host.Run(0.5f);
+            Assert.True(Worker.IsShieldOn);
+            Assert.True(shield.activeSelf);
+            Assert.False(Worker.CanBeScared());
+
+            Host.Run(2f);
+            Assert.Equal("cooldown", altar.CurrentStateData.StateName);
+            Assert.False(Worker.IsShieldOn);
+            Assert.False(shield.activeSelf);
+            Click(altar.gameObject);
+            Host.Run(0.5f);
+            Assert.Equal(8, l.Controller.GetResourceCount(l.Mana));
+            Assert.False(Worker.IsShieldOn);
+
+            // Ready again after the cooldown, but refused without mana.
+            Host.Run(5f);
+            Assert.Equal("cast", altar.CurrentStateData.StateName);
+            l.Controller.PayPrice(Res((l.Mana, 7)));
+            Click(altar.gameObject);
+            Host.Run(0.5f);
+            Assert.Equal(1, l.Controller.GetResourceCount(l.Mana));
+            Assert.Equal("cast", altar.CurrentStateData.StateName);
+            Assert.False(Worker.IsShieldOn);
+        }
+
+        [Fact]
+        public void InvisibilityFadesTheWorkersForTheCast()
+        {
+            InvisibilitySpell spell = null;
+            Play(c =>
+            {
+                Child("worker", c.WorkerPrefab.transform.Find("image"), typeof(SkinnedMeshRenderer));
+                spell = Altar<InvisibilitySpell>(c, new Vector3(0, 2), 2f, s => s.Activate, s => s.Deactivate);
+            });
+            var material = Worker.transform.Find("image/worker").GetComponent<SkinnedMeshRenderer>().material;
+
+            Click(spell.gameObject);
+            Host.Run(0.5f);
+            Assert.True(Worker.IsInvisibilityOn);
+            Assert.Equal(0.25f, material.GetColor("_Color").a);
+            Assert.Equal(0.25f, material.GetColor("_OutlineColor").a);
+
+            Host.Run(2f);
+            Assert.False(Worker.IsInvisibilityOn);
+            Assert.Equal(1f, material.GetColor("_TintColor").a);
+        }
+
+        [Fact]
+        public void SpeedUpSpeedsTheWorkersForTheCast()
+        {
+            SpeedUpSpell spell = null;
+            Play(c =>
+            {
+                Child("fast_particle", c.WorkerPrefab.transform).SetActive(false);
+                spell = Altar<SpeedUpSpell>(c, new Vector3(0, 2), 2f, s => s.Activate);
+                spell.SpeedUpPercent = 50;
+            });
+            var speed = Worker.Speed;
+
+            Click(spell.gameObject);
+            Host.Run(0.5f);
+            Assert.Equal(speed * 1.5f, Worker.Speed, 3);
+            Assert.True(Worker.transform.Find("fast_particle").gameObject.activeSelf);
+
+            Host.Run(2f);
+            Assert.Equal(speed, Worker.Speed, 3);
+            Assert.False(Worker.transform.Find("fast_particle").gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void SilenceLocksTheAltarsForTheCast()
+        {
+            SilenceSpell spell = null;
+            ShieldSpell shield = null;
+            GameObject mark = null;
+            var l = Play(c =>
+            {
+                shield = Altar<ShieldSpell>(c, new Vector3(0, 2), 1f, s => s.Activate);
+                var indicator = Child("indicator", shield.transform).AddComponent<AltarIndicator>();
+                indicator.BlockedMark = mark = Child("blocked", indicator.transform);
+                spell = Altar<SilenceSpell>(c, new Vector3(2, 0), 2f, s => s.Enable, s => s.Disable, "silence");
+            });
+            var altar = shield.GetComponent<InteractableObject>();
+
+            Click(spell.gameObject);
+            Host.Run(0.5f);
+            Assert.True(mark.activeSelf);
+            Assert.True(altar.MouseEvents.IsInteractionDisabled);
+            altar.EnableInteracation();
+            Assert.True(altar.MouseEvents.IsInteractionDisabled);
+
+            Host.Run(2f);
+            Assert.False(mark.activeSelf);
+            Click(altar.gameObject);
+            Host.Run(0.5f);
+            Assert.True(Worker.IsShieldOn);
+            Assert.Equal(6, l.Controller.GetResourceCount(l.Mana));
+        }
+    }
+}
