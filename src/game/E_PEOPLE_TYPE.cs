@@ -10,10 +10,11 @@ namespace game
         E_MILITIA,
         E_FARMER,
         E_WIFE,
-        E_PIG,
         E_GREMLIN,
         E_GREMLIN_BIG,
         E_TIME,
-        E_TIME_MANUAL
+        E_TIME_MANUAL,
+        // The player's workers are pigs: the worker code names them both ways.
+        E_PIG = E_WORKER
     }
 }

@@ -64,6 +64,21 @@ namespace Game.Tests
 
         private static StateData Work(string name) => State(name, 1f, Res(), Res(), E_PEOPLE_TYPE.E_WORKER);
 
+        // A zone spell under a level object at the worker's place, with its range image and its bar.
+        private static T Zone<T>(Level c) where T : Component
+        {
+            var obj = AddObject(c, "Zone", "zone", new Vector3(2, 0), Work("idle"));
+            var spell = Child("spell", obj.transform).AddComponent<T>();
+            var radar = Child("radar", spell.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+            radar.sprite = new Sprite();
+            var bar = Child("bar", spell.transform).AddComponent<CProgressBar>();
+            bar.FillImage = Child("fill", bar.transform, typeof(Image)).GetComponent<Image>();
+            spell.transform.position = obj.transform.position;
+            foreach (var (field, value) in new (string, object)[] { ("_radarImage", radar), ("_progressBar", bar), ("BorderRenderer", radar), ("ProgressBar", bar) })
+                typeof(T).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)?.SetValue(spell, value);
+            return spell;
+        }
+
         private static CWorker Worker => CUnitController.Instance.GetWorkers().Single();
 
         // The least an enemy needs: it patrols its own place and has an "iceblock" to be frozen in.
@@ -285,6 +300,125 @@ namespace Game.Tests
             Host.Run(0.5f);
             Assert.True(Worker.IsShieldOn);
             Assert.Equal(6, l.Controller.GetResourceCount(l.Mana));
+        }
+    
+        [Fact]
+        public void PoisonCloudSlowsTheWorkersInItsRangeEachCycle()
+        {
+            PoisonCloudSpell spell = null;
+            Play(c =>
+            {
+                spell = Zone<PoisonCloudSpell>(c);
+                spell.CycleLength = 3f;
+                Set(spell, "_poisonParticles", spell.gameObject.AddComponent<ParticleSystem>());
+            });
+            var speed = Worker.Speed;
+            var radar = spell.transform.Find("radar").gameObject;
+            Assert.False(radar.activeSelf);
+            Host.PointerEnter(spell.transform.parent.gameObject);
+            Assert.True(radar.activeSelf);
+
+            Host.Run(1.5f);
+            Assert.Equal(speed, Worker.Speed);
+            Host.Run(1f);
+            Assert.Equal(speed / 2, Worker.Speed, 3);
+            // Each cloud slows anew; the slow ends 15 s after the last one.
+            spell.gameObject.SetActive(false);
+            Host.Run(14.5f);
+            Assert.Equal(speed / 2, Worker.Speed, 3);
+            Host.Run(1f);
+            Assert.Equal(speed, Worker.Speed, 3);
+        }
+
+        [Fact]
+        public void StunZoneStunsTheWorkersInItsRangeEachCycle()
+        {
+            StunZoneSpell spell = null;
+            Play(c =>
+            {
+                spell = Zone<StunZoneSpell>(c);
+                spell.CycleLength = 3f;
+                var stun = AddObject(c, "Stun", "stun", Vector3.zero, State("free", 0f, Res(), Res()));
+                stun.transform.SetParent(c.Prefabs);
+                c.Controller.StunInteractablePrefab = stun;
+            });
+            var animation = 0;
+            spell.StartAnimationEvent.AddListener(() => animation++);
+
+            Host.Run(1.8f);
+            Assert.Equal(1, animation);
+            var worker = Worker;
+            Assert.Equal(typeof(IdleState), worker.StateMachine.CurrentState.Type);
+            Host.Run(0.5f);
+            Assert.Equal(typeof(StunnedState), worker.StateMachine.CurrentState.Type);
+            Assert.Empty(CUnitController.Instance.GetWorkers());
+
+            // A click on the stun over the worker frees it.
+            Click(worker.transform.Find("Stun(Clone)").gameObject);
+            Host.Run(0.2f);
+            Assert.Equal(typeof(IdleState), worker.StateMachine.CurrentState.Type);
+            Assert.Same(worker, Worker);
+        }
+
+        [Fact]
+        public void ScareZoneScaresTheWorkersInIt()
+        {
+            ScareZoneSpell spell = null;
+            var scared = new List<Type>();
+            Play(c =>
+            {
+                spell = Zone<ScareZoneSpell>(c);
+                spell.OnScaredTrigger.AddListener(() => scared.Add(Worker.StateMachine.CurrentState.Type));
+            });
+            Assert.Equal(new[] { typeof(ScaredState) }, scared);
+        }
+    
+        [Fact]
+        public void EvilFlowersRegrowEachCycleButNotWhilePaused()
+        {
+            InteractableObject flower = null;
+            GrowEvilFlowersSpell spell = null;
+            Play(c =>
+            {
+                flower = Tagged(c, "EvilFlower", new Vector3(4, 2), State("grow", 1f, Res(), Res(), Manual), Work("cut"));
+                spell = Zone<GrowEvilFlowersSpell>(c);
+                spell.CycleLength = 4f;
+            });
+            var grown = 0;
+            spell.OnActivated.AddListener(() => grown++);
+            Assert.Equal(0.25f, spell.ProgressBar.FillImage.fillAmount, 0.01f);
+
+            spell.Pause(true);
+            Host.Run(5f);
+            Assert.Equal(0, grown);
+            spell.Pause(false);
+            Host.Run(3.5f);
+            Assert.Equal(1, grown);
+            Assert.True(flower.CurrentStateData.Transition.InProgress);
+            Host.Run(1f);
+            Assert.Equal("cut", flower.CurrentStateData.StateName);
+        }
+
+        [Fact]
+        public void SpellCycleRestoresItsTargetsEachCycle()
+        {
+            InteractableObject flower = null, listed = null;
+            SpellCycle spell = null;
+            Play(c =>
+            {
+                flower = Tagged(c, "Bush", new Vector3(4, 2), State("grow", 1f, Res(), Res(), Manual), Work("cut"));
+                listed = AddObject(c, "Field", "field", new Vector3(6, 0), State("grow", 1f, Res(), Res(), Manual), Work("cut"));
+                spell = Zone<SpellCycle>(c);
+                spell.CycleLength = 3f;
+                spell.TargetTag = "Bush";
+                spell.TargetObjects = new List<InteractableObject> { listed };
+            });
+
+            Host.Run(1.5f);
+            Assert.False(flower.CurrentStateData.Transition.InProgress);
+            Host.Run(1f);
+            Assert.True(flower.CurrentStateData.Transition.InProgress);
+            Assert.True(listed.CurrentStateData.Transition.InProgress);
         }
     }
 }
