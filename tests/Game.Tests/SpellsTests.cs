@@ -420,5 +420,72 @@ namespace Game.Tests
             Assert.True(flower.CurrentStateData.Transition.InProgress);
             Assert.True(listed.CurrentStateData.Transition.InProgress);
         }
+    
+        [Fact]
+        public void NegativeEffectBonusHalvesTheCooldown()
+        {
+            ShieldSpell spell = null, other = null;
+            Play(c =>
+            {
+                c.Game.Profile.ActivateBonus(BonusTypes.NEGATIVE_EFFECTS_COOLDOWN_DOWN);
+                spell = Altar<ShieldSpell>(c, new Vector3(0, 2), 1f, s => s.Activate);
+                spell.gameObject.AddComponent<NegativeEffect>();
+                other = Altar<ShieldSpell>(c, new Vector3(2, 0), 1f, s => s.Activate);
+            });
+            Click(spell.gameObject);
+            Click(other.gameObject);
+            Host.Run(4f);
+            Assert.Equal("cast", spell.GetComponent<InteractableObject>().CurrentStateData.StateName);
+            Assert.Equal("cooldown", other.GetComponent<InteractableObject>().CurrentStateData.StateName);
+        }
+
+        [Fact]
+        public void TrapHoldsTheFirstWorkerUntilItIsOpened()
+        {
+            InteractableObject trapObject = null;
+            Play(c =>
+            {
+                var trap = Zone<Trap>(c);
+                trapObject = AddObject(c, "Caught", "caught", new Vector3(0, 2), State("open", 0f, Res(), Res()));
+                trapObject.gameObject.SetActive(false);
+                Set(trap, "TrapInteractable", trapObject);
+            });
+            var worker = UnityEngine.Object.FindObjectOfType<CWorker>();
+            Assert.Equal(typeof(WorkerTrappedState), worker.StateMachine.CurrentState.Type);
+            Assert.True(trapObject.gameObject.activeSelf);
+            Assert.Equal(new Vector3(0, 2), (Vector3)(Vector2)worker.transform.position);
+            Assert.Empty(CUnitController.Instance.GetWorkers());
+
+            Click(trapObject.gameObject);
+            Host.Run(0.2f);
+            Assert.Equal(typeof(IdleState), worker.StateMachine.CurrentState.Type);
+            Assert.Same(worker, Worker);
+        }
+
+        [Fact]
+        public void TeleportMovesTheWorkersInItsZoneToItsPoint()
+        {
+            TeleportZone zone = null;
+            Play(c =>
+            {
+                zone = Altar<TeleportZone>(c, new Vector3(0, 2), 1f, s => s.Activate);
+                zone.Radius = 3f;
+                Set(zone, "_radarImage", Child("radar", zone.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>());
+                var point = Child("to", zone.transform);
+                point.transform.position = new Vector3(4, 0);
+                Set(zone, "TeleportationPoint", point.transform);
+                c.Controller.WorkerTeleportPrefab = Child("blast", c.Prefabs, typeof(Animator));
+            });
+            var worker = Worker;
+            Click(zone.gameObject);
+            Host.Run(0.2f);
+            Assert.Equal(typeof(WorkerAnimationWaitState), worker.StateMachine.CurrentState.Type);
+            Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<Animator>().Count(a => a.name == "blast(Clone)"));
+            Host.Run(0.5f);
+            Assert.Equal(new Vector3(4, 0), (Vector3)(Vector2)worker.transform.position);
+            Host.Run(0.5f);
+            Assert.Equal(typeof(IdleState), worker.StateMachine.CurrentState.Type);
+            Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<Animator>(), a => a.name == "blast(Clone)");
+        }
     }
 }
