@@ -487,5 +487,93 @@ namespace Game.Tests
             Assert.Equal(typeof(IdleState), worker.StateMachine.CurrentState.Type);
             Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<Animator>(), a => a.name == "blast(Clone)");
         }
+    
+        private static WeatherController Weather(Level c)
+        {
+            var weather = Root(c, "Weather").AddComponent<WeatherController>();
+            weather.WeatherTimebar = Child("bar", weather.transform, typeof(Image)).GetComponent<Image>();
+            weather.WeatherData = new WeathersDictionary { { WeatherController.WeatherTypes.SNOW, new WeatherData() } };
+            return weather;
+        }
+
+        [Fact]
+        public void WeatherTurnsFromDayToItsWeatherAndBackAndTellsItsListeners()
+        {
+            WeatherController weather = null;
+            WeatherEventTrigger trigger = null;
+            var l = Play(c =>
+            {
+                weather = Weather(c);
+                (c.Config.Weather, c.Config.DayTime, c.Config.WeatherTime) = (WeatherController.WeatherTypes.SNOW, 2f, 3f);
+                trigger = Root(c, "Hint").AddComponent<WeatherEventTrigger>();
+                trigger.WeatherType = WeatherController.WeatherTypes.SNOW;
+            });
+            var heard = new List<string>();
+            weather.OnWeatherChange.AddListener(w => heard.Add(w.ToString()));
+            weather.WeatherData[WeatherController.WeatherTypes.SNOW].OnEnable.AddListener(() => heard.Add("snow on"));
+            weather.WeatherData[WeatherController.WeatherTypes.SNOW].OnDisable.AddListener(() => heard.Add("snow off"));
+            l.Config.OnWeather.AddListener(() => heard.Add("weather"));
+            l.Config.OnDayWeather.AddListener(() => heard.Add("day"));
+            trigger.Init();
+            trigger.OnTriggerActivated.AddListener(() => heard.Add("hint"));
+
+            Host.Run(2f);
+            Assert.Equal(WeatherController.WeatherTypes.NONE, weather.ActiveWeather);
+            Click(l.Tree.gameObject);
+            Host.Run(1f);
+            Assert.Equal(WeatherController.WeatherTypes.DAY, weather.ActiveWeather);
+            Assert.Equal(0.5f, weather.WeatherTimebar.fillAmount, 0.05f);
+            Host.Run(1.5f);
+            Assert.Equal(WeatherController.WeatherTypes.SNOW, weather.ActiveWeather);
+            Host.Run(3f);
+            Assert.Equal(new[] { "DAY", "day", "snow on", "SNOW", "hint", "weather", "snow off", "DAY", "day" }, heard);
+        }
+
+        [Fact]
+        public void WeatherDebuffAndDroughtLastWhileTheirWeather()
+        {
+            WeatherController weather = null;
+            InteractableObject field = null, snow = null, dry = null;
+            YankeeBuilding building = null;
+            Play(c =>
+            {
+                weather = Weather(c);
+                building = Child("yankee", c.House.transform).AddComponent<YankeeBuilding>();
+                var bar = Child("bar", building.transform).AddComponent<CProgressBar>();
+                bar.FillImage = Child("fill", bar.transform, typeof(Image)).GetComponent<Image>();
+                Set(building, "_buildingIO", c.House);
+                Set(building, "_workplace", c.House.gameObject.AddComponent<BuildingWorkerController>());
+                snow = AddObject(c, "Snow", "snow", new Vector3(6, 0), State("init", 0.5f, Res(), Res(), Time), Work("clear"));
+                var debuff = snow.gameObject.AddComponent<WeatherBuildingDebuff>();
+                debuff.TargetBuilding = building;
+                Set(debuff, "_weatherType", WeatherController.WeatherTypes.SNOW);
+                On(snow, "init", 1f, debuff.Activate);
+
+                field = Tagged(c, "Field", new Vector3(0, 2), Work("sow"), State("cooldown", 4f, Res(), Res(), Time));
+                dry = AddObject(c, "Dry", "dry", new Vector3(0, 2), State("init", 0.5f, Res(), Res(), Time), Work("water"));
+                dry.transform.SetParent(field.transform);
+                var drought = dry.gameObject.AddComponent<Drought>();
+                On(dry, "init", 1f, drought.Activate);
+            });
+            var cooldown = field.StatesApi.GetStateByName("cooldown");
+            Assert.False(snow.gameObject.activeSelf || dry.gameObject.activeSelf);
+
+            weather.SetWeather((int)WeatherController.WeatherTypes.SNOW);
+            Host.Run(1f);
+            Assert.True(snow.gameObject.activeSelf);
+            Assert.Equal(10f, building.WorkCycleLength);
+            Assert.Equal(Color.red, building.GetComponentInChildren<CProgressBar>(true).FillImage.color);
+
+            weather.SetWeather((int)WeatherController.WeatherTypes.DROUGHT);
+            Host.Run(1f);
+            Assert.False(snow.gameObject.activeSelf);
+            Assert.Equal(5f, building.WorkCycleLength);
+            Assert.True(dry.gameObject.activeSelf);
+            Assert.Equal(14f, cooldown.WorkTime);
+
+            weather.SetWeather((int)WeatherController.WeatherTypes.DAY);
+            Assert.False(dry.gameObject.activeSelf);
+            Assert.Equal(4f, cooldown.WorkTime);
+        }
     }
 }
