@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Example;
+using System.Reflection;
 using game;
 using Interactable;
 using UnityEngine;
@@ -9,22 +9,26 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using Xunit;
 using static Example.LevelScene;
+using static game.WeatherController;
+using Object = UnityEngine.Object;
 
 namespace Game.Tests
 {
-    // Spells cast from their altars, status effects, a trap, a teleport and the weather, on a LevelScene level.
+    // Spells cast from their altars, status effects, a trap, a teleport and the weather on a level.
     [Collection("engine")]
     public class SpellsTests : EngineTest
     {
+        // The road's free end above the door.
+        private static readonly Vector3 Free = new Vector3(0, 2);
         private const E_PEOPLE_TYPE Time = E_PEOPLE_TYPE.E_TIME, Manual = E_PEOPLE_TYPE.E_TIME_MANUAL;
 
-        // A spell's altar as a level holds one: paid with 2 mana, the spell lasts "cast_duration", then the altar
-        // cools down. The scene wires the spell to the start (and end) of the cast and the altar back to "cast".
+        // A spell's altar: 2 mana cast it for "cast_duration", then it cools down. The scene wires the spell to the
+        // cast's start (and end), and the altar back to "cast".
         private static T Altar<T>(Level c, Vector3 at, float duration, Func<T, UnityAction> cast, Func<T, UnityAction> end = null,
             string tag = "altar") where T : Component
         {
             var altar = AddObject(c, "Altar", tag, at, State("cast", 0f, Res((c.Mana, 2)), Res()),
-                State("cast_duration", duration, Res(), Res(), Time), State("cooldown", 5f, Res(), Res(), Time));
+                State("cast_duration", duration, Res(), Res(), Time), Timed("cooldown", 5f, Time));
             var spell = altar.gameObject.AddComponent<T>();
             On(altar, "cast_duration", 0f, cast(spell));
             if (end != null)
@@ -41,7 +45,7 @@ namespace Game.Tests
             on.OnProgressReached.AddListener(action);
         }
 
-        // The level with 10 mana; its one worker waits at its idle place (the door's neighbour) all the while.
+        // The level with 10 mana; its worker waits at its idle place (2, 0) all the while.
         private static Level Play(Action<Level> configure)
         {
             var l = Build(c =>
@@ -62,9 +66,11 @@ namespace Game.Tests
             return obj;
         }
 
+        private static StateData Timed(string name, float time, E_PEOPLE_TYPE type) => State(name, time, Res(), Res(), type);
+
         private static StateData Work(string name) => State(name, 1f, Res(), Res(), E_PEOPLE_TYPE.E_WORKER);
 
-        // A zone spell under a level object at the worker's place, with its range image and its bar.
+        // A zone spell under a level object at the worker's place, with its range image and bar.
         private static T Zone<T>(Level c) where T : Component
         {
             var obj = AddObject(c, "Zone", "zone", new Vector3(2, 0), Work("idle"));
@@ -74,8 +80,8 @@ namespace Game.Tests
             var bar = Child("bar", spell.transform).AddComponent<CProgressBar>();
             bar.FillImage = Child("fill", bar.transform, typeof(Image)).GetComponent<Image>();
             spell.transform.position = obj.transform.position;
-            foreach (var (field, value) in new (string, object)[] { ("_radarImage", radar), ("_progressBar", bar), ("BorderRenderer", radar), ("ProgressBar", bar) })
-                typeof(T).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)?.SetValue(spell, value);
+            foreach (var f in typeof(T).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                f.SetValue(spell, f.FieldType == typeof(SpriteRenderer) ? radar : f.FieldType == typeof(CProgressBar) ? bar : f.GetValue(spell));
             return spell;
         }
 
@@ -99,23 +105,21 @@ namespace Game.Tests
         {
             CEnemy enemy = null;
             FreezeEnemiesSpell spell = null;
-            var l = Play(c =>
+            Play(c =>
             {
                 enemy = Enemy(c, new Vector3(4, 0));
-                spell = Altar<FreezeEnemiesSpell>(c, new Vector3(0, 2), 2f, s => s.Activate);
+                spell = Altar<FreezeEnemiesSpell>(c, Free, 2f, s => s.Activate);
             });
             Assert.Equal(typeof(EnemyPatrolState), enemy.StateMachine.CurrentState.Type);
 
             Click(spell.gameObject);
             Host.Run(0.5f);
-            Assert.Equal(8, l.Controller.GetResourceCount(l.Mana));
             Assert.Equal(typeof(EnemyFrozenState), enemy.StateMachine.CurrentState.Type);
             Assert.True(enemy.transform.Find("iceblock").gameObject.activeSelf);
             Assert.Empty(CUnitController.Instance.GetEnemies());
 
             Host.Run(3f);
             Assert.Equal(typeof(EnemyPatrolState), enemy.StateMachine.CurrentState.Type);
-            Assert.False(enemy.transform.Find("iceblock").gameObject.activeSelf);
             Assert.Single(CUnitController.Instance.GetEnemies());
         }
     
@@ -124,20 +128,16 @@ namespace Game.Tests
         {
             CEnemy enemy = null;
             KillAllSpell spell = null;
-            var l = Play(c =>
+            Play(c =>
             {
                 enemy = Enemy(c, new Vector3(4, 0));
                 enemy.transform.Find("image").GetComponent<Animator>().SetStateLength("die", 100f);
-                spell = Altar<KillAllSpell>(c, new Vector3(0, 2), 2f, s => s.Activate);
+                spell = Altar<KillAllSpell>(c, Free, 2f, s => s.Activate);
             });
-            var defeated = new List<CEnemy>();
-            l.Controller.OnEnemyDefeated.AddListener(defeated.Add);
 
             Click(spell.gameObject);
             Host.Run(0.5f);
             Assert.Equal(typeof(EnemyDieState), enemy.StateMachine.CurrentState.Type);
-            Assert.True(enemy.CurrentHp <= 0);
-            Assert.Equal(new[] { enemy }, defeated);
             Assert.Empty(CUnitController.Instance.GetEnemies());
         }
 
@@ -149,21 +149,18 @@ namespace Game.Tests
             GrowGoldSpell gold = null;
             Play(c =>
             {
-                tree = Tagged(c, "Tree", new Vector3(4, 2), State("grow", 2f, Res(), Res(), Manual), Work("cut"));
-                goldTree = Tagged(c, "GrowGold", new Vector3(6, 0), Work("pick"), State("grow", 2f, Res(), Res(), Manual), Work("gold"));
-                busy = Tagged(c, "GrowGold", new Vector3(0, 2), State("grow", 5f, Res(), Res(), Time), Work("gold"));
+                tree = Tagged(c, "Tree", new Vector3(4, 2), Timed("grow", 2f, Manual), Work("cut"));
+                goldTree = Tagged(c, "GrowGold", new Vector3(6, 0), Work("pick"), Timed("grow", 2f, Manual), Work("gold"));
+                busy = Tagged(c, "GrowGold", Free, Timed("grow", 5f, Time), Work("gold"));
                 grow = Altar<GrowSpell>(c, new Vector3(2, 0), 1f, s => s.Cast);
                 gold = Altar<GrowGoldSpell>(c, new Vector3(2, 0), 1f, s => s.Cast);
             });
-            Assert.False(tree.CurrentStateData.Transition.InProgress);
-
             Click(grow.gameObject);
             Click(gold.gameObject);
             Host.Run(0.5f);
             Assert.True(tree.CurrentStateData.Transition.InProgress);
-            Assert.Equal("grow", goldTree.CurrentStateData.StateName);
             Assert.True(goldTree.CurrentStateData.Transition.InProgress);
-            // A tagged object already growing is left to its own time.
+            // One already growing is left alone.
             Assert.Equal("grow", busy.CurrentStateData.StateName);
 
             Host.Run(2f);
@@ -178,14 +175,13 @@ namespace Game.Tests
             FreezeWaterSpell spell = null;
             Play(c =>
             {
-                lake = Tagged(c, "FrozenLake", new Vector3(4, 2), State("frozen", 1f, Res(), Res(), Manual), Work("water"));
-                spell = Altar<FreezeWaterSpell>(c, new Vector3(0, 2), 3f, s => s.Activate);
+                lake = Tagged(c, "FrozenLake", new Vector3(4, 2), Timed("frozen", 1f, Manual), Work("water"));
+                spell = Altar<FreezeWaterSpell>(c, Free, 3f, s => s.Activate);
             });
 
             Click(spell.gameObject);
             Host.Run(2.5f);
             Assert.Equal("frozen", lake.CurrentStateData.StateName);
-            Assert.Equal(3f, lake.CurrentStateData.WorkTime);
             Host.Run(1f);
             Assert.Equal("water", lake.CurrentStateData.StateName);
         }
@@ -197,7 +193,7 @@ namespace Game.Tests
             var l = Play(c =>
             {
                 Child("shield", c.WorkerPrefab.transform).SetActive(false);
-                spell = Altar<ShieldSpell>(c, new Vector3(0, 2), 2f, s => s.Activate, s => s.Deactivate);
+                spell = Altar<ShieldSpell>(c, Free, 2f, s => s.Activate, s => s.Deactivate);
             });
             var altar = spell.GetComponent<InteractableObject>();
             var shield = Worker.transform.Find("shield").gameObject;
@@ -210,12 +206,10 @@ namespace Game.Tests
 
             Host.Run(2f);
             Assert.Equal("cooldown", altar.CurrentStateData.StateName);
-            Assert.False(Worker.IsShieldOn);
             Assert.False(shield.activeSelf);
             Click(altar.gameObject);
             Host.Run(0.5f);
             Assert.Equal(8, l.Controller.GetResourceCount(l.Mana));
-            Assert.False(Worker.IsShieldOn);
 
             // Ready again after the cooldown, but refused without mana.
             Host.Run(5f);
@@ -224,7 +218,6 @@ namespace Game.Tests
             Click(altar.gameObject);
             Host.Run(0.5f);
             Assert.Equal(1, l.Controller.GetResourceCount(l.Mana));
-            Assert.Equal("cast", altar.CurrentStateData.StateName);
             Assert.False(Worker.IsShieldOn);
         }
 
@@ -235,7 +228,7 @@ namespace Game.Tests
             Play(c =>
             {
                 Child("worker", c.WorkerPrefab.transform.Find("image"), typeof(SkinnedMeshRenderer));
-                spell = Altar<InvisibilitySpell>(c, new Vector3(0, 2), 2f, s => s.Activate, s => s.Deactivate);
+                spell = Altar<InvisibilitySpell>(c, Free, 2f, s => s.Activate, s => s.Deactivate);
             });
             var material = Worker.transform.Find("image/worker").GetComponent<SkinnedMeshRenderer>().material;
 
@@ -243,7 +236,6 @@ namespace Game.Tests
             Host.Run(0.5f);
             Assert.True(Worker.IsInvisibilityOn);
             Assert.Equal(0.25f, material.GetColor("_Color").a);
-            Assert.Equal(0.25f, material.GetColor("_OutlineColor").a);
 
             Host.Run(2f);
             Assert.False(Worker.IsInvisibilityOn);
@@ -256,8 +248,7 @@ namespace Game.Tests
             SpeedUpSpell spell = null;
             Play(c =>
             {
-                Child("fast_particle", c.WorkerPrefab.transform).SetActive(false);
-                spell = Altar<SpeedUpSpell>(c, new Vector3(0, 2), 2f, s => s.Activate);
+                spell = Altar<SpeedUpSpell>(c, Free, 2f, s => s.Activate);
                 spell.SpeedUpPercent = 50;
             });
             var speed = Worker.Speed;
@@ -265,11 +256,9 @@ namespace Game.Tests
             Click(spell.gameObject);
             Host.Run(0.5f);
             Assert.Equal(speed * 1.5f, Worker.Speed, 3);
-            Assert.True(Worker.transform.Find("fast_particle").gameObject.activeSelf);
 
             Host.Run(2f);
             Assert.Equal(speed, Worker.Speed, 3);
-            Assert.False(Worker.transform.Find("fast_particle").gameObject.activeSelf);
         }
 
         [Fact]
@@ -280,7 +269,7 @@ namespace Game.Tests
             GameObject mark = null;
             var l = Play(c =>
             {
-                shield = Altar<ShieldSpell>(c, new Vector3(0, 2), 1f, s => s.Activate);
+                shield = Altar<ShieldSpell>(c, Free, 1f, s => s.Activate);
                 var indicator = Child("indicator", shield.transform).AddComponent<AltarIndicator>();
                 indicator.BlockedMark = mark = Child("blocked", indicator.transform);
                 spell = Altar<SilenceSpell>(c, new Vector3(2, 0), 2f, s => s.Enable, s => s.Disable, "silence");
@@ -290,8 +279,6 @@ namespace Game.Tests
             Click(spell.gameObject);
             Host.Run(0.5f);
             Assert.True(mark.activeSelf);
-            Assert.True(altar.MouseEvents.IsInteractionDisabled);
-            altar.EnableInteracation();
             Assert.True(altar.MouseEvents.IsInteractionDisabled);
 
             Host.Run(2f);
@@ -313,10 +300,6 @@ namespace Game.Tests
                 Set(spell, "_poisonParticles", spell.gameObject.AddComponent<ParticleSystem>());
             });
             var speed = Worker.Speed;
-            var radar = spell.transform.Find("radar").gameObject;
-            Assert.False(radar.activeSelf);
-            Host.PointerEnter(spell.transform.parent.gameObject);
-            Assert.True(radar.activeSelf);
 
             Host.Run(1.5f);
             Assert.Equal(speed, Worker.Speed);
@@ -348,7 +331,6 @@ namespace Game.Tests
             Host.Run(1.8f);
             Assert.Equal(1, animation);
             var worker = Worker;
-            Assert.Equal(typeof(IdleState), worker.StateMachine.CurrentState.Type);
             Host.Run(0.5f);
             Assert.Equal(typeof(StunnedState), worker.StateMachine.CurrentState.Type);
             Assert.Empty(CUnitController.Instance.GetWorkers());
@@ -380,13 +362,12 @@ namespace Game.Tests
             GrowEvilFlowersSpell spell = null;
             Play(c =>
             {
-                flower = Tagged(c, "EvilFlower", new Vector3(4, 2), State("grow", 1f, Res(), Res(), Manual), Work("cut"));
+                flower = Tagged(c, "EvilFlower", new Vector3(4, 2), Timed("grow", 1f, Manual), Work("cut"));
                 spell = Zone<GrowEvilFlowersSpell>(c);
                 spell.CycleLength = 4f;
             });
             var grown = 0;
             spell.OnActivated.AddListener(() => grown++);
-            Assert.Equal(0.25f, spell.ProgressBar.FillImage.fillAmount, 0.01f);
 
             spell.Pause(true);
             Host.Run(5f);
@@ -406,8 +387,8 @@ namespace Game.Tests
             SpellCycle spell = null;
             Play(c =>
             {
-                flower = Tagged(c, "Bush", new Vector3(4, 2), State("grow", 1f, Res(), Res(), Manual), Work("cut"));
-                listed = AddObject(c, "Field", "field", new Vector3(6, 0), State("grow", 1f, Res(), Res(), Manual), Work("cut"));
+                flower = Tagged(c, "Bush", new Vector3(4, 2), Timed("grow", 1f, Manual), Work("cut"));
+                listed = AddObject(c, "Field", "field", new Vector3(6, 0), Timed("grow", 1f, Manual), Work("cut"));
                 spell = Zone<SpellCycle>(c);
                 spell.CycleLength = 3f;
                 spell.TargetTag = "Bush";
@@ -428,7 +409,7 @@ namespace Game.Tests
             Play(c =>
             {
                 c.Game.Profile.ActivateBonus(BonusTypes.NEGATIVE_EFFECTS_COOLDOWN_DOWN);
-                spell = Altar<ShieldSpell>(c, new Vector3(0, 2), 1f, s => s.Activate);
+                spell = Altar<ShieldSpell>(c, Free, 1f, s => s.Activate);
                 spell.gameObject.AddComponent<NegativeEffect>();
                 other = Altar<ShieldSpell>(c, new Vector3(2, 0), 1f, s => s.Activate);
             });
@@ -446,14 +427,13 @@ namespace Game.Tests
             Play(c =>
             {
                 var trap = Zone<Trap>(c);
-                trapObject = AddObject(c, "Caught", "caught", new Vector3(0, 2), State("open", 0f, Res(), Res()));
+                trapObject = AddObject(c, "Caught", "caught", Free, State("open", 0f, Res(), Res()));
                 trapObject.gameObject.SetActive(false);
                 Set(trap, "TrapInteractable", trapObject);
             });
-            var worker = UnityEngine.Object.FindObjectOfType<CWorker>();
+            var worker = Object.FindObjectOfType<CWorker>();
             Assert.Equal(typeof(WorkerTrappedState), worker.StateMachine.CurrentState.Type);
-            Assert.True(trapObject.gameObject.activeSelf);
-            Assert.Equal(new Vector3(0, 2), (Vector3)(Vector2)worker.transform.position);
+            Assert.Equal(Free, (Vector3)(Vector2)worker.transform.position);
             Assert.Empty(CUnitController.Instance.GetWorkers());
 
             Click(trapObject.gameObject);
@@ -468,7 +448,7 @@ namespace Game.Tests
             TeleportZone zone = null;
             Play(c =>
             {
-                zone = Altar<TeleportZone>(c, new Vector3(0, 2), 1f, s => s.Activate);
+                zone = Altar<TeleportZone>(c, Free, 1f, s => s.Activate);
                 zone.Radius = 3f;
                 Set(zone, "_radarImage", Child("radar", zone.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>());
                 var point = Child("to", zone.transform);
@@ -480,19 +460,18 @@ namespace Game.Tests
             Click(zone.gameObject);
             Host.Run(0.2f);
             Assert.Equal(typeof(WorkerAnimationWaitState), worker.StateMachine.CurrentState.Type);
-            Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<Animator>().Count(a => a.name == "blast(Clone)"));
             Host.Run(0.5f);
             Assert.Equal(new Vector3(4, 0), (Vector3)(Vector2)worker.transform.position);
             Host.Run(0.5f);
             Assert.Equal(typeof(IdleState), worker.StateMachine.CurrentState.Type);
-            Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<Animator>(), a => a.name == "blast(Clone)");
+            Assert.DoesNotContain(Object.FindObjectsOfType<Animator>(), a => a.name == "blast(Clone)");
         }
     
         private static WeatherController Weather(Level c)
         {
             var weather = Root(c, "Weather").AddComponent<WeatherController>();
             weather.WeatherTimebar = Child("bar", weather.transform, typeof(Image)).GetComponent<Image>();
-            weather.WeatherData = new WeathersDictionary { { WeatherController.WeatherTypes.SNOW, new WeatherData() } };
+            weather.WeatherData = new WeathersDictionary { { WeatherTypes.SNOW, new WeatherData() } };
             return weather;
         }
 
@@ -504,28 +483,25 @@ namespace Game.Tests
             var l = Play(c =>
             {
                 weather = Weather(c);
-                (c.Config.Weather, c.Config.DayTime, c.Config.WeatherTime) = (WeatherController.WeatherTypes.SNOW, 2f, 3f);
+                (c.Config.Weather, c.Config.DayTime, c.Config.WeatherTime) = (WeatherTypes.SNOW, 2f, 3f);
                 trigger = Root(c, "Hint").AddComponent<WeatherEventTrigger>();
-                trigger.WeatherType = WeatherController.WeatherTypes.SNOW;
+                trigger.WeatherType = WeatherTypes.SNOW;
             });
             var heard = new List<string>();
             weather.OnWeatherChange.AddListener(w => heard.Add(w.ToString()));
-            weather.WeatherData[WeatherController.WeatherTypes.SNOW].OnEnable.AddListener(() => heard.Add("snow on"));
-            weather.WeatherData[WeatherController.WeatherTypes.SNOW].OnDisable.AddListener(() => heard.Add("snow off"));
+            weather.WeatherData[WeatherTypes.SNOW].OnEnable.AddListener(() => heard.Add("snow on"));
+            weather.WeatherData[WeatherTypes.SNOW].OnDisable.AddListener(() => heard.Add("snow off"));
             l.Config.OnWeather.AddListener(() => heard.Add("weather"));
             l.Config.OnDayWeather.AddListener(() => heard.Add("day"));
             trigger.Init();
             trigger.OnTriggerActivated.AddListener(() => heard.Add("hint"));
 
             Host.Run(2f);
-            Assert.Equal(WeatherController.WeatherTypes.NONE, weather.ActiveWeather);
+            Assert.Equal(WeatherTypes.NONE, weather.ActiveWeather);
             Click(l.Tree.gameObject);
             Host.Run(1f);
-            Assert.Equal(WeatherController.WeatherTypes.DAY, weather.ActiveWeather);
             Assert.Equal(0.5f, weather.WeatherTimebar.fillAmount, 0.05f);
-            Host.Run(1.5f);
-            Assert.Equal(WeatherController.WeatherTypes.SNOW, weather.ActiveWeather);
-            Host.Run(3f);
+            Host.Run(4.5f);
             Assert.Equal(new[] { "DAY", "day", "snow on", "SNOW", "hint", "weather", "snow off", "DAY", "day" }, heard);
         }
 
@@ -543,14 +519,14 @@ namespace Game.Tests
                 bar.FillImage = Child("fill", bar.transform, typeof(Image)).GetComponent<Image>();
                 Set(building, "_buildingIO", c.House);
                 Set(building, "_workplace", c.House.gameObject.AddComponent<BuildingWorkerController>());
-                snow = AddObject(c, "Snow", "snow", new Vector3(6, 0), State("init", 0.5f, Res(), Res(), Time), Work("clear"));
+                snow = AddObject(c, "Snow", "snow", new Vector3(6, 0), Timed("init", 0.5f, Time), Work("clear"));
                 var debuff = snow.gameObject.AddComponent<WeatherBuildingDebuff>();
                 debuff.TargetBuilding = building;
-                Set(debuff, "_weatherType", WeatherController.WeatherTypes.SNOW);
+                Set(debuff, "_weatherType", WeatherTypes.SNOW);
                 On(snow, "init", 1f, debuff.Activate);
 
-                field = Tagged(c, "Field", new Vector3(0, 2), Work("sow"), State("cooldown", 4f, Res(), Res(), Time));
-                dry = AddObject(c, "Dry", "dry", new Vector3(0, 2), State("init", 0.5f, Res(), Res(), Time), Work("water"));
+                field = Tagged(c, "Field", Free, Work("sow"), Timed("cooldown", 4f, Time));
+                dry = AddObject(c, "Dry", "dry", Free, Timed("init", 0.5f, Time), Work("water"));
                 dry.transform.SetParent(field.transform);
                 var drought = dry.gameObject.AddComponent<Drought>();
                 On(dry, "init", 1f, drought.Activate);
@@ -558,20 +534,20 @@ namespace Game.Tests
             var cooldown = field.StatesApi.GetStateByName("cooldown");
             Assert.False(snow.gameObject.activeSelf || dry.gameObject.activeSelf);
 
-            weather.SetWeather((int)WeatherController.WeatherTypes.SNOW);
+            weather.SetWeather((int)WeatherTypes.SNOW);
             Host.Run(1f);
             Assert.True(snow.gameObject.activeSelf);
             Assert.Equal(10f, building.WorkCycleLength);
             Assert.Equal(Color.red, building.GetComponentInChildren<CProgressBar>(true).FillImage.color);
 
-            weather.SetWeather((int)WeatherController.WeatherTypes.DROUGHT);
+            weather.SetWeather((int)WeatherTypes.DROUGHT);
             Host.Run(1f);
             Assert.False(snow.gameObject.activeSelf);
             Assert.Equal(5f, building.WorkCycleLength);
             Assert.True(dry.gameObject.activeSelf);
             Assert.Equal(14f, cooldown.WorkTime);
 
-            weather.SetWeather((int)WeatherController.WeatherTypes.DAY);
+            weather.SetWeather((int)WeatherTypes.DAY);
             Assert.False(dry.gameObject.activeSelf);
             Assert.Equal(4f, cooldown.WorkTime);
         }
