@@ -277,7 +277,7 @@ namespace Example
             return go;
         }
 
-        private static GameObject Root(Level l, string name, params Type[] components)
+        public static GameObject Root(Level l, string name, params Type[] components)
         {
             var go = new GameObject(name);
             go.SetActive(false);
