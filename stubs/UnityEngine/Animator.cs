@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Animator (Unity engine): records the state played and its parameters.
+// Stand-in for UnityEngine.Animator (Unity engine): records the state played and its parameters; the host may give
+// its states behaviours and int-conditioned transitions taken at a state's end, as the controller holds them.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -10,6 +11,8 @@ namespace UnityEngine
         private readonly Dictionary<int, float> _stateLengths = new Dictionary<int, float>();
         private readonly HashSet<int> _playedStates = new HashSet<int>();
         private readonly Dictionary<int, object> _parameters = new Dictionary<int, object>();
+        private readonly Dictionary<int, List<StateMachineBehaviour>> _behaviours = new Dictionary<int, List<StateMachineBehaviour>>();
+        private readonly List<(int from, int to, int parameter, int value)> _transitions = new List<(int, int, int, int)>();
         private int _stateHash;
         private float _stateStart;
         private float _startNormalizedTime;
@@ -44,6 +47,36 @@ namespace UnityEngine
             _playedStates.Add(stateNameHash);
             _stateStart = Time.time;
             _startNormalizedTime = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
+            foreach (var b in Behaviours()) b.OnStateEnter(this, GetCurrentAnimatorStateInfo(0), 0);
+        }
+
+        // Host: a behaviour on a state of the controller (its own instance for this animator).
+        public void AddBehaviour(string state, StateMachineBehaviour behaviour)
+        {
+            int hash = StringToHash(state);
+            if (!_behaviours.TryGetValue(hash, out var list)) _behaviours[hash] = list = new List<StateMachineBehaviour>();
+            list.Add(behaviour);
+        }
+
+        // Host: a transition taken at the end of a state (exit time 1) when the int parameter has the value.
+        public void AddTransition(string from, string to, string parameter, int value)
+        {
+            _transitions.Add((StringToHash(from), StringToHash(to), StringToHash(parameter), value));
+        }
+
+        private List<StateMachineBehaviour> Behaviours()
+            => _behaviours.TryGetValue(_stateHash, out var list) ? new List<StateMachineBehaviour>(list) : new List<StateMachineBehaviour>();
+
+        private void Update()
+        {
+            foreach (var b in Behaviours()) b.OnStateUpdate(this, GetCurrentAnimatorStateInfo(0), 0);
+            if (GetCurrentAnimatorStateInfo(0).normalizedTime < 1f) return;
+            foreach (var (from, to, parameter, value) in _transitions)
+            {
+                if (from != _stateHash || !(_parameters.TryGetValue(parameter, out object v) && v is int i && i == value)) continue;
+                Play(to, -1, 0f);
+                return;
+            }
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
@@ -77,6 +110,7 @@ namespace UnityEngine
         public void SetTrigger(int id) => _parameters[id] = true;
         public void ResetTrigger(int id) => _parameters[id] = false;
 
+        public int GetInteger(string name) => _parameters.TryGetValue(StringToHash(name), out object v) && v is int i ? i : 0;
         public float GetFloat(string name) => _parameters.TryGetValue(StringToHash(name), out object v) && v is float f ? f : 0f;
     }
 }

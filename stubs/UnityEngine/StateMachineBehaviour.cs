@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.StateMachineBehaviour (Unity engine); the stand-in Animator has no controller that calls it.
+// Stand-in for UnityEngine.StateMachineBehaviour (Unity engine); the stand-in Animator calls the behaviours the host gives its states.
 namespace UnityEngine
 {
     public abstract class StateMachineBehaviour : ScriptableObject
