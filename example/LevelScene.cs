@@ -45,18 +45,13 @@ namespace Example
         // Loads the level scene; configure sees every object before it wakes (change the config, add objects).
         public static Level Build(Action<Level> configure = null)
         {
-            // Statics start as in a fresh process.
-            CommonIncludes.LastClickFrameNumber = CommonIncludes.LastMouseEnterFrameNumber = -1;
-            var l = new Level { Food = Sprite("food"), Wood = Sprite("wood"), Gold = Sprite("gold"), Mana = Sprite("mana") };
-            l.Game = GameController.Instance ? GameController.Instance : CreateGameController();
+            var game = GameController.Instance ? GameController.Instance : CreateGameController();
             // The player's profile, as the main menu leaves it loaded.
-            if (!l.Game.GetProfileManager().IsProfileLoaded)
-                l.Game.GetProfileManager().CreateProfile("Player");
-            UnityAction<Scene, LoadSceneMode> onLoaded = (scene, mode) => BuildLevel(l, configure);
-            SceneManager.sceneLoaded += onLoaded;
+            if (!game.GetProfileManager().IsProfileLoaded)
+                game.GetProfileManager().CreateProfile("Player");
+            var l = BuildOnLoad(configure);
             SceneManager.LoadScene(SceneName);
             Host.Frame();
-            SceneManager.sceneLoaded -= onLoaded;
             return l;
         }
 
@@ -64,6 +59,7 @@ namespace Example
         // scene): the next load of the level scene builds it.
         public static Level BuildOnLoad(Action<Level> configure = null)
         {
+            // Statics start as in a fresh process.
             CommonIncludes.LastClickFrameNumber = CommonIncludes.LastMouseEnterFrameNumber = -1;
             var l = new Level { Food = Sprite("food"), Wood = Sprite("wood"), Gold = Sprite("gold"), Mana = Sprite("mana"), Game = GameController.Instance };
             UnityAction<Scene, LoadSceneMode> onLoaded = null;
