@@ -29,7 +29,7 @@ namespace game
                 Medals[i].SetActive(i < data.Medal);
             }
             gameObject.SetActive(true);
-            SaveLevelStats(data);
+            SaveLevelStats(data.Score, data.Medal);
         }
 
         /// <summary>
@@ -52,15 +52,15 @@ namespace game
         /// <summary>
         /// Keeps the better of the earlier and this play's score and medal.
         /// </summary>
-        private static void SaveLevelStats(LevelData data)
+        internal static void SaveLevelStats(int score, int medal)
         {
             var gameController = GameController.Instance;
             var levelNumber = gameController.CurrentLevelNumber;
             var stats = gameController.Profile.GetLevelStats(levelNumber);
-            if (data.Score > stats.BestScore)
-                stats.BestScore = data.Score;
-            if (data.Medal > stats.Medal)
-                stats.Medal = data.Medal;
+            if (score > stats.BestScore)
+                stats.BestScore = score;
+            if (medal > stats.Medal)
+                stats.Medal = medal;
             gameController.Profile.SetLevelStats(levelNumber, stats);
         }
     }

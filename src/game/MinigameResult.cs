@@ -11,22 +11,7 @@ namespace game
         public void Show(MinigameGameData data)
         {
             gameObject.SetActive(true);
-            SaveLevelStats(data);
-        }
-
-        /// <summary>
-        /// Keeps the better of the earlier and this play's score and medal.
-        /// </summary>
-        private static void SaveLevelStats(MinigameGameData data)
-        {
-            var gameController = GameController.Instance;
-            var levelNumber = gameController.CurrentLevelNumber;
-            var stats = gameController.Profile.GetLevelStats(levelNumber);
-            if (data.Score > stats.BestScore)
-                stats.BestScore = data.Score;
-            if (data.Medal > stats.Medal)
-                stats.Medal = data.Medal;
-            gameController.Profile.SetLevelStats(levelNumber, stats);
+            CLevelResult.SaveLevelStats(data.Score, data.Medal);
         }
     }
 }
