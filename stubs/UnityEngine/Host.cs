@@ -20,6 +20,7 @@ namespace UnityEngine
             Time.Reset();
             Input.Reset();
             PlayerPrefs.Reset();
+            Screen.SetResolution(1920, 1080, true);
             QuitRequested = false;
         }
 
