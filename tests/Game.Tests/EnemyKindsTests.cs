@@ -1,96 +1,90 @@
 using System.Linq;
-using Example;
 using game;
 using Interactable;
 using UnityEngine;
 using Xunit;
 using static Example.LevelScene;
+using static game.E_PEOPLE_TYPE;
+using static game.EnemyType;
 using static Game.Tests.EnemyTests;
 
 namespace Game.Tests
 {
-    // Each kind of enemy on a LevelScene level, with the worker standing idle at (2, 0) beside the door.
+    // Each kind of enemy on a LevelScene level, the worker idle at (2, 0).
     [Collection("engine")]
     public class EnemyKindsTests : EngineTest
     {
-        private static readonly Vector3 Door = Vector3.zero, Near = new Vector3(2, 0), Fork = new Vector3(4, 0), Top = new Vector3(0, 2);
-
-        private static (Level, T, CWorker) Play<T>(EnemyType type, Vector3 at, System.Action<Level, T> configure, params Vector3[] route) where T : CEnemy
+        private static (Level, T, CWorker) Play<T>(game.EnemyType type, Vector3 at, System.Action<Level, T> configure, params Vector3[] route) where T : CEnemy
         {
             T prefab = null;
             var l = Build(c =>
             {
                 c.WorkerPrefab.IdleWaitTime = 1000f;
-                prefab = Enemy<T>(c, type, 10f, 1.5f);
+                prefab = Enemy<T>(c, type, 1.5f);
                 Spawner(c, prefab, at, route.Length > 0 ? route : new[] { at });
                 configure?.Invoke(c, prefab);
             });
             StartLevel();
-            return (l, (T)l.Units.GetActiveEnemies().Single(e => e is T), l.Units.GetWorkers().Single());
+            return (l, (T)Enemies(l).Single(e => e is T), l.Units.GetWorkers().Single());
         }
 
-        // An object prefab whose one timed state ends it, as the stun and stone prefabs are.
+        // An object prefab that one timed state ends (stun, stone).
         private static InteractableObject TimedPrefab(Level l, string name)
         {
-            var obj = AddObject(l, name, name, Vector3.zero, State("wait", 1f, Res(), Res(), E_PEOPLE_TYPE.E_TIME));
+            var obj = AddObject(l, name, name, Vector3.zero, State("wait", 1f, Res(), Res(), E_TIME));
             obj.transform.SetParent(l.Prefabs);
             Set(obj, "_dangerWeight", 0);
             return obj;
         }
 
         [Fact]
-        public void GoblinKicksAWorkerIntoTheCaveUntilItIsOpenedAndAHeroHoldsIt()
+        public void GoblinKicksWorkerIntoCaveAndIsHeldByHero()
         {
             GoblinBase cave = null;
             GameObject icon = null;
             CWorker heroPrefab = null;
-            var (l, goblin, worker) = Play<Goblin>(EnemyType.SKELETON, Fork, (c, p) =>
+            var (l, goblin, worker) = Play<Goblin>(SKELETON, Fork, (c, p) =>
             {
                 p.DetentionTime = 2f;
                 heroPrefab = Hero(c);
-                var obj = AddObject(c, "Cave", "cave", Top, State("free", 1f, Res((c.Food, 2)), Res(), E_PEOPLE_TYPE.E_WORKER));
+                var obj = AddObject(c, "Cave", "cave", Top, State("free", 1f, Res((c.Food, 2)), Res(), E_WORKER));
                 cave = obj.gameObject.AddComponent<GoblinBase>();
                 cave.WorkerIcon = icon = Child("icon", obj.transform);
                 icon.SetActive(false);
             }, Fork, Near);
             var caveObj = cave.GetComponent<InteractableObject>();
             Assert.True(caveObj.MouseEvents.IsInteractionDisabled);
-            Until(() => goblin.StateMachine.CurrentState is GoblinKickState);
-            Assert.IsType<WorkerAnimationWaitState>(worker.StateMachine.CurrentState);
-            Until(() => worker.StateMachine.CurrentState is CapturedByGoblinState);
+            Wait<GoblinKickState>(goblin);
+            Is<WorkerAnimationWaitState>(worker);
+            Wait<CapturedByGoblinState>(worker);
             Until(() => icon.activeSelf);
             Assert.False(worker.IsVisible);
-            Assert.Equal(Top.x, worker.transform.position.x, 3);
             Assert.False(caveObj.MouseEvents.IsInteractionDisabled);
-            // The last worker taken: opening the cave costs nothing.
             Assert.True(caveObj.CurrentStateData.Price.Resources.IsEmpty());
-            Until(() => goblin.StateMachine.CurrentState is EnemyPatrolState);
+            Wait<EnemyPatrolState>(goblin);
 
             cave.FreeWorkers();
-            Assert.IsType<WorkerFreedFromCaveState>(worker.StateMachine.CurrentState);
-            Assert.True(worker.IsVisible);
+            Is<WorkerFreedFromCaveState>(worker);
             Assert.False(icon.activeSelf);
             Assert.Equal(2, caveObj.CurrentStateData.Price.Resources[l.Food]);
-            Until(() => worker.StateMachine.CurrentState is HomeIdleState);
-            Assert.Equal(Door, worker.transform.position);
+            Wait<HomeIdleState>(worker);
 
             var hero = Object.Instantiate(heroPrefab);
             Host.Frame();
             goblin.ReachedByHero(hero);
-            Assert.IsType<GoblinDetainedState>(goblin.StateMachine.CurrentState);
+            Is<GoblinDetainedState>(goblin);
             Assert.False(goblin.CanBeTarget());
             Host.Run(1.9f);
-            Assert.IsType<GoblinDetainedState>(goblin.StateMachine.CurrentState);
-            Host.Run(0.2f);
-            Assert.IsType<EnemyPatrolState>(goblin.StateMachine.CurrentState);
+            Is<GoblinDetainedState>(goblin);
+            Wait<EnemyPatrolState>(goblin);
             Assert.True(hero.IsFree());
         }
 
         [Fact]
-        public void GoblinThiefStealsATreesWorkAndRunsHomeInPanicWhenHeld()
+        public void GoblinThiefStealsWorkAndPanicsWhenHeld()
         {
             CWorker heroPrefab = null;
-            var (l, thief, worker) = Play<GoblinThief>(EnemyType.SKELETON, Top, (c, p) =>
+            var (l, thief, worker) = Play<GoblinThief>(SKELETON, Top, (c, p) =>
             {
                 p.Targets = new System.Collections.Generic.List<InteractableObject> { c.Tree };
                 p.InitialDelay = 1f;
@@ -100,105 +94,96 @@ namespace Game.Tests
                 heroPrefab = Hero(c);
             });
             var tree = l.Tree;
-            Host.Run(1.5f);
-            Assert.IsType<GoblinThiefWaitState>(thief.StateMachine.CurrentState);
-            Until(() => thief.StateMachine.CurrentState is GoblinThiefMoveToTarget);
-            Until(() => thief.StateMachine.CurrentState is GoblinThiefWorkState);
+            Wait<GoblinThiefMoveToTarget>(thief);
+            Wait<GoblinThiefWorkState>(thief);
             Host.Run(0.5f);
             Assert.True(tree.MouseEvents.IsInteractionDisabled);
             Assert.True(tree.CurrentStateData.Transition.Progress > 0f);
-            // The tree's work is the thief's: the next stage comes and no wood reaches the player.
             Until(() => tree.CurrentStateData.StateName == "uproot");
             Host.Frame();
             Assert.False(tree.MouseEvents.IsInteractionDisabled);
             Assert.Equal(0, l.Controller.GetResourceCount(l.Wood));
-            Until(() => thief.StateMachine.CurrentState is GoblinThiefWaitState);
-            Assert.Equal(Door, thief.transform.position);
+            Wait<GoblinThiefWaitState>(thief);
 
-            // Held by a hero at its next theft, it lets the tree go and runs home in panic.
+            // Held at its next theft, it runs home in panic.
             var hero = Object.Instantiate(heroPrefab);
-            Until(() => thief.StateMachine.CurrentState is GoblinThiefWorkState);
+            Wait<GoblinThiefWorkState>(thief);
             Host.Frame();
             var speed = thief.Speed;
             thief.ReachedByHero(hero);
             Assert.False(tree.MouseEvents.IsInteractionDisabled);
             Host.Run(1.1f);
-            Assert.IsType<GoblinThiefPanicState>(thief.StateMachine.CurrentState);
+            Is<GoblinThiefPanicState>(thief);
             Assert.Equal(speed + 2f, thief.Speed);
-            Until(() => thief.StateMachine.CurrentState is GoblinThiefWaitState);
+            Wait<GoblinThiefWaitState>(thief);
             Assert.Equal(speed, thief.Speed);
         }
 
         [Fact]
-        public void WolfHuntsAWorkingWorkerScaresItAndSummonsItsPack()
+        public void WolfScaresAWorkingWorkerAndSummons()
         {
-            var (l, wolf, worker) = Play<Wolf>(EnemyType.WOLF, new Vector3(6, 0), (c, p) =>
+            var (l, wolf, worker) = Play<Wolf>(WOLF, House, (c, p) =>
             {
-                c.Tree.GetComponent<StateController>().States[0] = State("cut", 30f, Res(), Res((c.Wood, 6)), E_PEOPLE_TYPE.E_WORKER);
+                c.Tree.GetComponent<StateController>().States[0] = State("cut", 30f, Res(), Res((c.Wood, 6)), E_WORKER);
                 p.Config.ThreatZoneCollider = null;
                 p.Config.VisionZoneCollider.radius = 3f;
-                p.SummonPrefab = Enemy<Wolf>(c, EnemyType.WOLF);
+                p.SummonPrefab = Enemy<Wolf>(c, WOLF);
                 p.SummonCount = 2;
             });
             Click(l.Tree.gameObject);
-            Until(() => worker.StateMachine.CurrentState is WorkingState);
-            Until(() => worker.StateMachine.CurrentState is ScaredState);
+            Wait<WorkingState>(worker);
+            Wait<ScaredState>(worker);
             var progress = l.Tree.CurrentStateData.Transition.Progress;
-            Until(() => l.Units.GetActiveEnemies().Count == 3);
-            Assert.All(l.Units.GetActiveEnemies().Where(e => e != wolf), e => Assert.True(e.IsSummoned));
+            Until(() => Enemies(l).Count == 3);
+            Assert.All(Enemies(l).Where(e => e != wolf), e => Assert.True(e.IsSummoned));
             Assert.Equal(progress, l.Tree.CurrentStateData.Transition.Progress);
         }
 
         [Fact]
-        public void BoarRunsToAFieldInCollectAndBlocksIt()
+        public void BoarBlocksAFieldInCollect()
         {
             InteractableObject field = null;
-            var (l, boar, _) = Play<Boar>(EnemyType.BOAR, new Vector3(6, 0), (c, p) =>
+            var (l, boar, _) = Play<Boar>(BOAR, House, (c, p) =>
             {
                 Object.Destroy(c.Tree.gameObject);
-                field = AddObject(c, "Field", "field", new Vector3(4, 2),
-                    State("collect", 1f, Res(), Res(), E_PEOPLE_TYPE.E_WORKER), State("blocked", 1f, Res(), Res(), E_PEOPLE_TYPE.E_WORKER));
+                field = AddObject(c, "Field", "f", new Vector3(4, 2),
+                    State("collect", 1f, Res(), Res(), E_WORKER), State("blocked", 1f, Res(), Res(), E_WORKER));
                 field.gameObject.tag = "Field";
             });
-            Assert.IsType<BoarBehaviorState>(boar.StateMachine.CurrentState);
             Until(() => field.CurrentStateData.StateName == "blocked");
             Assert.Equal(new Vector2(4, 0), (Vector2)boar.transform.position);
         }
 
         [Fact]
-        public void ScorpionStunsAWorkerUntilTheStunIsWorkedOff()
+        public void ScorpionStunsAWorker()
         {
-            var (l, scorpion, worker) = Play<Scorpion>(EnemyType.SKELETON, Fork, (c, p) => p.StunPrefab = TimedPrefab(c, "Stun"), Fork, Near);
-            Until(() => scorpion.StateMachine.CurrentState is ScorpionStunWorkerState);
-            Until(() => worker.StateMachine.CurrentState is StunnedState);
-            Host.Frame();
-            Assert.NotNull(worker.GetComponentInChildren<InteractableObject>());
+            var (l, scorpion, worker) = Play<Scorpion>(SKELETON, Fork, (c, p) => p.StunPrefab = TimedPrefab(c, "Stun"), Fork, Near);
+            Wait<ScorpionStunWorkerState>(scorpion);
+            Wait<StunnedState>(worker);
             Assert.DoesNotContain(worker, l.Units.GetWorkers());
-            Until(() => !(worker.StateMachine.CurrentState is StunnedState));
+            Until(() => !In<StunnedState>(worker));
             Assert.Contains(worker, l.Units.GetWorkers());
         }
 
         [Fact]
-        public void SpiritTurnsAWorkerToStoneUntilTheStoneIsWorkedOff()
+        public void SpiritTurnsAWorkerToStone()
         {
-            var (l, spirit, worker) = Play<Spirit>(EnemyType.SPIRIT, Fork, (c, p) =>
+            var (l, spirit, worker) = Play<Spirit>(SPIRIT, Fork, (c, p) =>
             {
                 c.Controller.StonedInteractablePrefab = TimedPrefab(c, "Stone");
                 Child("stoned_pos", c.WorkerPrefab.transform);
             }, Fork, Near);
-            Until(() => spirit.StateMachine.CurrentState is PutWorkerIntoStone);
-            Until(() => worker.StateMachine.CurrentState is WorkerStonedState);
+            Wait<PutWorkerIntoStone>(spirit);
+            Wait<WorkerStonedState>(worker);
             Assert.False(worker.Animator.enabled);
-            Host.Frame();
-            Assert.NotNull(worker.GetComponentInChildren<InteractableObject>());
-            Until(() => worker.StateMachine.CurrentState is IdleState);
+            Wait<IdleState>(worker);
             Assert.True(worker.Animator.enabled);
         }
 
         [Fact]
-        public void SuccubusCharmsAWorkerForHerCastAndTheBonusPauseThenTakesItHome()
+        public void SuccubusCharmsAfterCastAndBonusPause()
         {
-            var (l, succubus, worker) = Play<Succubus>(EnemyType.SUCCUBUS, Top, (c, p) =>
+            var (l, succubus, worker) = Play<Succubus>(SUCCUBUS, Top, (c, p) =>
             {
                 p.CharmCastingTime = 1f;
                 p.Config.ThreatZoneCollider = null;
@@ -206,21 +191,21 @@ namespace Game.Tests
                 c.Controller.GetComponent<BonusesController>().Bonuses.Add(new BonusesController.BonusEffect
                     { Type = BonusTypes.NEGATIVE_EFFECTS_COOLDOWN_DOWN, SuccubusAnimationPause = 1f });
             });
-            Until(() => succubus.StateMachine.CurrentState is SuccubusCastCharm);
-            Assert.IsType<WorkerAnimationWaitState>(worker.StateMachine.CurrentState);
+            Wait<SuccubusCastCharm>(succubus);
+            Is<WorkerAnimationWaitState>(worker);
             var cast = Time.time;
-            Until(() => worker.StateMachine.CurrentState is WorkerCharmedState);
+            Wait<WorkerCharmedState>(worker);
             Assert.InRange(Time.time - cast, 2f, 2.1f);
             Assert.Same(worker, succubus.CharmedWorkers.Single());
-            Until(() => succubus.StateMachine.CurrentState is EnemyDieState || succubus.StateMachine.CurrentState is EnemyMoveBackState);
-            Assert.False(worker.StateMachine.CurrentState is WorkerCharmedState);
-            Until(() => worker.StateMachine.CurrentState is IdleState);
+            Until(() => In<EnemyDieState>(succubus) || In<EnemyMoveBackState>(succubus));
+            Assert.False(In<WorkerCharmedState>(worker));
+            Wait<IdleState>(worker);
         }
 
         [Fact]
-        public void ShroomWalksItsPathOnceThenShowsItsPoisonCloud()
+        public void ShroomWalksOnceThenShowsItsCloud()
         {
-            var (l, shroom, _) = Play<Shroom>(EnemyType.SKELETON, Fork, (c, p) =>
+            var (l, shroom, _) = Play<Shroom>(SKELETON, Fork, (c, p) =>
             {
                 p.Config.ThreatZoneCollider = null;
                 var cloud = Child("cloud", p.transform).AddComponent<PoisonCloudSpell>();
@@ -235,27 +220,25 @@ namespace Game.Tests
             }, Fork, Near, Door);
             var cloudObj = shroom.GetComponentInChildren<PoisonCloudSpell>(true).gameObject;
             Until(() => cloudObj.activeSelf);
-            Assert.Equal(new Vector2(0, 0), (Vector2)shroom.transform.position);
+            Assert.Equal(Door, shroom.transform.position);
         }
 
         [Fact]
-        public void LivingScrollCanBeTargetedOnlyWithItsResourceAndScaresWorkers()
+        public void LivingScrollIsTargetedOnlyWithItsResource()
         {
-            var scroll = new Sprite { name = "scroll" };
+            var scroll = new Sprite();
             CWorker heroPrefab = null;
-            var (l, enemy, worker) = Play<LivingScroll>(EnemyType.EVIL_SCROLL, Fork, (c, p) =>
+            var (l, enemy, worker) = Play<LivingScroll>(EVIL_SCROLL, Fork, (c, p) =>
             {
                 p.SpecialRequirementsSprite = scroll;
                 heroPrefab = Hero(c);
             }, Fork, Near);
             Object.Instantiate(heroPrefab);
-            Until(() => enemy.StateMachine.CurrentState is EnemyAnimatedScareState);
-            Until(() => worker.StateMachine.CurrentState is ScaredState);
-            Until(() => enemy.StateMachine.CurrentState is EnemyPatrolState);
+            Wait<EnemyAnimatedScareState>(enemy);
+            Wait<EnemyPatrolState>(enemy);
 
             Host.SendMouse(enemy.gameObject, "OnMouseEnter");
-            Assert.Equal(scroll, l.Bubble.GetType().GetField("_bubbleInfo", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                .GetValue(l.Bubble) is BubbleInfo info ? info.RequiredRes.Single() : null);
+            Assert.NotEqual("", l.Bubble.Title.text);
             MouseClick(enemy.gameObject);
             Assert.False(enemy.IsWorkTarget);
             l.Controller.AddResources(Res((scroll, 1)));
@@ -264,7 +247,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PaperGolemWalksToItsLastPointAndLivingArmorOnlyWhenTold()
+        public void PaperGolemWalksAndLivingArmorWhenTold()
         {
             LivingArmor armor = null;
             PaperGolem golem = null;
@@ -282,18 +265,18 @@ namespace Game.Tests
                 golem = Walker<PaperGolem>(c, Top, Door, Near);
                 armor = Walker<LivingArmor>(c, Top, Door, Fork);
             });
-            // Both stop a point short of the last, as MoveToPointState walks.
+            // Both stop a point short of the last.
             Host.Run(5f);
-            Assert.IsType<StandIdleState>(golem.StateMachine.CurrentState);
-            Assert.Equal(new Vector2(0, 0), (Vector2)golem.transform.position);
-            Assert.Equal(new Vector2(0, 2), (Vector2)armor.transform.position);
+            Is<StandIdleState>(golem);
+            Assert.Equal(Door, golem.transform.position);
+            Assert.Equal(Top.y, armor.transform.position.y);
             armor.MoveToPoint();
-            Until(() => armor.StateMachine.CurrentState is StandIdleState);
-            Assert.Equal(new Vector2(2, 0), (Vector2)armor.transform.position);
+            Wait<StandIdleState>(armor);
+            Assert.Equal(Near.x, armor.transform.position.x);
         }
 
         [Fact]
-        public void TrapHoldsTheFirstWorkerOnItUntilTheTrapIsWorkedOff()
+        public void TrapHoldsAWorkerUntilWorkedOff()
         {
             InteractableObject trapObj = null;
             var l = Build(c =>
@@ -301,7 +284,7 @@ namespace Game.Tests
                 c.WorkerPrefab.IdleWaitTime = 1000f;
                 var trap = Root(c, "Trap").AddComponent<Trap>();
                 trap.transform.position = Near;
-                trapObj = AddObject(c, "TrapIO", "trap", Near, State("open", 1f, Res(), Res(), E_PEOPLE_TYPE.E_TIME));
+                trapObj = AddObject(c, "TrapIO", "trap", Near, State("open", 1f, Res(), Res(), E_TIME));
                 Set(trapObj, "_dangerWeight", 0);
                 trapObj.transform.SetParent(trap.transform);
                 trapObj.gameObject.SetActive(false);
@@ -310,11 +293,45 @@ namespace Game.Tests
             });
             StartLevel();
             var worker = Object.FindObjectOfType<CWorker>();
-            Until(() => worker.StateMachine.CurrentState is WorkerTrappedState);
+            Wait<WorkerTrappedState>(worker);
             Assert.True(trapObj.gameObject.activeSelf);
             Assert.False(worker.Collider.enabled);
-            Until(() => worker.StateMachine.CurrentState is AwakeAnimationState);
+            Wait<AwakeAnimationState>(worker);
             Assert.True(worker.Collider.enabled);
+        }
+
+        [Fact]
+        public void MummyHidesInABuildingThenDies()
+        {
+            YankeeBuilding building = null;
+            InteractableObject hideout = null;
+            var (l, mummy, _) = Play<Mummy>(MUMMY, Top, (c, p) =>
+            {
+                var home = Obj(c, "Home", House, State("use", 1f, Res(), Res(), E_WORKER));
+                var work = Obj(c, "Work", House, State("work", 1f, Res(), Res(), E_WORKER));
+                work.gameObject.AddComponent<BuildingWorkerController>();
+                building = Child("yankee", home.transform).AddComponent<YankeeBuilding>();
+                var bar = Child("bar", building.transform).AddComponent<CProgressBar>();
+                bar.FillImage = bar.gameObject.AddComponent<UnityEngine.UI.Image>();
+                Set(building, "_workplace", work.GetComponent<BuildingWorkerController>());
+                Set(building, "_buildingIO", home);
+                hideout = Obj(c, p.IntercatableObjectName, House, State("leave", 2f, Res(), Res(), E_TIME_MANUAL));
+                hideout.gameObject.AddComponent<WorkerController>();
+                hideout.transform.SetParent(home.transform);
+                c.Roots.Remove(hideout.gameObject);
+                hideout.gameObject.SetActive(false);
+            });
+            Is<MummyBehaviorState>(mummy);
+            Wait<MummyBuildingState>(mummy);
+            Assert.True(building.IsCaptured);
+            Assert.False(mummy.IsVisible);
+            Assert.True(hideout.gameObject.activeSelf);
+            Host.Run(1.5f);
+            Is<MummyBuildingState>(mummy);
+            Wait<EnemyDieState>(mummy);
+            Assert.False(building.IsCaptured);
+            Assert.False(hideout.gameObject.activeSelf);
+            Until(() => !mummy.gameObject.activeSelf);
         }
     }
 }

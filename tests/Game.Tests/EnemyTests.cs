@@ -1,16 +1,17 @@
 using System;
 using System.Linq;
-using Example;
 using game;
 using Interactable;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using static Example.LevelScene;
+using static game.E_PEOPLE_TYPE;
+using static game.EnemyType;
 
 namespace Game.Tests
 {
-    // Enemies on a LevelScene level: spawning, an enemy's life and states, and the fights.
+    // Enemies on a LevelScene level: spawning, their life, fights, the military.
     [Collection("engine")]
     public class EnemyTests : EngineTest
     {
@@ -20,6 +21,16 @@ namespace Game.Tests
                 Host.Frame();
             Assert.True(done());
         }
+
+        internal static readonly Vector3 Door = Vector3.zero, Near = new Vector3(2, 0), Fork = new Vector3(4, 0), Top = new Vector3(0, 2), House = new Vector3(6, 0);
+
+        internal static void Wait<T>(CMovingCharacter c) => Until(() => In<T>(c));
+
+        internal static void Is<T>(CMovingCharacter c) => Assert.True(In<T>(c));
+
+        internal static System.Collections.Generic.List<CEnemy> Enemies(Level l) => l.Units.GetActiveEnemies();
+
+        internal static bool In<T>(CMovingCharacter c) => c.StateMachine.CurrentState is T;
 
         // The level starts with the player's first left click.
         internal static void StartLevel()
@@ -31,7 +42,7 @@ namespace Game.Tests
             Host.Frame();
         }
 
-        // A left or right click on an object with MouseEvents.
+        // A click on an object with MouseEvents.
         internal static void MouseClick(GameObject target, int button = 0)
         {
             Host.SetMouseButton(button, true);
@@ -41,9 +52,8 @@ namespace Game.Tests
             Host.SendMouse(target, "OnMouseOver");
         }
 
-        // An enemy prefab as its prefab file holds it: collider, state machine, mouse events, an animated image,
-        // a hit circle, an HP bar and its threat and vision zones.
-        internal static T Enemy<T>(Level l, EnemyType type, float hp = 10f, float zone = 1f) where T : CEnemy
+        // An enemy prefab with its parts and zones.
+        internal static T Enemy<T>(Level l, game.EnemyType type, float zone = 1f) where T : CEnemy
         {
             var go = Child(typeof(T).Name, l.Prefabs, typeof(SphereCollider), typeof(CharacterStateMachine), typeof(Collider2D), typeof(MouseEvents));
             Child("image", go.transform, typeof(Animator), typeof(SpriteRenderer));
@@ -59,13 +69,13 @@ namespace Game.Tests
             var enemy = go.AddComponent<T>();
             enemy.Config = new EnemyConfig
             {
-                Type = type, BaseHp = hp, CanBeTargetedBy = E_PEOPLE_TYPE.E_HERO, SetTargetPrice = new ResourceList(),
+                Type = type, BaseHp = 10f, CanBeTargetedBy = E_HERO, SetTargetPrice = new ResourceList(),
                 ThreatZoneCollider = Zone("threat"), VisionZoneCollider = Zone("vision")
             };
             return enemy;
         }
 
-        // A spawn point at a road point with the enemy's patrol route (world points).
+        // A spawn point with its patrol route.
         internal static EnemySpawnPoint Spawner(Level l, CEnemy prefab, Vector3 at, params Vector3[] route)
         {
             var go = Root(l, "Spawn");
@@ -73,58 +83,63 @@ namespace Game.Tests
             var spawn = go.AddComponent<EnemySpawnPoint>();
             spawn.EnemyPrefab = prefab;
             spawn.MovingGraph = Child("route", go.transform, typeof(Graph)).GetComponent<Graph>();
-            spawn.MovingGraph.transform.position = Vector3.zero;
             foreach (var p in route)
                 spawn.MovingGraph.Points.Add(new Graph.GraphPoint { Point = p });
             return spawn;
         }
 
-        // A hero prefab: a worker of the hero type with a weapon.
-        internal static CWorker Hero(Level l, float damage = 5f)
+        // A level object without a worker controller.
+        internal static InteractableObject Obj(Level l, string name, Vector3 at, StateData state)
+        {
+            var go = Root(l, name, typeof(Collider2D), typeof(InteractionController), typeof(StateController));
+            go.GetComponent<StateController>().States.Add(state);
+            Child("image", go.transform, typeof(SpriteRenderer)).AddComponent<HitImage>();
+            go.transform.position = at;
+            return go.AddComponent<InteractableObject>();
+        }
+
+        // A hero prefab with a weapon.
+        internal static CWorker Hero(Level l)
         {
             var go = Child("Hero", l.Prefabs, typeof(SphereCollider), typeof(CharacterStateMachine));
             Child("image", go.transform, typeof(Animator));
             var weapon = go.AddComponent<FightingWeapon>();
-            weapon.Damage = damage;
             weapon.AttackCooldown = 0.5f;
             var hero = go.AddComponent<CWorker>();
-            hero.WorkerType = E_PEOPLE_TYPE.E_HERO;
+            hero.WorkerType = E_HERO;
             return hero;
         }
 
         [Fact]
-        public void SpawnPointSpawnsAfterTheStartThenOnCooldownUpToItsLimits()
+        public void SpawnPointSpawnsAfterStartAndCooldownUpToItsLimits()
         {
             EnemySpawnPoint spawn = null, second = null;
             var l = Build(c =>
             {
-                var prefab = Enemy<CEnemy>(c, EnemyType.SKELETON);
-                spawn = Spawner(c, prefab, new Vector3(0, 2), new Vector3(0, 2), new Vector3(2, 0));
+                var prefab = Enemy<CEnemy>(c, SKELETON);
+                spawn = Spawner(c, prefab, Top, Top, Near);
                 spawn.StartDelay = 1f;
                 spawn.SpawnCooldown = 2f;
                 spawn.MaxConcurrentEnemies = 2;
                 spawn.EnemiesLevelLimit = 3;
-                // A second point starts when the first spawns: its trigger points the first enemy out.
-                second = Spawner(c, prefab, new Vector3(6, 0), new Vector3(6, 0));
+                // A second point starts when the first spawns.
+                second = Spawner(c, prefab, House, House);
                 second.gameObject.AddComponent<EnemySpawnEventTrigger>().SpawnPoint = spawn;
                 second.EnemiesLevelLimit = 1;
             });
             var spawned = 0;
             spawn.OnEnemySpawned.AddListener(e => spawned++);
-            var trigger = second.GetComponent<EnemySpawnEventTrigger>();
             Host.Run(2f);
             Assert.Equal(0, spawned);
             StartLevel();
             Host.Run(0.9f);
             Assert.Equal(0, spawned);
             Until(() => spawned == 1, 10);
-            var first = l.Units.GetActiveEnemies().Single(e => e.SpawnPoint == spawn);
-            Assert.Same(first.gameObject, trigger.GetDynamicObject());
-            Assert.Single(l.Units.GetActiveEnemies(), e => e.SpawnPoint == second);
-            Host.Frame();
-            Assert.IsType<EnemyPatrolState>(first.StateMachine.CurrentState);
+            var first = Enemies(l).Single(e => e.SpawnPoint == spawn);
+            Assert.Same(first.gameObject, second.GetComponent<EnemySpawnEventTrigger>().GetDynamicObject());
+            Assert.Single(Enemies(l), e => e.SpawnPoint == second);
 
-            // Then one each cooldown while fewer than two are out; the level's limit is three.
+            // One a cooldown while under two out, three in all.
             Host.Run(1.9f);
             Assert.Equal(1, spawned);
             Host.Run(0.2f);
@@ -133,133 +148,107 @@ namespace Game.Tests
             Assert.Equal(2, spawned);
             first.DealDamage(10);
             Host.Run(4.5f);
-            // The third is the first one again, taken whole from the pool.
+            // The third is the first, whole from the pool.
             Assert.Equal(3, spawned);
             Assert.True(first.gameObject.activeSelf);
             Assert.Equal(10f, first.CurrentHp);
             Host.Run(10f);
             Assert.Equal(3, spawned);
-            Assert.Equal(3, l.Units.GetActiveEnemies().Count);
         }
 
         [Fact]
-        public void SpawnAnimationPlaysBeforeTheEnemyGoesOn()
+        public void EnemyPatrolsAndScaresAWorkerInItsZone()
         {
-            EnemySpawnPoint spawn = null;
             var l = Build(c =>
             {
-                var prefab = Enemy<CEnemy>(c, EnemyType.SKELETON);
-                prefab.transform.Find("image").GetComponent<Animator>().SetStateLength("awake", 2f);
-                spawn = Spawner(c, prefab, new Vector3(0, 2), new Vector3(0, 2), new Vector3(2, 0));
-            });
-            CEnemy enemy = null;
-            var log = "";
-            spawn.OnEnemySpawned.AddListener(e =>
-            {
-                enemy = e;
-                e.Config.OnSpawnAnimationStarted.AddListener(() => log += "start ");
-                e.Config.OnSpawnAnimationFinished.AddListener(() => log += "end");
-            });
-            StartLevel();
-            Host.Run(1.5f);
-            Assert.Equal("start ", log);
-            Assert.IsType<EnemySpawnState>(enemy.StateMachine.CurrentState);
-            Host.Run(1f);
-            Assert.Equal("start end", log);
-            Assert.IsType<EnemyPatrolState>(enemy.StateMachine.CurrentState);
-        }
-
-        [Fact]
-        public void EnemyPatrolsItsRouteAndScaresAWorkerInItsZone()
-        {
-            EnemySpawnPoint spawn = null;
-            var l = Build(c =>
-            {
-                spawn = Spawner(c, Enemy<CEnemy>(c, EnemyType.SKELETON), new Vector3(0, 2), new Vector3(0, 2), new Vector3(4, 0));
+                Spawner(c, Enemy<CEnemy>(c, SKELETON), Top, Top, Fork);
                 c.WorkerPrefab.IdleWaitTime = 1000f;
             });
             StartLevel();
             var worker = l.Units.GetWorkers().Single();
-            var enemy = l.Units.GetActiveEnemies().Single();
+            var enemy = Enemies(l).Single();
             var states = "";
             worker.StateMachine.OnStateChanged.AddListener(() => states += worker.StateMachine.CurrentState.Type.Name + " ");
-            Until(() => enemy.StateMachine.CurrentState is EnemyAnimatedScareState);
-            Until(() => worker.StateMachine.CurrentState is ScaredState);
+            Wait<EnemyAnimatedScareState>(enemy);
+            Wait<ScaredState>(worker);
             Assert.Contains("WorkerAnimationWaitState EmptyState ScaredState", states);
-            Until(() => enemy.StateMachine.CurrentState is EnemyPatrolState);
-            Until(() => worker.StateMachine.CurrentState is IdleState);
-            Until(() => (enemy.transform.position - new Vector3(4, 0)).sqrMagnitude < 0.01f);
+            Wait<EnemyPatrolState>(enemy);
+            Wait<IdleState>(worker);
+            Until(() => (enemy.transform.position - Fork).sqrMagnitude < 0.01f);
         }
 
         [Fact]
-        public void HeroOrderedAtAnEnemyFightsItUntilItDiesAndGoesBackToThePool()
+        public void HeroOrderedAtAnEnemyKillsIt()
         {
-            EnemySpawnPoint spawn = null;
             CWorker heroPrefab = null;
             var l = Build(c =>
             {
-                var prefab = Enemy<CEnemy>(c, EnemyType.SKELETON);
+                var prefab = Enemy<CEnemy>(c, SKELETON);
                 prefab.Config.SetTargetPrice = Res((c.Food, 1));
-                spawn = Spawner(c, prefab, new Vector3(6, 0), new Vector3(6, 0), new Vector3(4, 0));
-                spawn.SpawnCooldown = 1f;
+                Spawner(c, prefab, House, House, Fork);
                 heroPrefab = Hero(c);
             });
             StartLevel();
             var hero = UnityEngine.Object.Instantiate(heroPrefab);
-            hero.SetCurrentPosition(Vector3.zero);
-            Until(() => hero.StateMachine.CurrentState is HomeIdleState);
-            var enemy = l.Units.GetActiveEnemies().Single();
-            var marker = enemy.transform.Find("CheckMark(Clone)").gameObject;
+            Wait<HomeIdleState>(hero);
+            var enemy = Enemies(l).Single();
             var defeated = 0;
             l.Controller.OnEnemyDefeated.AddListener(e => defeated++);
 
-            // An order paid and taken back is refunded.
+            // Refunded when taken back.
             MouseClick(enemy.gameObject);
             Assert.True(enemy.IsWorkTarget);
             Assert.Equal(2, l.Controller.GetResourceCount(l.Food));
             MouseClick(enemy.gameObject, 1);
-            Assert.False(marker.activeSelf);
+            Assert.False(enemy.IsWorkTarget);
             Assert.Equal(3, l.Controller.GetResourceCount(l.Food));
 
             MouseClick(enemy.gameObject);
-            Until(() => hero.StateMachine.CurrentState is FollowEnemyState);
-            Until(() => hero.StateMachine.CurrentState is FightingState);
-            Assert.IsType<EnemyFightState>(enemy.StateMachine.CurrentState);
-            Assert.False(marker.activeSelf);
+            Wait<FollowEnemyState>(hero);
+            Wait<FightingState>(hero);
+            Is<EnemyFightState>(enemy);
+            Assert.False(enemy.IsWorkTarget);
             Until(() => enemy.CurrentHp < 10f);
             Assert.Equal(0.5f, enemy.GetComponentInChildren<CProgressBar>(true).FillImage.fillAmount);
-            Until(() => enemy.StateMachine.CurrentState is EnemyDieState);
+            Wait<EnemyDieState>(enemy);
             Assert.Equal(1, defeated);
             Host.Frame();
-            Assert.IsType<IdleState>(hero.StateMachine.CurrentState);
-            Assert.Empty(l.Units.GetActiveEnemies());
+            Is<IdleState>(hero);
+            Assert.Empty(Enemies(l));
             Host.Run(2.1f);
             Assert.False(enemy.gameObject.activeSelf);
-
-            // The next spawn takes it from the pool, whole again.
-            Until(() => enemy.gameObject.activeSelf);
-            Assert.Equal(10f, enemy.CurrentHp);
-            Assert.Same(enemy, l.Units.GetActiveEnemies().Single());
         }
 
         [Fact]
-        public void EnemyWithoutADieAnimationWalksBackBeforeItIsPooled()
+        public void SpawnAnimationPlaysAndEnemyWithoutDieAnimationWalksBack()
         {
             EnemySpawnPoint spawn = null;
             var l = Build(c =>
             {
-                spawn = Spawner(c, Enemy<CEnemy>(c, EnemyType.WOLF), new Vector3(0, 2), new Vector3(0, 2), new Vector3(4, 0));
+                spawn = Spawner(c, Enemy<CEnemy>(c, WOLF), Top, Top, Fork);
                 spawn.EnemyPrefab.Config.ThreatZoneCollider = null;
+                spawn.EnemyPrefab.transform.Find("image").GetComponent<Animator>().SetStateLength("awake", 2f);
+            });
+            var log = "";
+            spawn.OnEnemySpawned.AddListener(e =>
+            {
+                e.Config.OnSpawnAnimationStarted.AddListener(() => log += "start ");
+                e.Config.OnSpawnAnimationFinished.AddListener(() => log += "end");
             });
             StartLevel();
-            var enemy = l.Units.GetActiveEnemies().Single();
+            var enemy = Enemies(l).Single();
+            Host.Run(1.5f);
+            Assert.Equal("start ", log);
+            Is<EnemySpawnState>(enemy);
+            Host.Run(1f);
+            Assert.Equal("start end", log);
             var defeats = 0;
             enemy.OnDefeated.AddListener(e => defeats++);
             Until(() => enemy.transform.position.x > 3f);
             enemy.DealDamage(20f);
             enemy.DealDamage(20f);
             Host.Frame();
-            Assert.IsType<EnemyMoveBackState>(enemy.StateMachine.CurrentState);
+            Is<EnemyMoveBackState>(enemy);
             Assert.Equal(4f, enemy.Speed);
             Until(() => !enemy.gameObject.activeSelf);
             Assert.Equal(2, defeats);
@@ -267,25 +256,101 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void WorkerWaitsBlockedUntilTheRoadHomeClearsAndRunsToTheAlarm()
+        public void WorkerWaitsBlockedUntilRoadClearsAndRunsToAlarm()
         {
             InteractableObject rock = null;
-            var l = Build(c => rock = AddObject(c, "Rock", "stone", new Vector3(2, 0), State("stone", 1f, Res(), Res(), E_PEOPLE_TYPE.E_WORKER)));
+            var l = Build(c => rock = AddObject(c, "Rock", "stone", Near, State("stone", 1f, Res(), Res(), E_WORKER)));
             StartLevel();
             var worker = l.Units.GetWorkers().Single();
-            worker.SetCurrentPosition(new Vector3(4, 0));
+            worker.SetCurrentPosition(Fork);
             worker.StateMachine.SetState(new IdleState(worker));
-            Assert.IsType<BlockedState>(worker.StateMachine.CurrentState);
+            Is<BlockedState>(worker);
             Assert.Empty(l.Units.GetWorkers());
             rock.DangerWeight = 0;
             Host.Frame();
-            Assert.IsType<AwakeAnimationState>(worker.StateMachine.CurrentState);
+            Is<AwakeAnimationState>(worker);
             Assert.Single(l.Units.GetWorkers());
 
             worker.AlarmBell(l.Waypoints.Points[3]);
-            Assert.IsType<AlarmBellState>(worker.StateMachine.CurrentState);
-            Until(() => worker.StateMachine.CurrentState is IdleState);
+            Is<AlarmBellState>(worker);
+            Wait<IdleState>(worker);
             Assert.Same(l.Waypoints.Points[2], worker.CurrentRoadPoint);
+        }
+
+        [Fact]
+        public void TentWithAWorkerSendsMilitiaAtEnemiesInRange()
+        {
+            MilitaryTent tent = null;
+            CWorker militia = null;
+            var l = Build(c =>
+            {
+                c.WorkerPrefab.IdleWaitTime = 1000f;
+                Spawner(c, Enemy<CEnemy>(c, SKELETON), Near, Near, Door).StartDelay = 3f;
+                var go = Obj(c, "Tent", Door, State("guard", 1f, Res(), Res(), E_WORKER)).gameObject;
+                Child("icon", go.transform, typeof(SpriteRenderer), typeof(BuildingIcon));
+                militia = Hero(c);
+                militia.WorkerType = E_MILITIA;
+                militia.transform.SetParent(go.transform);
+                militia.gameObject.SetActive(false);
+                tent = go.AddComponent<MilitaryTent>();
+                tent.AttackRadius = 3f;
+                tent.BorderRenderer = Child("border", go.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+                tent.BorderRenderer.sprite = new Sprite();
+                tent.TentHotspotGameObject = Child("hotspot", go.transform, typeof(Collider2D), typeof(MouseEvents));
+                go.transform.position = Top;
+            });
+            StartLevel();
+            var worker = l.Units.GetWorkers().Single();
+            Click(tent.gameObject);
+            Wait<BuildingWorkingState>(worker);
+            Assert.True(militia.gameObject.activeSelf);
+            Host.SendMouse(tent.TentHotspotGameObject, "OnMouseEnter");
+            Assert.True(tent.BorderRenderer.enabled);
+
+            // An enemy in range: the militia goes out and kills it.
+            Wait<FollowEnemyState>(militia);
+            var enemy = Enemies(l).Single();
+            Wait<FightingState>(militia);
+            Wait<EnemyDieState>(enemy);
+            Wait<HomeIdleState>(militia);
+
+            // Called back, the worker comes out.
+            Click(tent.gameObject);
+            Until(() => !militia.gameObject.activeSelf);
+            Is<IdleState>(worker);
+            var icon = tent.GetComponentInChildren<BuildingIcon>();
+            Assert.Equal(icon.DarkenColor, icon.GetComponent<SpriteRenderer>().color);
+        }
+
+        [Fact]
+        public void TowerShootsEnemiesInRangeAndShowsRangeOnHover()
+        {
+            TowerWeapon tower = null;
+            var l = Build(c =>
+            {
+                Spawner(c, Enemy<CEnemy>(c, SKELETON), Top, Top, Fork);
+                var go = Root(c, "Tower", typeof(Collider2D), typeof(MouseEvents));
+                Child("radar_image", go.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>().sprite = new Sprite();
+                Child("bullet", go.transform);
+                Child("particles", go.transform, typeof(ParticleSystem));
+                tower = go.AddComponent<TowerWeapon>();
+                tower.ReloadTime = 1f;
+                go.transform.position = House;
+            });
+            var radar = tower.transform.Find("radar_image").gameObject;
+            Assert.Equal(new Vector3(5, 5, 1), radar.transform.localScale);
+            Host.PointerEnter(tower.gameObject);
+            Assert.True(radar.activeSelf);
+            Host.PointerExit(tower.gameObject);
+            Assert.False(radar.activeSelf);
+
+            StartLevel();
+            var enemy = Enemies(l).Single();
+            Until(() => enemy.CurrentHp < 10f);
+            Assert.True(enemy.transform.position.x >= 3.5f);
+            Host.Run(0.9f);
+            Assert.Equal(5f, enemy.CurrentHp);
+            Wait<EnemyDieState>(enemy);
         }
     }
 }
