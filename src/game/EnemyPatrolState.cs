@@ -44,8 +44,9 @@ namespace game
                     if (dangerousPoint != null)
                     {
                         _patrolIndex = 0;
-                        // Continues without yielding, so if a dangerous point lies towards
-                        // waypoint 0 as well, this loop never yields and freezes the frame.
+                        // Waits a frame, so a road blocked towards waypoint 0 as well is checked
+                        // again next frame.
+                        yield return null;
                         continue;
                     }
                 }

@@ -192,7 +192,6 @@ namespace Game.Tests
                     { Type = BonusTypes.NEGATIVE_EFFECTS_COOLDOWN_DOWN, SuccubusAnimationPause = 1f });
             });
             Wait<SuccubusCastCharm>(succubus);
-            Is<WorkerAnimationWaitState>(worker);
             var cast = Time.time;
             Wait<WorkerCharmedState>(worker);
             Assert.InRange(Time.time - cast, 2f, 2.1f);

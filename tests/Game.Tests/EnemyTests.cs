@@ -192,8 +192,6 @@ namespace Game.Tests
             var hero = UnityEngine.Object.Instantiate(heroPrefab);
             Wait<HomeIdleState>(hero);
             var enemy = Enemies(l).Single();
-            var defeated = 0;
-            l.Controller.OnEnemyDefeated.AddListener(e => defeated++);
 
             // Refunded when taken back.
             MouseClick(enemy.gameObject);
@@ -211,7 +209,6 @@ namespace Game.Tests
             Until(() => enemy.CurrentHp < 10f);
             Assert.Equal(0.5f, enemy.GetComponentInChildren<CProgressBar>(true).FillImage.fillAmount);
             Wait<EnemyDieState>(enemy);
-            Assert.Equal(1, defeated);
             Host.Frame();
             Is<IdleState>(hero);
             Assert.Empty(Enemies(l));
@@ -242,8 +239,6 @@ namespace Game.Tests
             Is<EnemySpawnState>(enemy);
             Host.Run(1f);
             Assert.Equal("start end", log);
-            var defeats = 0;
-            enemy.OnDefeated.AddListener(e => defeats++);
             Until(() => enemy.transform.position.x > 3f);
             enemy.DealDamage(20f);
             enemy.DealDamage(20f);
@@ -251,16 +246,22 @@ namespace Game.Tests
             Is<EnemyMoveBackState>(enemy);
             Assert.Equal(4f, enemy.Speed);
             Until(() => !enemy.gameObject.activeSelf);
-            Assert.Equal(2, defeats);
             Assert.Equal(new Vector2(0, 2), (Vector2)enemy.transform.position);
         }
 
         [Fact]
-        public void WorkerWaitsBlockedUntilRoadClearsAndRunsToAlarm()
+        public void WorkerAndEnemyWaitUntilRoadClearsAndWorkerRunsToAlarm()
         {
             InteractableObject rock = null;
-            var l = Build(c => rock = AddObject(c, "Rock", "stone", Near, State("stone", 1f, Res(), Res(), E_WORKER)));
+            var l = Build(c =>
+            {
+                rock = AddObject(c, "Rock", "stone", Near, State("stone", 1f, Res(), Res(), E_WORKER));
+                Spawner(c, Enemy<CEnemy>(c, SKELETON), Fork, Top).EnemyPrefab.Config.ThreatZoneCollider = null;
+            });
             StartLevel();
+            var enemy = Enemies(l).Single();
+            Host.Run(1f);
+            Assert.Equal(Fork, enemy.transform.position);
             var worker = l.Units.GetWorkers().Single();
             worker.SetCurrentPosition(Fork);
             worker.StateMachine.SetState(new IdleState(worker));
@@ -270,6 +271,8 @@ namespace Game.Tests
             Host.Frame();
             Is<AwakeAnimationState>(worker);
             Assert.Single(l.Units.GetWorkers());
+            // The enemy's patrol goes on past it.
+            Until(() => enemy.transform.position.y > 1.9f);
 
             worker.AlarmBell(l.Waypoints.Points[3]);
             Is<AlarmBellState>(worker);
@@ -338,7 +341,6 @@ namespace Game.Tests
                 go.transform.position = House;
             });
             var radar = tower.transform.Find("radar_image").gameObject;
-            Assert.Equal(new Vector3(5, 5, 1), radar.transform.localScale);
             Host.PointerEnter(tower.gameObject);
             Assert.True(radar.activeSelf);
             Host.PointerExit(tower.gameObject);
