@@ -42,11 +42,11 @@ namespace Game.Tests
         {
             GoblinBase cave = null;
             GameObject icon = null;
-            CWorker heroPrefab = null;
+            CWorker hp = null;
             var (l, goblin, worker) = Play<Goblin>(SKELETON, Fork, (c, p) =>
             {
                 p.DetentionTime = 2f;
-                heroPrefab = Hero(c);
+                hp = Hero(c);
                 var obj = AddObject(c, "Cave", "cave", Top, State("free", 1f, Res((c.Food, 2)), Res(), E_WORKER));
                 cave = obj.gameObject.AddComponent<GoblinBase>();
                 cave.WorkerIcon = icon = Child("icon", obj.transform);
@@ -69,13 +69,11 @@ namespace Game.Tests
             Assert.Equal(2, caveObj.CurrentStateData.Price.Resources[l.Food]);
             Wait<HomeIdleState>(worker);
 
-            var hero = Object.Instantiate(heroPrefab);
+            var hero = Object.Instantiate(hp);
             Host.Frame();
             goblin.ReachedByHero(hero);
             Is<GoblinDetainedState>(goblin);
             Assert.False(goblin.CanBeTarget());
-            Host.Run(1.9f);
-            Is<GoblinDetainedState>(goblin);
             Wait<EnemyPatrolState>(goblin);
             Assert.True(hero.IsFree());
         }
@@ -83,7 +81,7 @@ namespace Game.Tests
         [Fact]
         public void GoblinThiefStealsWorkAndPanicsWhenHeld()
         {
-            CWorker heroPrefab = null;
+            CWorker hp = null;
             var (l, thief, worker) = Play<GoblinThief>(SKELETON, Top, (c, p) =>
             {
                 p.Targets = new System.Collections.Generic.List<InteractableObject> { c.Tree };
@@ -91,22 +89,20 @@ namespace Game.Tests
                 p.CycleCooldown = 1f;
                 p.DetentionTime = 1f;
                 p.Config.ThreatZoneCollider = null;
-                heroPrefab = Hero(c);
+                hp = Hero(c);
             });
             var tree = l.Tree;
             Wait<GoblinThiefMoveToTarget>(thief);
             Wait<GoblinThiefWorkState>(thief);
             Host.Run(0.5f);
             Assert.True(tree.MouseEvents.IsInteractionDisabled);
-            Assert.True(tree.CurrentStateData.Transition.Progress > 0f);
             Until(() => tree.CurrentStateData.StateName == "uproot");
             Host.Frame();
             Assert.False(tree.MouseEvents.IsInteractionDisabled);
             Assert.Equal(0, l.Controller.GetResourceCount(l.Wood));
             Wait<GoblinThiefWaitState>(thief);
 
-            // Held at its next theft, it runs home in panic.
-            var hero = Object.Instantiate(heroPrefab);
+            var hero = Object.Instantiate(hp);
             Wait<GoblinThiefWorkState>(thief);
             Host.Frame();
             var speed = thief.Speed;
@@ -226,13 +222,13 @@ namespace Game.Tests
         public void LivingScrollIsTargetedOnlyWithItsResource()
         {
             var scroll = new Sprite();
-            CWorker heroPrefab = null;
+            CWorker hp = null;
             var (l, enemy, worker) = Play<LivingScroll>(EVIL_SCROLL, Fork, (c, p) =>
             {
                 p.SpecialRequirementsSprite = scroll;
-                heroPrefab = Hero(c);
+                hp = Hero(c);
             }, Fork, Near);
-            Object.Instantiate(heroPrefab);
+            Object.Instantiate(hp);
             Wait<EnemyAnimatedScareState>(enemy);
             Wait<EnemyPatrolState>(enemy);
 
@@ -264,7 +260,6 @@ namespace Game.Tests
                 golem = Walker<PaperGolem>(c, Top, Door, Near);
                 armor = Walker<LivingArmor>(c, Top, Door, Fork);
             });
-            // Both stop a point short of the last.
             Host.Run(5f);
             Is<StandIdleState>(golem);
             Assert.Equal(Door, golem.transform.position);

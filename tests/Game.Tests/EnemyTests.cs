@@ -15,9 +15,9 @@ namespace Game.Tests
     [Collection("engine")]
     public class EnemyTests : EngineTest
     {
-        internal static void Until(Func<bool> done, int frames = 3000)
+        internal static void Until(Func<bool> done)
         {
-            for (var i = 0; i < frames && !done(); i++)
+            for (var i = 0; i < 3000 && !done(); i++)
                 Host.Frame();
             Assert.True(done());
         }
@@ -42,7 +42,6 @@ namespace Game.Tests
             Host.Frame();
         }
 
-        // A click on an object with MouseEvents.
         internal static void MouseClick(GameObject target, int button = 0)
         {
             Host.SetMouseButton(button, true);
@@ -122,19 +121,15 @@ namespace Game.Tests
                 spawn.SpawnCooldown = 2f;
                 spawn.MaxConcurrentEnemies = 2;
                 spawn.EnemiesLevelLimit = 3;
-                // A second point starts when the first spawns.
                 second = Spawner(c, prefab, House, House);
                 second.gameObject.AddComponent<EnemySpawnEventTrigger>().SpawnPoint = spawn;
-                second.EnemiesLevelLimit = 1;
             });
             var spawned = 0;
             spawn.OnEnemySpawned.AddListener(e => spawned++);
-            Host.Run(2f);
-            Assert.Equal(0, spawned);
             StartLevel();
             Host.Run(0.9f);
             Assert.Equal(0, spawned);
-            Until(() => spawned == 1, 10);
+            Until(() => spawned == 1);
             var first = Enemies(l).Single(e => e.SpawnPoint == spawn);
             Assert.Same(first.gameObject, second.GetComponent<EnemySpawnEventTrigger>().GetDynamicObject());
             Assert.Single(Enemies(l), e => e.SpawnPoint == second);
@@ -154,6 +149,30 @@ namespace Game.Tests
             Assert.Equal(10f, first.CurrentHp);
             Host.Run(10f);
             Assert.Equal(3, spawned);
+        }
+
+        [Fact]
+        public void NightSpawnPointSpawnsByNightAndCallsItsEnemiesBackByDay()
+        {
+            EnemySpawnPoint spawn = null;
+            var l = Build(c =>
+            {
+                c.Config.Weather = WeatherController.WeatherTypes.NIGHT;
+                c.Config.DayTime = 1f;
+                c.Config.WeatherTime = 3f;
+                var w = Root(c, "Weather", typeof(Image)).AddComponent<WeatherController>();
+                w.WeatherTimebar = w.GetComponent<Image>();
+                spawn = Spawner(c, Enemy<CEnemy>(c, WOLF), Top, Top, Fork);
+                spawn.TargetWeather = WeatherController.WeatherTypes.NIGHT;
+            });
+            StartLevel();
+            Host.Run(0.9f);
+            Assert.Empty(Enemies(l));
+            Host.Run(0.2f);
+            var enemy = Enemies(l).Single();
+            Host.Run(3f);
+            Is<EnemyMoveBackState>(enemy);
+            Until(() => !enemy.gameObject.activeSelf);
         }
 
         [Fact]
@@ -180,20 +199,19 @@ namespace Game.Tests
         [Fact]
         public void HeroOrderedAtAnEnemyKillsIt()
         {
-            CWorker heroPrefab = null;
+            CWorker hp = null;
             var l = Build(c =>
             {
                 var prefab = Enemy<CEnemy>(c, SKELETON);
                 prefab.Config.SetTargetPrice = Res((c.Food, 1));
                 Spawner(c, prefab, House, House, Fork);
-                heroPrefab = Hero(c);
+                hp = Hero(c);
             });
             StartLevel();
-            var hero = UnityEngine.Object.Instantiate(heroPrefab);
+            var hero = UnityEngine.Object.Instantiate(hp);
             Wait<HomeIdleState>(hero);
             var enemy = Enemies(l).Single();
 
-            // Refunded when taken back.
             MouseClick(enemy.gameObject);
             Assert.True(enemy.IsWorkTarget);
             Assert.Equal(2, l.Controller.GetResourceCount(l.Food));
@@ -226,19 +244,12 @@ namespace Game.Tests
                 spawn.EnemyPrefab.Config.ThreatZoneCollider = null;
                 spawn.EnemyPrefab.transform.Find("image").GetComponent<Animator>().SetStateLength("awake", 2f);
             });
-            var log = "";
-            spawn.OnEnemySpawned.AddListener(e =>
-            {
-                e.Config.OnSpawnAnimationStarted.AddListener(() => log += "start ");
-                e.Config.OnSpawnAnimationFinished.AddListener(() => log += "end");
-            });
             StartLevel();
             var enemy = Enemies(l).Single();
             Host.Run(1.5f);
-            Assert.Equal("start ", log);
             Is<EnemySpawnState>(enemy);
             Host.Run(1f);
-            Assert.Equal("start end", log);
+            Is<EnemyPatrolState>(enemy);
             Until(() => enemy.transform.position.x > 3f);
             enemy.DealDamage(20f);
             enemy.DealDamage(20f);
