@@ -311,7 +311,7 @@ namespace game
                 StateMachine.SetState(new AwakeAnimationState(this));
             }
             
-            // On level end, pigs that are not building play the happy animation.
+            // On level end, workers that are not building play the happy animation.
             CLevelController.Instance.OnLevelFinished.AddListener(() =>
             {
                 if (WorkerType == E_PEOPLE_TYPE.E_WORKER && StateMachine.CurrentState.Type != typeof(BuildingWorkingState))
