@@ -138,9 +138,9 @@ namespace game
 
         public void StunMe()
         {
-            // Only E_WORKER workers can be stunned, and not at home, while already stunned or while
+            // Only E_PIG workers can be stunned, and not at home, while already stunned or while
             // building.
-            if (WorkerType != E_PEOPLE_TYPE.E_WORKER ||
+            if (WorkerType != E_PEOPLE_TYPE.E_PIG ||
                 StateMachine.CurrentState.Type == typeof(HomeIdleState) ||
                 StateMachine.CurrentState.Type == typeof(StunnedState) ||
                 StateMachine.CurrentState.Type == typeof(BuildingWorkingState))
@@ -160,12 +160,12 @@ namespace game
         }
 
         /// <summary>
-        /// Only E_WORKER workers without invisibility or shield, and not in any of the listed locked
+        /// Only E_PIG workers without invisibility or shield, and not in any of the listed locked
         /// or animated states, can be scared.
         /// </summary>
         public bool CanBeScared()
         {
-            return WorkerType == E_PEOPLE_TYPE.E_WORKER &&
+            return WorkerType == E_PEOPLE_TYPE.E_PIG &&
                    !IsInvisibilityOn &&
                    !IsShieldOn &&
                    StateMachine.CurrentState.Type != typeof(HomeIdleState) &&
@@ -184,7 +184,7 @@ namespace game
 
         public void AlarmBell(Point alarmPoint)
         {
-            if (WorkerType != E_PEOPLE_TYPE.E_WORKER ||
+            if (WorkerType != E_PEOPLE_TYPE.E_PIG ||
                 StateMachine.CurrentState.Type == typeof(HomeIdleState) ||
                 StateMachine.CurrentState.Type == typeof(BlockedState) ||
                 StateMachine.CurrentState.Type == typeof(ScaredState) ||
@@ -311,10 +311,10 @@ namespace game
                 StateMachine.SetState(new AwakeAnimationState(this));
             }
             
-            // On level end, workers that are not building play the happy animation.
+            // On level end, pigs that are not building play the happy animation.
             CLevelController.Instance.OnLevelFinished.AddListener(() =>
             {
-                if (WorkerType == E_PEOPLE_TYPE.E_WORKER && StateMachine.CurrentState.Type != typeof(BuildingWorkingState))
+                if (WorkerType == E_PEOPLE_TYPE.E_PIG && StateMachine.CurrentState.Type != typeof(BuildingWorkingState))
                 {
                     StateMachine.SetState(new HappyAnimationState(this));
                 }

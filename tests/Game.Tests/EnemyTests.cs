@@ -74,7 +74,7 @@ namespace Game.Tests
             return enemy;
         }
 
-        // A spawn point with its patrol route.
+        // A spawn point with its patrol route (given in world points; the route's points are its own, local).
         internal static EnemySpawnPoint Spawner(Level l, CEnemy prefab, Vector3 at, params Vector3[] route)
         {
             var go = Root(l, "Spawn");
@@ -83,7 +83,7 @@ namespace Game.Tests
             spawn.EnemyPrefab = prefab;
             spawn.MovingGraph = Child("route", go.transform, typeof(Graph)).GetComponent<Graph>();
             foreach (var p in route)
-                spawn.MovingGraph.Points.Add(new Graph.GraphPoint { Point = p });
+                spawn.MovingGraph.Points.Add(new Graph.GraphPoint { Point = p - at });
             return spawn;
         }
 
