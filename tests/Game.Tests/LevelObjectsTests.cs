@@ -338,6 +338,7 @@ namespace Game.Tests
                 fire.HitCircle = Child("circle", fire.transform, typeof(SpriteRenderer)).AddComponent<HitCircle>();
                 icon = Child("icon", fire.transform, typeof(SpriteRenderer)).AddComponent<BuildingIcon>();
                 c.Config.start_resorce.AddResource(c.Wood, 2);
+                EnemyTests.Spawner(c, EnemyTests.Enemy<CEnemy>(c, EnemyType.SPIRIT), new Vector3(0, 2), new Vector3(0, 2));
             });
             Host.Run(0.5f);
             var worker = l.Units.GetWorkers().Single();
@@ -357,6 +358,11 @@ namespace Game.Tests
             Click(go);
             Until(() => worker.StateMachine.CurrentState is WorkingState);
             Assert.Single(spent);
+            // A spirit in its range dies while the fire burns.
+            Until(() => l.Units.GetActiveEnemies().Count == 1);
+            var spirit = l.Units.GetActiveEnemies().Single();
+            Host.Frame();
+            Assert.True(spirit.CurrentHp <= 0);
             Assert.Equal(icon.LightenColor, icon.GetComponent<SpriteRenderer>().color);
             Host.Run(1.1f);
             Assert.Equal(1, l.Controller.GetResourceCount(l.Wood));
