@@ -251,7 +251,7 @@ namespace Example
             return go;
         }
 
-        private static GameObject Root(Level l, string name, params Type[] components)
+        public static GameObject Root(Level l, string name, params Type[] components)
         {
             var go = new GameObject(name);
             go.SetActive(false);
@@ -262,12 +262,12 @@ namespace Example
         }
 
         // A serialized private field, as the scene file sets it.
-        private static void Set(object target, string field, object value)
+        public static void Set(object target, string field, object value)
         {
             target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
         }
 
-        private static Sprite Sprite(string name)
+        public static Sprite Sprite(string name)
         {
             return new Sprite { name = name };
         }

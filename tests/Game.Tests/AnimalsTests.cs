@@ -1,0 +1,98 @@
+using System;
+using System.Linq;
+using game;
+using Interactable;
+using UnityEngine;
+using Xunit;
+using static Example.LevelScene;
+
+namespace Game.Tests
+{
+    // Animals and characters on a LevelScene level, built as their prefabs hold them.
+    [Collection("engine")]
+    public class AnimalsTests : EngineTest
+    {
+        private const E_PEOPLE_TYPE W = E_PEOPLE_TYPE.E_WORKER;
+
+
+        private static void Until(Func<bool> done, int frames = 3000)
+        {
+            for (var i = 0; i < frames && !done(); i++)
+                Host.Frame(0.05f);
+            Assert.True(done());
+        }
+
+        // A meadow road above the door's spot 5 (0,2): 6 (0,4) - 7 (2,4) - 8 (4,4) - 9 (6,4).
+        private static void Meadow(Level c)
+        {
+            for (var x = 0; x <= 6; x += 2)
+                c.Graph.Points.Add(new Graph.GraphPoint { Point = new Vector3(x, 4) });
+            foreach (var (a, b) in new[] { (5, 6), (6, 7), (7, 8), (8, 9) })
+                c.Graph.Edges.Add(new Graph.GraphEdge { Start = a, End = b });
+        }
+
+        // A character as its prefab holds it: a sphere collider, a state machine, its model "image" with an Animator.
+        private static T Character<T>(GameObject go, params (float, float)[] path) where T : CMovingCharacter
+        {
+            go.AddComponent<SphereCollider>();
+            go.AddComponent<CharacterStateMachine>();
+            var image = go.transform.Find("image")?.gameObject ?? Child("image", go.transform);
+            image.transform.localPosition = Vector3.zero;
+            image.AddComponent<Animator>();
+            if (path.Length > 0)
+                go.AddComponent<Graph>().Points.AddRange(path.Select(p => new Graph.GraphPoint { Point = new Vector3(p.Item1, p.Item2) }));
+            return go.AddComponent<T>();
+        }
+
+        private static Type StateOf(CMovingCharacter c) => c.StateMachine.CurrentState?.Type;
+
+        private static CWorker Worker() => UnityEngine.Object.FindObjectOfType<CWorker>();
+
+        [Fact]
+        public void SheepIsCaughtAndWalksIntoAFreePaddock()
+        {
+            Sheep sheep = null;
+            SheepPaddock paddock = null;
+            var l = Build(c =>
+            {
+                Meadow(c);
+                var herd = Root(c, "Sheeps", typeof(SheepsController));
+                paddock = Child("Paddock", herd.transform).AddComponent<SheepPaddock>();
+                paddock.transform.position = new Vector3(0, 2);
+                paddock.SheepPosTransform = Child("pos", paddock.transform).transform;
+                paddock.SheepPosTransform.localPosition = new Vector3(-0.5f, 0.2f);
+                paddock.WolfsRadar = paddock.gameObject.AddComponent<BoxCollider>();
+                paddock.Highlight = Child("highlight", paddock.transform);
+                var obj = AddObject(c, "Sheep", "sheep", new Vector3(4, 4),
+                    State("paddock", 1f, Res(), Res((c.Food, 2)), W), State("penned", 1f, Res(), Res(), W));
+                c.Roots.Remove(obj.gameObject);
+                obj.transform.SetParent(herd.transform);
+                obj.gameObject.SetActive(true);
+                Set(obj, "_dangerWeight", 0);
+                sheep = Character<Sheep>(obj.gameObject, (-4, 0), (2, 0));
+                sheep.MoveSettings = new NpcMoveSettings { MoveType = NpcMoveType.PING_PONG, PauseTimer = 0.5f };
+                // The scene joins the end of the catch to the sheep's walk to its paddock.
+                var caught = obj.gameObject.AddComponent<OnStateProgressInvoke>();
+                caught.TargetStateName = "paddock";
+                caught.TargetProgress = 1f;
+                caught.OnProgressReached.AddListener(() => sheep.SetState("SheepMoveToPaddockState"));
+            });
+            Host.Run(3f, 0.05f);
+            Assert.Equal(typeof(NpcWaypointsMoveBehavior), StateOf(sheep));
+            Assert.NotEqual(new Vector3(4, 4), sheep.transform.position);
+
+            Click(sheep.gameObject);
+            Assert.Equal(typeof(StandIdleState), StateOf(sheep));
+            Until(() => StateOf(Worker()) == typeof(WorkingState));
+            Until(() => StateOf(sheep) == typeof(SheepMoveToPaddockState));
+            Assert.Equal("penned", sheep.InteractableObject.CurrentStateData.StateName);
+            Assert.False(paddock.IsFreeFor(null));
+            Until(() => StateOf(sheep) == typeof(SheepPaddockState));
+            Assert.Same(sheep, paddock.Occupant);
+            Assert.Equal(paddock.SheepPosTransform.position.x, sheep.transform.position.x, 3);
+            Assert.Equal(1, l.Game.Profile.GetCollectable(AwardCollectableType.CATCH_X_SHEEP));
+            Assert.True(sheep.InteractableObject.MouseEvents.IsInteractionDisabled);
+            Until(() => l.Controller.GetResourceCount(l.Food) == 5);
+        }
+    }
+}
