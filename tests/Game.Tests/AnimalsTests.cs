@@ -94,5 +94,34 @@ namespace Game.Tests
             Assert.True(sheep.InteractableObject.MouseEvents.IsInteractionDisabled);
             Until(() => l.Controller.GetResourceCount(l.Food) == 5);
         }
+
+        [Fact]
+        public void GoldenSheepRunsOnAfterEachStateAndLeavesThroughTheDoor()
+        {
+            GoldenSheep sheep = null;
+            Build(c =>
+            {
+                Meadow(c);
+                var obj = AddObject(c, "GoldenSheep", "golden_sheep", new Vector3(4, 4),
+                    State("catch", 1f, Res(), Res(), W), State("rest", 3f, Res(), Res(), E_PEOPLE_TYPE.E_TIME));
+                sheep = Character<GoldenSheep>(obj.gameObject, (-4, 0));
+            });
+            Host.Run(0.5f, 0.05f);
+            Assert.Equal(typeof(StandIdleState), StateOf(sheep));
+
+            Click(sheep.gameObject);
+            Until(() => StateOf(sheep) == typeof(GoldenSheepMoveState));
+            Assert.Equal("rest", sheep.InteractableObject.CurrentStateData.StateName);
+            Assert.True(sheep.InteractableObject.MouseEvents.IsInteractionDisabled);
+            Until(() => StateOf(sheep) == typeof(StandIdleState));
+            Assert.Equal(new Vector3(2, 4), (Vector3)(Vector2)sheep.transform.position);
+            Assert.False(sheep.InteractableObject.MouseEvents.IsInteractionDisabled);
+
+            Until(() => StateOf(sheep) == typeof(GoldenSheepFinalState));
+            Until(() => StateOf(sheep) == typeof(InvisibleDisabledState));
+            Assert.Equal(new Vector3(0, 2), (Vector3)(Vector2)sheep.transform.position);
+            Assert.False(sheep.enabled);
+            Assert.False(sheep.GetComponentInChildren<SpriteRenderer>().enabled);
+        }
     }
 }
