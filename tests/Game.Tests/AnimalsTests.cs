@@ -123,5 +123,31 @@ namespace Game.Tests
             Assert.False(sheep.enabled);
             Assert.False(sheep.GetComponentInChildren<SpriteRenderer>().enabled);
         }
+
+        [Fact]
+        public void CaughtPigIsCarriedHomeAndThenGivesItsIncome()
+        {
+            Pig pig = null;
+            var l = Build(c =>
+            {
+                Meadow(c);
+                var obj = AddObject(c, "Pig", "pig", new Vector3(4, 4),
+                    State("catch", 1f, Res(), Res(), W), State("fatten", 1f, Res(), Res((c.Food, 3)), E_PEOPLE_TYPE.E_TIME_MANUAL));
+                pig = Character<Pig>(obj.gameObject, (-4, 0), (2, 0));
+                pig.MoveSettings = new NpcMoveSettings { MoveType = NpcMoveType.PING_PONG, PauseTimer = 0.5f };
+            });
+            Host.Run(1f, 0.05f);
+            Click(pig.gameObject);
+            Assert.Equal(typeof(StandIdleState), StateOf(pig));
+            var worker = Worker();
+            Until(() => StateOf(worker) == typeof(WorkerCarryPigState));
+            Assert.Equal(typeof(EmptyState), StateOf(pig));
+            Assert.Equal(worker.RunSpeed, pig.Speed);
+            Until(() => StateOf(worker) == typeof(HomeIdleState));
+            Host.Frame();
+            Assert.True(pig.InteractableObject.CurrentStateData.Transition.InProgress);
+            Until(() => pig.transform.position == new Vector3(0, 2, 2 * CommonIncludes.PlaneAngle));
+            Until(() => l.Controller.GetResourceCount(l.Food) == 6);
+        }
     }
 }
