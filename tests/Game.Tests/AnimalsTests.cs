@@ -22,12 +22,13 @@ namespace Game.Tests
             Assert.True(done());
         }
 
-        // A meadow road above the door's spot 5 (0,2): 6 (0,4) - 7 (2,4) - 8 (4,4) - 9 (6,4).
+        // A meadow road above the door's spot 5 (0,2): 6 (0,4) - 7 (2,4) - 8 (4,4) - 9 (6,4), and a nook 10 (6,6) above 9.
         private static void Meadow(Level c)
         {
             for (var x = 0; x <= 6; x += 2)
                 c.Graph.Points.Add(new Graph.GraphPoint { Point = new Vector3(x, 4) });
-            foreach (var (a, b) in new[] { (5, 6), (6, 7), (7, 8), (8, 9) })
+            c.Graph.Points.Add(new Graph.GraphPoint { Point = new Vector3(6, 6) });
+            foreach (var (a, b) in new[] { (5, 6), (6, 7), (7, 8), (8, 9), (9, 10) })
                 c.Graph.Edges.Add(new Graph.GraphEdge { Start = a, End = b });
         }
 
@@ -148,6 +149,40 @@ namespace Game.Tests
             Assert.True(pig.InteractableObject.CurrentStateData.Transition.InProgress);
             Until(() => pig.transform.position == new Vector3(0, 2, 2 * CommonIncludes.PlaneAngle));
             Until(() => l.Controller.GetResourceCount(l.Food) == 6);
+        }
+
+        [Fact]
+        public void PegasusEatsFromTheFilledFeederAndOnceFedGivesItsResource()
+        {
+            Pegasus pegasus = null;
+            InteractableObject feeder = null;
+            var l = Build(c =>
+            {
+                Meadow(c);
+                feeder = AddObject(c, "Feeder", "feeder", new Vector3(6, 6),
+                    State("fill", 1f, Res((c.Food, 1)), Res(), W), State("full", 9f, Res(), Res(), E_PEOPLE_TYPE.E_TIME_MANUAL), State("eaten", 1f, Res(), Res(), W));
+                pegasus = Character<Pegasus>(Root(c, "Pegasus"), (-4, 0), (2, 0));
+                pegasus.transform.position = new Vector3(4, 4);
+                pegasus.Feeder = feeder;
+                pegasus.TimesToFeed = 1;
+                pegasus.FeedTime = 1f;
+                pegasus.ResSprite = c.Gold;
+            });
+            Host.Run(1f, 0.05f);
+            Assert.Equal(typeof(PegasusPatrolState), StateOf(pegasus));
+            Assert.Equal(pegasus.PatrolSpeed, pegasus.Speed);
+            Assert.NotEqual(new Vector3(4, 4), (Vector3)(Vector2)pegasus.transform.position);
+
+            Click(feeder.gameObject);
+            Until(() => StateOf(pegasus) == typeof(PegasusEatState));
+            Assert.Equal(1f, feeder.CurrentStateData.WorkTime);
+            Until(() => StateOf(pegasus) == typeof(PegasusPatrolState));
+            Assert.Equal(new Vector3(6, 4), (Vector3)(Vector2)pegasus.transform.position);
+            Assert.True(pegasus.IsFeeded);
+            Assert.Equal(1, l.Controller.GetResourceCount(l.Gold));
+            Assert.True(feeder.MouseEvents.IsInteractionDisabled);
+            Host.Run(3f, 0.05f);
+            Assert.Equal(new Vector3(2, 4), (Vector3)(Vector2)pegasus.transform.position);
         }
     }
 }
