@@ -184,5 +184,55 @@ namespace Game.Tests
             Host.Run(3f, 0.05f);
             Assert.Equal(new Vector3(2, 4), (Vector3)(Vector2)pegasus.transform.position);
         }
+
+        [Fact]
+        public void SphinxFliesToItsNextPlaceWhenItsStateEnds()
+        {
+            Sphinx sphinx = null;
+            Build(c =>
+            {
+                Meadow(c);
+                var obj = AddObject(c, "Sphinx", "sphinx", new Vector3(4, 4),
+                    State("wait", 0.5f, Res(), Res(), E_PEOPLE_TYPE.E_TIME), State("riddle", 1f, Res(), Res(), W));
+                sphinx = Character<Sphinx>(obj.gameObject, (-4, 0));
+            });
+            Host.Run(0.3f, 0.05f);
+            Assert.Equal(typeof(EmptyState), StateOf(sphinx));
+            Host.Run(0.3f, 0.05f);
+            Assert.Equal(typeof(SphinxFlyState), StateOf(sphinx));
+            Assert.True(sphinx.InteractableObject.MouseEvents.IsInteractionDisabled);
+            Assert.Empty(sphinx.InteractableObject.PlacePos.Objects);
+            Host.Run(1.5f, 0.05f);
+            Assert.NotEqual(new Vector3(4, 4), (Vector3)(Vector2)sphinx.transform.position);
+            Until(() => StateOf(sphinx) == typeof(StandIdleState));
+            Assert.Equal(new Vector3(0, 4, 4 * CommonIncludes.PlaneAngle), sphinx.transform.position);
+            Assert.False(sphinx.InteractableObject.MouseEvents.IsInteractionDisabled);
+            Assert.Contains(sphinx.InteractableObject, sphinx.InteractableObject.PlacePos.Objects);
+        }
+
+        [Fact]
+        public void FlyingDragonCrossesTheViewAndDropsItsBoxesOnTheWay()
+        {
+            Dragon dragon = null;
+            Build(c =>
+            {
+                Root(c, "Main Camera", typeof(Camera)).transform.position = new Vector3(0, 0, -10);
+                dragon = Character<Dragon>(Root(c, "Dragon"));
+                dragon.Type = Dragon.DragonBehaviorType.FLYING;
+                dragon.BoxesHolder = Child("boxes", dragon.transform);
+                dragon.BoxesHolder.SetActive(false);
+            });
+            Host.Run(0.1f, 0.05f);
+            Assert.Equal(typeof(DragonFlyState), StateOf(dragon));
+            Assert.True(Vector2.Distance(new Vector2(-10.667f, -6f), dragon.transform.position) < 0.01f);
+            Host.Run(2.8f, 0.05f);
+            Assert.False(dragon.BoxesHolder.activeSelf);
+            Host.Run(0.4f, 0.05f);
+            Assert.True(dragon.BoxesHolder.activeSelf);
+            var x = dragon.transform.position.x;
+            Assert.InRange(x, -3f, 3f);
+            Until(() => StateOf(dragon) == typeof(EmptyState));
+            Assert.True(Vector2.Distance(new Vector2(10.667f, 6f), dragon.transform.position) < 0.01f);
+        }
     }
 }
