@@ -22,13 +22,14 @@ namespace Game.Tests
             Assert.True(done());
         }
 
-        // A meadow road above the door's spot 5 (0,2): 6 (0,4) - 7 (2,4) - 8 (4,4) - 9 (6,4), and a nook 10 (6,6) above 9.
+        // A meadow road above the door's spot 5 (0,2): 6 (0,4) - 7 (2,4) - 8 (4,4) - 9 (6,4), nooks 10 (6,6) above 9, 11 (2,6) above 7.
         private static void Meadow(Level c)
         {
             for (var x = 0; x <= 6; x += 2)
                 c.Graph.Points.Add(new Graph.GraphPoint { Point = new Vector3(x, 4) });
             c.Graph.Points.Add(new Graph.GraphPoint { Point = new Vector3(6, 6) });
-            foreach (var (a, b) in new[] { (5, 6), (6, 7), (7, 8), (8, 9), (9, 10) })
+            c.Graph.Points.Add(new Graph.GraphPoint { Point = new Vector3(2, 6) });
+            foreach (var (a, b) in new[] { (5, 6), (6, 7), (7, 8), (8, 9), (9, 10), (7, 11) })
                 c.Graph.Edges.Add(new Graph.GraphEdge { Start = a, End = b });
         }
 
@@ -233,6 +234,47 @@ namespace Game.Tests
             Assert.InRange(x, -3f, 3f);
             Until(() => StateOf(dragon) == typeof(EmptyState));
             Assert.True(Vector2.Distance(new Vector2(10.667f, 6f), dragon.transform.position) < 0.01f);
+        }
+
+        [Fact]
+        public void DoeEatsTheFieldIsChasedBackAndOnceCaughtLeaves()
+        {
+            KireneanDoe doe = null;
+            InteractableObject field = null;
+            var l = Build(c =>
+            {
+                Meadow(c);
+                field = AddObject(c, "Field", "field", new Vector3(2, 6), State("grow", 1f, Res(), Res(), W), State("blocked", 1f, Res(), Res(), W));
+                var obj = Root(c, "Doe", typeof(Collider2D), typeof(InteractionController), typeof(StateController), typeof(InteractableObject), typeof(KirenianDoeWorkerController));
+                obj.transform.position = new Vector3(6, 6);
+                obj.GetComponent<StateController>().States.AddRange(new[] { State("chase", 0.5f, Res(), Res(), W), State("catch", 0.5f, Res(), Res(), W) });
+                doe = Character<KireneanDoe>(obj);
+                doe.ThreatZoneCollider = doe.GetComponent<SphereCollider>();
+                var point = new KireneanDoePointConfig { TargetField = field, TargetSpawnPosition = Root(c, "spawn").transform, TargetWaitPosition = Root(c, "wait").transform };
+                point.TargetSpawnPosition.position = new Vector3(6, 6);
+                point.TargetWaitPosition.position = new Vector3(4, 4);
+                doe.PointsConfig.AddRange(new[] { point, point });
+            });
+            bool Eating() => field.MouseEvents.InteractionLock;
+            Until(Eating);
+            Assert.Equal(new Vector3(2, 4), (Vector3)(Vector2)doe.transform.position);
+            Assert.True(field.MouseEvents.IsInteractionDisabled);
+
+            Click(doe.gameObject);
+            Until(() => StateOf(doe) == typeof(KireneanDoeAttackedState));
+            Assert.False(Eating());
+            Assert.Equal("blocked", field.CurrentStateData.StateName);
+            Until(() => StateOf(doe) == typeof(KireneanDoeMoveBackState));
+            Assert.True(doe.InteractableObject.MouseEvents.IsInteractionDisabled);
+            Until(() => StateOf(doe) == typeof(KireneanDoeMainState));
+            Assert.Equal(new Vector3(6, 4), (Vector3)(Vector2)doe.transform.position);
+            Assert.Equal(1, doe.CurrentPointIndex);
+
+            Until(Eating);
+            Click(doe.gameObject);
+            Until(() => StateOf(doe) == typeof(KireneanDoeCapturedState));
+            Until(() => StateOf(doe) == typeof(InvisibleDisabledState));
+            Assert.True(l.Game.Profile.IsAwardCompleted(AwardType.PUMPKIN_COACH));
         }
     }
 }
