@@ -19,21 +19,20 @@ namespace game
         }
 
         /// <summary>
-        /// Picks a uniform spot along the perimeter: top, right, bottom, then left edge. The x and
-        /// y offsets are measured from 0, not from the rectangle's min corner.
+        /// Picks a uniform spot along the perimeter: top, right, bottom, then left edge.
         /// </summary>
         protected override Vector3 GetRandomPoint (Rect rectangle) {
             var num = Random.Range(0.0f, (rectangle.width + rectangle.height) * 2f);
             if ((double) num < rectangle.width)
-                return new Vector3(num, rectangle.yMax);
+                return new Vector3(rectangle.xMin + num, rectangle.yMax);
             num -= rectangle.width;
             if ((double) num < rectangle.height)
-                return new Vector3(rectangle.xMax, num);
+                return new Vector3(rectangle.xMax, rectangle.yMin + num);
             num -= rectangle.height;
             if ((double) num < (double) rectangle.width)
-                return new Vector3(num, rectangle.yMin);
+                return new Vector3(rectangle.xMin + num, rectangle.yMin);
             num -= rectangle.width;
-            return new Vector3(rectangle.xMin, num);
+            return new Vector3(rectangle.xMin, rectangle.yMin + num);
         }
     }
 }

@@ -276,5 +276,32 @@ namespace Game.Tests
             Until(() => StateOf(doe) == typeof(InvisibleDisabledState));
             Assert.True(l.Game.Profile.IsAwardCompleted(AwardType.PUMPKIN_COACH));
         }
+
+        [Fact]
+        public void BirdsAndAnimalsWanderOnlyInsideTheirRectangles()
+        {
+            BaseBird bird = null;
+            BaseAnimal goat = null;
+            Build(c =>
+            {
+                bird = Root(c, "Bird", typeof(Animator)).AddComponent<BaseBird>();
+                bird.speed = 20f;
+                goat = Root(c, "Goat", typeof(Animator)).AddComponent<BaseAnimal>();
+                goat.transform.localPosition = new Vector3(3, 1);
+                (goat.width, goat.height, goat.speed) = (2f, 1f, 2f);
+            });
+            Host.Frame(0.05f);
+            var start = bird.transform.localPosition;
+            Assert.True(Mathf.Abs(start.x) == 10f || Mathf.Abs(start.y) == 5.6f);
+            static bool In(Vector3 p, float x, float y, float w, float h) => Mathf.Abs(p.x - x) <= w + 0.01f && Mathf.Abs(p.y - y) <= h + 0.01f;
+            for (var i = 0; i < 600; i++)
+            {
+                Host.Frame(0.05f);
+                Assert.True(In(bird.transform.localPosition, 0, 0, 10, 5.6f), bird.transform.localPosition.ToString());
+                Assert.True(In(goat.transform.localPosition, 3, 1, 1, 0.5f));
+            }
+            Assert.NotEqual(start, bird.transform.localPosition);
+            Assert.NotEqual(new Vector3(3, 1), goat.transform.localPosition);
+        }
     }
 }
