@@ -184,6 +184,12 @@ namespace Game.Tests
             Assert.True(feeder.MouseEvents.IsInteractionDisabled);
             Host.Run(3f, 0.05f);
             Assert.Equal(new Vector3(2, 4), (Vector3)(Vector2)pegasus.transform.position);
+
+            pegasus.QuestPoint = pegasus.QuestRotateTo = feeder.transform;
+            pegasus.MoveToQuestPoint();
+            Assert.Equal(typeof(UnicornCoachState), StateOf(pegasus));
+            Until(() => StateOf(pegasus) == typeof(EmptyState));
+            Assert.Equal(new Vector3(6, 4), (Vector3)(Vector2)pegasus.transform.position);
         }
 
         [Fact]
@@ -302,6 +308,73 @@ namespace Game.Tests
             }
             Assert.NotEqual(start, bird.transform.localPosition);
             Assert.NotEqual(new Vector3(3, 1), goat.transform.localPosition);
+        }
+
+        [Fact]
+        public void PigWorkerAwakesIsTeleportedAndRejoicesAtTheLevelsEnd()
+        {
+            TeleportZone zone = null;
+            var l = Build(c =>
+            {
+                c.WorkerPrefab.WorkerType = E_PEOPLE_TYPE.E_PIG;
+                var animator = c.WorkerPrefab.GetComponentInChildren<Animator>(true);
+                animator.SetStateLength("awake", 1f);
+                animator.SetStateLength("happy", 1f);
+                c.Controller.WorkerTeleportPrefab = Child("Teleport", c.Prefabs, typeof(Animator));
+                zone = Root(c, "TeleportZone").AddComponent<TeleportZone>();
+                Set(zone, "_radarImage", Child("radar", zone.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>());
+                var exit = Root(c, "exit").transform;
+                exit.position = new Vector3(0, 4);
+                Set(zone, "TeleportationPoint", exit);
+            });
+            Until(() => Worker() != null && StateOf(Worker()) == typeof(AwakeAnimationState));
+            var worker = Worker();
+            Until(() => StateOf(worker) == typeof(IdleState));
+            Assert.True(Time.time > 1f);
+
+            zone.transform.position = worker.transform.position;
+            zone.Activate();
+            Assert.Equal(typeof(WorkerAnimationWaitState), StateOf(worker));
+            Assert.DoesNotContain(worker, l.Units.GetWorkers());
+            Until(() => StateOf(worker) != typeof(WorkerAnimationWaitState));
+            Assert.Equal(typeof(IdleState), StateOf(worker));
+            Assert.Equal(new Vector3(0, 4), (Vector3)(Vector2)worker.transform.position);
+            Assert.Contains(worker, l.Units.GetWorkers());
+
+            l.Controller.SetLevelComplete();
+            Assert.Equal(typeof(HappyAnimationState), StateOf(worker));
+        }
+
+        [Fact]
+        public void MoverAndSimpleCharacterWalkToTheirPointsAndStand()
+        {
+            Mover mover = null;
+            SimpleCharacter walker = null;
+            Transform far = null;
+            Build(c =>
+            {
+                Meadow(c);
+                mover = Character<Mover>(Root(c, "Mover"));
+                mover.transform.position = new Vector3(4, 4);
+                mover.TargetPoint = Root(c, "target");
+                mover.TargetPoint.transform.position = new Vector3(0, 4);
+                mover.Delay = 0.5f;
+                walker = Character<SimpleCharacter>(Root(c, "Walker"));
+                far = Root(c, "far").transform;
+                (walker.transform.position, far.position) = (new Vector3(0, 4), new Vector3(6, 4));
+            });
+            Host.Frame(0.05f);
+            Assert.Equal(typeof(StandIdleState), StateOf(mover));
+            Assert.Equal(typeof(EmptyState), StateOf(walker));
+
+            mover.Move();
+            walker.MoveToPoint(far);
+            Host.Run(0.4f, 0.05f);
+            Assert.Equal(typeof(MoveToPointState), StateOf(mover));
+            Assert.Equal(new Vector3(4, 4), (Vector3)(Vector2)mover.transform.position);
+            Until(() => StateOf(mover) == typeof(StandIdleState) && StateOf(walker) == typeof(StandIdleState));
+            Assert.Equal(new Vector3(2, 4), (Vector3)(Vector2)mover.transform.position);
+            Assert.Equal(new Vector3(4, 4), (Vector3)(Vector2)walker.transform.position);
         }
     }
 }
