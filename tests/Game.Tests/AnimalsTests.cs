@@ -153,9 +153,10 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PegasusEatsFromTheFilledFeederAndOnceFedGivesItsResource()
+        public void PegasusEatsFromTheFilledFeederAndOnceFedFightsAndGoesToItsQuestPoint()
         {
             Pegasus pegasus = null;
+            CEnemy wolf = null;
             InteractableObject feeder = null;
             var l = Build(c =>
             {
@@ -168,6 +169,10 @@ namespace Game.Tests
                 pegasus.TimesToFeed = 1;
                 pegasus.FeedTime = 1f;
                 pegasus.ResSprite = c.Gold;
+                pegasus.gameObject.AddComponent<FightingWeapon>();
+                wolf = Character<CEnemy>(Root(c, "Wolf", typeof(InteractionController)), (0, 0));
+                wolf.transform.position = new Vector3(0, 4);
+                wolf.Config = new EnemyConfig { BaseHp = 10, CanBeTargetedBy = E_PEOPLE_TYPE.E_HERO };
             });
             Host.Run(1f, 0.05f);
             Assert.Equal(typeof(PegasusPatrolState), StateOf(pegasus));
@@ -177,13 +182,18 @@ namespace Game.Tests
             Click(feeder.gameObject);
             Until(() => StateOf(pegasus) == typeof(PegasusEatState));
             Assert.Equal(1f, feeder.CurrentStateData.WorkTime);
-            Until(() => StateOf(pegasus) == typeof(PegasusPatrolState));
+            Assert.Equal(typeof(EnemyPatrolState), StateOf(wolf));
+            Until(() => StateOf(pegasus) == typeof(PegasusFightState));
             Assert.Equal(new Vector3(6, 4), (Vector3)(Vector2)pegasus.transform.position);
             Assert.True(pegasus.IsFeeded);
             Assert.Equal(1, l.Controller.GetResourceCount(l.Gold));
             Assert.True(feeder.MouseEvents.IsInteractionDisabled);
-            Host.Run(3f, 0.05f);
-            Assert.Equal(new Vector3(2, 4), (Vector3)(Vector2)pegasus.transform.position);
+            Until(() => StateOf(wolf) == typeof(EnemyFightState));
+            Assert.Equal(10f, wolf.CurrentHp);
+            Host.Run(1.1f, 0.05f);
+            Assert.Equal(5f, wolf.CurrentHp);
+            Until(() => StateOf(pegasus) == typeof(PegasusPatrolState));
+            Assert.Equal(0f, wolf.CurrentHp);
 
             pegasus.QuestPoint = pegasus.QuestRotateTo = feeder.transform;
             pegasus.MoveToQuestPoint();
