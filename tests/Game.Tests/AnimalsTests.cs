@@ -55,6 +55,7 @@ namespace Game.Tests
         {
             Sheep sheep = null;
             SheepPaddock paddock = null;
+            CEnemy wolf = null;
             var l = Build(c =>
             {
                 Meadow(c);
@@ -64,6 +65,11 @@ namespace Game.Tests
                 paddock.SheepPosTransform = Child("pos", paddock.transform).transform;
                 paddock.SheepPosTransform.localPosition = new Vector3(-0.5f, 0.2f);
                 paddock.WolfsRadar = paddock.gameObject.AddComponent<BoxCollider>();
+                paddock.WolfsRadar.size = new Vector3(6, 6, 1);
+                wolf = Character<CEnemy>(Root(c, "Wolf", typeof(InteractionController)), (0, 0));
+                wolf.Config = new EnemyConfig { Type = EnemyType.WOLF, BaseHp = 10 };
+                wolf.transform.position = new Vector3(0, 4);
+                c.Roots.Remove(wolf.gameObject);
                 paddock.Highlight = Child("highlight", paddock.transform);
                 var obj = AddObject(c, "Sheep", "sheep", new Vector3(4, 4),
                     State("paddock", 1f, Res(), Res((c.Food, 2)), W), State("penned", 1f, Res(), Res(), W));
@@ -95,6 +101,14 @@ namespace Game.Tests
             Assert.Equal(1, l.Game.Profile.GetCollectable(AwardCollectableType.CATCH_X_SHEEP));
             Assert.True(sheep.InteractableObject.MouseEvents.IsInteractionDisabled);
             Until(() => l.Controller.GetResourceCount(l.Food) == 5);
+
+            // A wolf near the paddock drives the sheep out to be caught again.
+            wolf.gameObject.SetActive(true);
+            Host.Frame(0.05f);
+            Assert.Equal(typeof(NpcWaypointsMoveBehavior), StateOf(sheep));
+            Assert.Null(paddock.Occupant);
+            Assert.Equal("paddock", sheep.InteractableObject.CurrentStateData.StateName);
+            Assert.False(sheep.InteractableObject.MouseEvents.IsInteractionDisabled);
         }
 
         [Fact]
