@@ -267,7 +267,7 @@ namespace Example
             target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
         }
 
-        public static Sprite Sprite(string name)
+        private static Sprite Sprite(string name)
         {
             return new Sprite { name = name };
         }

@@ -14,7 +14,6 @@ namespace Game.Tests
     {
         private const E_PEOPLE_TYPE W = E_PEOPLE_TYPE.E_WORKER;
 
-
         private static void Until(Func<bool> done, int frames = 3000)
         {
             for (var i = 0; i < frames && !done(); i++)
@@ -51,7 +50,7 @@ namespace Game.Tests
         private static CWorker Worker() => UnityEngine.Object.FindObjectOfType<CWorker>();
 
         [Fact]
-        public void SheepIsCaughtAndWalksIntoAFreePaddock()
+        public void SheepIsCaughtPennedInAFreePaddockAndDrivenOutByAWolf()
         {
             Sheep sheep = null;
             SheepPaddock paddock = null;
@@ -66,11 +65,11 @@ namespace Game.Tests
                 paddock.SheepPosTransform.localPosition = new Vector3(-0.5f, 0.2f);
                 paddock.WolfsRadar = paddock.gameObject.AddComponent<BoxCollider>();
                 paddock.WolfsRadar.size = new Vector3(6, 6, 1);
+                paddock.Highlight = Child("highlight", paddock.transform);
                 wolf = Character<CEnemy>(Root(c, "Wolf", typeof(InteractionController)), (0, 0));
                 wolf.Config = new EnemyConfig { Type = EnemyType.WOLF, BaseHp = 10 };
                 wolf.transform.position = new Vector3(0, 4);
                 c.Roots.Remove(wolf.gameObject);
-                paddock.Highlight = Child("highlight", paddock.transform);
                 var obj = AddObject(c, "Sheep", "sheep", new Vector3(4, 4),
                     State("paddock", 1f, Res(), Res((c.Food, 2)), W), State("penned", 1f, Res(), Res(), W));
                 c.Roots.Remove(obj.gameObject);
@@ -260,8 +259,7 @@ namespace Game.Tests
             Assert.False(dragon.BoxesHolder.activeSelf);
             Host.Run(0.4f, 0.05f);
             Assert.True(dragon.BoxesHolder.activeSelf);
-            var x = dragon.transform.position.x;
-            Assert.InRange(x, -3f, 3f);
+            Assert.InRange(dragon.transform.position.x, -3f, 3f);
             Until(() => StateOf(dragon) == typeof(EmptyState));
             Assert.True(Vector2.Distance(new Vector2(10.667f, 6f), dragon.transform.position) < 0.01f);
         }
