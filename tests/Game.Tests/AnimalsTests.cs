@@ -14,13 +14,6 @@ namespace Game.Tests
     {
         private const E_PEOPLE_TYPE W = E_PEOPLE_TYPE.E_WORKER;
 
-        private static void Until(Func<bool> done, int frames = 3000)
-        {
-            for (var i = 0; i < frames && !done(); i++)
-                Host.Frame(0.05f);
-            Assert.True(done());
-        }
-
         // A meadow road above the door's spot 5 (0,2): 6 (0,4) - 7 (2,4) - 8 (4,4) - 9 (6,4), nooks 10 (6,6) above 9, 11 (2,6) above 7.
         private static void Meadow(Level c)
         {

@@ -15,13 +15,6 @@ namespace Game.Tests
     [Collection("engine")]
     public class EnemyTests : EngineTest
     {
-        internal static void Until(Func<bool> done)
-        {
-            for (var i = 0; i < 3000 && !done(); i++)
-                Host.Frame();
-            Assert.True(done());
-        }
-
         internal static readonly Vector3 Door = Vector3.zero, Near = new Vector3(2, 0), Fork = new Vector3(4, 0), Top = new Vector3(0, 2), House = new Vector3(6, 0);
 
         internal static void Wait<T>(CMovingCharacter c) => Until(() => In<T>(c));

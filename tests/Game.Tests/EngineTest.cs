@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using UnityEngine;
+using Xunit;
 
 namespace Game.Tests
 {
@@ -19,6 +20,14 @@ namespace Game.Tests
             Host.Reset();
             if (Directory.Exists(Host.DataPath))
                 Directory.Delete(Host.DataPath, true);
+        }
+
+        // Frames until done holds (at most frames of them); fails if it never does.
+        protected static void Until(Func<bool> done, int frames = 8000)
+        {
+            for (var i = 0; i < frames && !done(); i++)
+                Host.Frame();
+            Assert.True(done());
         }
 
         // A key pressed for one frame and released in the next.

@@ -15,13 +15,6 @@ namespace Game.Tests
     [Collection("engine")]
     public class LevelObjectsTests : EngineTest
     {
-        private static void Until(Func<bool> done)
-        {
-            for (var i = 0; i < 2000 && !done(); i++)
-                Host.Frame();
-            Assert.True(done());
-        }
-
         private static void RightClick(GameObject target)
         {
             Host.SetMouseButton(1, true);

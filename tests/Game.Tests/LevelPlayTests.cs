@@ -16,13 +16,6 @@ namespace Game.Tests
     [Collection("engine")]
     public class LevelPlayTests : EngineTest
     {
-        private static void Until(Func<bool> done)
-        {
-            for (var i = 0; i < 2000 && !done(); i++)
-                Host.Frame();
-            Assert.True(done());
-        }
-
         private static SpriteRenderer Renderer(Transform parent, string name)
         {
             return Child(name, parent, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();

@@ -28,13 +28,6 @@ namespace Game.Tests
             public string Text(string path) => Canvas.Find(path).GetComponent<Text>().text;
         }
 
-        private static void Until(Func<bool> done)
-        {
-            for (var i = 0; i < 5000 && !done(); i++)
-                Host.Frame();
-            Assert.True(done());
-        }
-
         private static void MouseClick()
         {
             Host.SetMouseButton(0, true);

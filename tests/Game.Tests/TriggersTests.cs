@@ -21,13 +21,6 @@ namespace Game.Tests
             return trigger;
         }
 
-        private static void Until(System.Func<bool> done)
-        {
-            for (var i = 0; i < 1000 && !done(); i++)
-                Host.Frame();
-            Assert.True(done());
-        }
-
         [Fact]
         public void Triggers_FireWhenTheirConditionHappens()
         {
