@@ -45,10 +45,7 @@ namespace Example
         // Loads the level scene; configure sees every object before it wakes (change the config, add objects).
         public static Level Build(Action<Level> configure = null)
         {
-            var game = GameController.Instance ? GameController.Instance : CreateGameController();
-            // The player's profile, as the main menu leaves it loaded.
-            if (!game.GetProfileManager().IsProfileLoaded)
-                game.GetProfileManager().CreateProfile("Player");
+            Services();
             var l = BuildOnLoad(configure);
             SceneManager.LoadScene(SceneName);
             Host.Frame();
@@ -72,6 +69,15 @@ namespace Example
             };
             SceneManager.sceneLoaded += onLoaded;
             return l;
+        }
+
+        // The GameController and the player's profile, as the main menu leaves them loaded.
+        public static GameController Services()
+        {
+            var game = GameController.Instance ? GameController.Instance : CreateGameController();
+            if (!game.GetProfileManager().IsProfileLoaded)
+                game.GetProfileManager().CreateProfile("Player");
+            return game;
         }
 
         // The persistent object as the main menu scene brings it, with its configs.

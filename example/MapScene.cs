@@ -47,9 +47,7 @@ namespace Example
         // the main menu leaves them.
         public static Loader Register(int standardLevels, int collectorLevels = 0, Action<Map> configure = null, string sceneName = SceneName)
         {
-            var game = GameController.Instance ? GameController.Instance : LevelScene.CreateGameController();
-            if (!game.GetProfileManager().IsProfileLoaded)
-                game.GetProfileManager().CreateProfile("Player");
+            LevelScene.Services();
             var loader = new Loader();
             SceneManager.sceneLoaded += (scene, mode) =>
             {
