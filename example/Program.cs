@@ -29,8 +29,14 @@ namespace Example
                 l.Config.StartDialogSprites = new[] { new Sprite { name = "hero" }, new Sprite { name = "wife" } };
                 l.Config.CutsceneDirector = l.Cutscene;
                 l.Cutscene.duration = 10;
-                // The level is won when the house is built and upgraded; the result panel has a Continue button.
-                l.House.StatesApi.OnAllStatesFinished.AddListener(l.Controller.SetLevelComplete);
+                // The worker cheers when the level is won: when the upgraded house's gold comes home. The result panel
+                // has a Continue button.
+                l.WorkerPrefab.GetComponentInChildren<Animator>(true).SetStateLength("happy", 1f);
+                l.Controller.OnResourceCountChange.AddListener(() =>
+                {
+                    if (l.Controller.GetResourceCount(l.Gold) > 0)
+                        l.Controller.SetLevelComplete();
+                });
                 _continue = LevelScene.Child("Continue", l.Result.transform, typeof(Button)).GetComponent<Button>();
                 _continue.onClick.AddListener(l.Result.Continue);
             });
