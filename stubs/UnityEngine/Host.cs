@@ -21,6 +21,7 @@ namespace UnityEngine
             Input.Reset();
             PlayerPrefs.Reset();
             Screen.SetResolution(1920, 1080, true);
+            Random.InitState(0);
             QuitRequested = false;
         }
 
