@@ -31,6 +31,7 @@ namespace Interactable
             _levelController = CLevelController.Instance;
 
             _levelController.OnResourceCountChange.AddListener(OnResourceCountChange);
+            _interactableObject.StatesApi.OnNewCurrentState.AddListener(state => OnResourceCountChange());
             // When all stages are done it stops listening to resource changes and hides itself for
             // good.
             _interactableObject.StatesApi.OnAllStatesFinished.AddListener(() =>

@@ -38,6 +38,14 @@ namespace game
         [UsedImplicitly]
         public void Continue()
         {
+            LeaveLevel();
+        }
+
+        /// <summary>
+        /// Leaves the level, or a minigame, for the cartoon the map set for after it, if any, else for the map.
+        /// </summary>
+        internal static void LeaveLevel()
+        {
             var sceneManager = GameController.Instance.GetSceneManager();
             if (string.IsNullOrEmpty(sceneManager.AfterLevelCartoonScene))
             {

@@ -1,3 +1,4 @@
+using JetBrains.Annotations;
 using UnityEngine;
 
 namespace game
@@ -12,6 +13,15 @@ namespace game
         {
             gameObject.SetActive(true);
             CLevelResult.SaveLevelStats(data.Score, data.Medal);
+        }
+
+        /// <summary>
+        /// Button: leaves the minigame as a level's result panel does.
+        /// </summary>
+        [UsedImplicitly]
+        public void Continue()
+        {
+            CLevelResult.LeaveLevel();
         }
     }
 }

@@ -289,6 +289,8 @@ namespace UnityEngine
             StepCoroutines(false);
             foreach (var c in Components.ToArray())
                 if (c._started && Running(c)) Send(c, "LateUpdate");
+            foreach (var c in Components.ToArray())
+                if (c._started && Running(c)) Send(c, "OnGUI");
             StepCoroutines(true);
             ProcessDestroys();
             ProcessSceneLoads();

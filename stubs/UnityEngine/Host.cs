@@ -25,7 +25,7 @@ namespace UnityEngine
             QuitRequested = false;
         }
 
-        // One frame: input, pending Starts, Update, coroutines, LateUpdate, WaitForEndOfFrame, destroys, scene loads.
+        // One frame: input, pending Starts, Update, coroutines, LateUpdate, OnGUI, WaitForEndOfFrame, destroys, scene loads.
         public static void Frame(float deltaTime = 0.02f) => Engine.Frame(deltaTime);
 
         // Frames of deltaTime until seconds of unscaled time have passed.

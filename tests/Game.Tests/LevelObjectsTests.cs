@@ -402,7 +402,9 @@ namespace Game.Tests
             Click(l.House.gameObject);
             Assert.Same(lack, sign.sprite);
             Assert.Equal(new[] { true, false }, on);
+            // The upgrade's 3 wood and 1 food can be paid: the sign turns as the house moves on to it.
             Until(() => l.House.CurrentStateData.StateName == "upgrade");
+            Assert.Same(enough, sign.sprite);
             Click(l.House.gameObject);
 
             // With all states done the sign goes.

@@ -24,7 +24,7 @@ namespace Game.Tests
             public TournamentControoller Controller;
             public Transform Canvas;
             public CDialog Dialog;
-            public Button DialogNext;
+            public Button DialogNext, Continue;
             public string Text(string path) => Canvas.Find(path).GetComponent<Text>().text;
         }
 
@@ -132,7 +132,9 @@ namespace Game.Tests
                 Path(t.Canvas, "End/panel_background/panel_body/message/" + text, typeof(Text));
             foreach (var text in new[] { "Winer", "WinCountContainer/WinCount", "Losers", "TotalPoints" })
                 Path(t.Canvas, "Final/panel_background/panel_body/Final/" + text, typeof(Text));
-            t.Canvas.Find("Final").gameObject.AddComponent<MinigameResult>();
+            var result = t.Canvas.Find("Final").gameObject.AddComponent<MinigameResult>();
+            t.Continue = Path(t.Canvas, "Final/panel_background/panel_body/Continue", typeof(Button)).GetComponent<Button>();
+            t.Continue.onClick.AddListener(result.Continue);
             foreach (var panel in new[] { "Center", "Hint", "Counter", "Start", "End", "Final" })
                 t.Canvas.Find(panel).gameObject.SetActive(false);
 
@@ -204,6 +206,10 @@ namespace Game.Tests
             button.MedalToSprite = new LvlMedalToBtnSprite { { 0, open }, { 1, done } };
             button.Init();
             Assert.Same(done, button.GetComponent<Image>().sprite);
+            // Its Continue leaves for the map, through the loading scene.
+            Click(t.Continue.gameObject);
+            Host.Frame();
+            Assert.Equal(("LoadingScene", "MapScene"), (SceneManager.GetActiveScene().name, GameController.Instance.GetSceneManager().NextScene));
         }
 
         [Fact]
@@ -268,6 +274,7 @@ namespace Game.Tests
                 }
                 var result = Child("Result", root.transform);
                 game.ResultPanel = result.AddComponent<MinigameResult>();
+                Child("Continue", result.transform, typeof(Button)).GetComponent<Button>().onClick.AddListener(game.ResultPanel.Continue);
                 result.SetActive(false);
                 root.SetActive(true);
             });
@@ -297,6 +304,12 @@ namespace Game.Tests
             }
             Assert.True(game.ResultPanel.gameObject.activeSelf);
             Assert.Equal(1, GameController.Instance.Profile.GetLevelStats(9).Medal);
+            // Its Continue leaves for the cartoon the map set for after this level.
+            var scenes = GameController.Instance.GetSceneManager();
+            scenes.AfterLevelCartoonScene = "Cartoon_5";
+            Click(game.ResultPanel.transform.Find("Continue").gameObject);
+            Host.Frame();
+            Assert.Equal(("LoadingScene", "Cartoon_5"), (scenes.GetActiveSceneName(), scenes.NextScene));
         }
     }
 }

@@ -71,6 +71,13 @@ namespace Game.Tests
             Click(l.Tree.gameObject);
             Assert.True(Showing(1) && !Showing(2));
             Assert.Equal("Tutorial1_1", _hints[0].GetComponentInChildren<Text>().text);
+            // The tutorial's canvas draws over the level, and lower while the game is paused.
+            var canvas = _tutorial.GetComponent<Canvas>();
+            Assert.Equal(2, canvas.sortingOrder);
+            Time.timeScale = 0;
+            Host.Frame();
+            Assert.Equal(1, canvas.sortingOrder);
+            Time.timeScale = 1;
             Assert.Equal(l.Tree.transform.position + new Vector3(0, 0, -2), Arrows().Single().transform.position);
 
             while (!l.Tree.CurrentStateData.Transition.InProgress)
