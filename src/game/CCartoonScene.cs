@@ -62,6 +62,9 @@ namespace game
             // Stops the pending frame wait so skipping does not also advance a second time when
             // the old timer fires.
             StopAllCoroutines();
+            // A fade cut short leaves the skipped frame's image at full brightness.
+            CartoonImage.color = Color.white;
+            CartoonImage.sprite = _frames[_currentFrame - 1].Image;
             StartCoroutine(ShowNextFrame());
         }
 

@@ -209,8 +209,11 @@ namespace Game.Tests
             Host.Run(0.2f);
             Assert.Equal("A", image.sprite.name);
             Assert.True(image.color.r < 0.5f);
-            Host.Run(0.4f);
+            // Skipped again mid-fade: frame 3's B at full brightness, which fades to frame 4's A.
+            _cartoon.Skip();
             Assert.Equal(("B", 1f), (image.sprite.name, image.color.r));
+            Host.Run(0.6f);
+            Assert.Equal(("A", 1f), (image.sprite.name, image.color.r));
 
             // After the last frame: the level; the cartoon is now the profile's.
             Host.Run(10f);
@@ -285,7 +288,7 @@ namespace Game.Tests
             Assert.InRange(material.GetColor("_TintColor").a, 0.4f, 1f);
         }
 
-        // A cartoon scene as its file holds it: frames A (with a left bubble), A, then B; bubble prefabs.
+        // A cartoon scene as its file holds it: frames A (with a left bubble), A, B, then A; bubble prefabs.
         private static CCartoonScene BuildCartoon()
         {
             var root = new GameObject("Cartoon");
@@ -302,7 +305,7 @@ namespace Game.Tests
             CartoonFrame Frame(Sprite image, string key) => new CartoonFrame { Image = image, TranslationKey = key, Bubbles = new Vector2ToBubbleTypeDictionary() };
             var first = Frame(a, "Level_1_name");
             first.Bubbles[new Vector2(0.25f, 0.5f)] = CCartoonScene.BubbleType.DEFAULT_LEFT;
-            scene.FramesAssets = new List<CartoonFrames> { Frames(first, Frame(a, "Goals")), Frames(Frame(b, "Level_1_text")) };
+            scene.FramesAssets = new List<CartoonFrames> { Frames(first, Frame(a, "Goals")), Frames(Frame(b, "Level_1_text"), Frame(a, "Goals")) };
             root.SetActive(true);
             return scene;
         }
