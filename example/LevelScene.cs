@@ -120,7 +120,10 @@ namespace Example
             l.Units = Root(l, "Units").AddComponent<CUnitController>();
             Child("waypoint", l.Units.transform);
             var worker = Child("Worker", l.Prefabs, typeof(SphereCollider), typeof(CharacterStateMachine));
-            Child("image", worker.transform, typeof(Animator)).GetComponent<Animator>().SetStateLength("work", 1f);
+            // The worker's animations: its work, and its cheer at the level's end.
+            var animator = Child("image", worker.transform, typeof(Animator)).GetComponent<Animator>();
+            animator.SetStateLength("work", 1f);
+            animator.SetStateLength("happy", 1f);
             l.WorkerPrefab = l.Units.WorkerPrefab = worker.AddComponent<CWorker>();
             l.WorkerPrefab.WorkerType = E_PEOPLE_TYPE.E_WORKER;
 

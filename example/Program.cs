@@ -29,9 +29,7 @@ namespace Example
                 l.Config.StartDialogSprites = new[] { new Sprite { name = "hero" }, new Sprite { name = "wife" } };
                 l.Config.CutsceneDirector = l.Cutscene;
                 l.Cutscene.duration = 10;
-                // The worker cheers when the level is won: when the upgraded house's gold comes home. The result panel
-                // has a Continue button.
-                l.WorkerPrefab.GetComponentInChildren<Animator>(true).SetStateLength("happy", 1f);
+                // The level is won when the upgraded house's gold comes home. The result panel has a Continue button.
                 l.Controller.OnResourceCountChange.AddListener(() =>
                 {
                     if (l.Controller.GetResourceCount(l.Gold) > 0)

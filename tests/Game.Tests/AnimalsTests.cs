@@ -334,7 +334,6 @@ namespace Game.Tests
                 c.WorkerPrefab.WorkerType = E_PEOPLE_TYPE.E_PIG;
                 var animator = c.WorkerPrefab.GetComponentInChildren<Animator>(true);
                 animator.SetStateLength("awake", 1f);
-                animator.SetStateLength("happy", 1f);
                 c.Controller.WorkerTeleportPrefab = Child("Teleport", c.Prefabs, typeof(Animator));
                 zone = Root(c, "TeleportZone").AddComponent<TeleportZone>();
                 Set(zone, "_radarImage", Child("radar", zone.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>());

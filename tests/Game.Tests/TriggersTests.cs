@@ -98,6 +98,8 @@ namespace Game.Tests
             Click(l.House.gameObject);
             Until(() => finished == 1);
             Assert.Equal("upgrade", l.House.CurrentStateData.StateName);
+            // The level's worker cheers.
+            Assert.IsType<HappyAnimationState>(l.Units.GetWorkers().Single().StateMachine.CurrentState);
             Assert.False(tutorial.activeSelf);
             Assert.False(l.Result.gameObject.activeSelf);
             Host.Run(3.1f);
