@@ -42,8 +42,9 @@ namespace game
         }
 
         public void RemoveActiveEnemy(CEnemy enemy) {
-            _activeEnemies.Remove(enemy);
-            CLevelController.Instance.OnEnemyDefeated.Invoke(enemy);
+            // Raised once, when the enemy leaves the active set.
+            if (_activeEnemies.Remove(enemy))
+                CLevelController.Instance.OnEnemyDefeated.Invoke(enemy);
         }
 
         public List<CEnemy> GetEnemiesInAZone(Vector3 center, float radius)

@@ -49,9 +49,11 @@ namespace game
 		/// <summary>
 		/// Only enemies this point spawned go back to the pool; summoned ones and any others are
 		/// destroyed.
+		/// Either way it leaves the level's active enemies.
 		/// </summary>
 		public void PutEnemyBackToPool(CEnemy enemy)
 		{
+			CLevelController.Instance.GetUnitController().RemoveActiveEnemy(enemy);
 			if (_activeEnemies.Contains(enemy))
 			{
 				_activeEnemies.Remove(enemy);

@@ -166,6 +166,8 @@ namespace Game.Tests
             Host.Run(3f);
             Is<EnemyMoveBackState>(enemy);
             Until(() => !enemy.gameObject.activeSelf);
+            // Pooled at home, it is no longer among the active enemies.
+            Assert.DoesNotContain(enemy, Enemies(l));
         }
 
         [Fact]
@@ -237,6 +239,8 @@ namespace Game.Tests
                 spawn.EnemyPrefab.Config.ThreatZoneCollider = null;
                 spawn.EnemyPrefab.transform.Find("image").GetComponent<Animator>().SetStateLength("awake", 2f);
             });
+            var defeated = 0;
+            l.Controller.OnEnemyDefeated.AddListener(e => defeated++);
             StartLevel();
             var enemy = Enemies(l).Single();
             Host.Run(1.5f);
@@ -251,6 +255,8 @@ namespace Game.Tests
             Assert.Equal(4f, enemy.Speed);
             Until(() => !enemy.gameObject.activeSelf);
             Assert.Equal(new Vector2(0, 2), (Vector2)enemy.transform.position);
+            // Its defeat was counted once, when it died.
+            Assert.Equal(1, defeated);
         }
 
         [Fact]
