@@ -161,12 +161,11 @@ public class CBubble : MonoBehaviour
     {
         if (_bubbleInfo?.FollowGameObject != null)
         {
-            _bubbleRectTransform.position = new Vector3(_bubbleInfo.FollowGameObject.transform.position.x,
-                _bubbleInfo.FollowGameObject.transform.position.y, _bubbleRectTransform.position.z);
+            _bubbleInfo.Position = _bubbleInfo.FollowGameObject.transform.position;
         }
 
-        // Runs every frame and overrides the follow position just set, putting the bubble back at
-        // the info's Position.
+        // Runs every frame and puts the bubble at the info's Position, which follows the object
+        // when it has one.
         FlipBubble();
     }
 

@@ -12,7 +12,8 @@ public class ScrollViewSettings : MonoBehaviour
     {
         // Applied once and the component then removes itself, so sensitivity is never multiplied
         // twice.
-        GetComponent<ScrollRect>().scrollSensitivity *= WinMultiplier;
+        var isMac = Application.platform == RuntimePlatform.OSXPlayer || Application.platform == RuntimePlatform.OSXEditor;
+        GetComponent<ScrollRect>().scrollSensitivity *= isMac ? MacMultiplier : WinMultiplier;
         Destroy(this);
     }
 }

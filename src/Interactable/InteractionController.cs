@@ -45,7 +45,7 @@ namespace Interactable
 
                 if (_collider != null)
                     _collider.enabled = !value;
-                else
+                else if (_collider3d != null)
                     _collider3d.enabled = !value;
 
                 // Disabling under the cursor fires the exit event now, since the pointer-exit

@@ -134,7 +134,8 @@ namespace Interactable
 
         private void OnHandleInteraction()
         {
-            var workers = Self.CurrentStateData.RequiredWorkers.Select(rw => rw.WorkerType).ToList();
+            // One click fills one slot, so one worker of the slots' type is sent.
+            var workers = Self.CurrentStateData.RequiredWorkers.Select(rw => rw.WorkerType).Take(1).ToList();
 
             Self.GetGameWorkersInterface().AddWorkerTarget(Self, workers);
             // Assumes a free slot exists, as IsInteractionAllowed checked; without one, Find

@@ -127,12 +127,13 @@ namespace game
             //Wait 1 frame 
             yield return null;
 
+            Texture2D screenshotTexture = null;
             try
             {
                 string screenshotName = "NewYankee_Screenshot" + DateTime.Now.ToString("__dd_MM_yy__hh_mm_ss") + ".png";
                 string savePath = Path.Combine(GameController.Instance.ImagesSavePath, screenshotName);
 
-                Texture2D screenshotTexture = ScreenCapture.CaptureScreenshotAsTexture();
+                screenshotTexture = ScreenCapture.CaptureScreenshotAsTexture();
                 // An existing file with the same name is left alone, but the saved message is
                 // still shown.
                 if (!File.Exists(savePath))
@@ -148,10 +149,14 @@ namespace game
             catch (Exception e)
             {
                 Debug.LogError(e);
+                if (screenshotTexture != null)
+                {
+                    Destroy(screenshotTexture);
+                }
 
                 string saveInfo = GameController.Instance.GetTextReplaceController().GetTextByKey("ErrorScreenshotMessage");
-                // This message coroutine is not stored, so a later screenshot cannot stop it.
-                StartCoroutine(MessageCoroutine(saveInfo));
+                // Stored as well, so a later screenshot stops it.
+                _messageCoroutine = StartCoroutine(MessageCoroutine(saveInfo));
             }
 
             // The buttons and bar come back one frame later, while the text message stays on its

@@ -72,10 +72,10 @@ namespace game
                 return;
             }
 
-            // Invoked before Close, so the handler can reopen the panel for the next pending
-            // bonus.
-            OnSelectionConfirmed.Invoke(_selectedItem);
+            // Closed before the handler is invoked, so the handler can reopen the panel for the
+            // next pending bonus.
             Close();
+            OnSelectionConfirmed.Invoke(_selectedItem);
         }
     }
 }

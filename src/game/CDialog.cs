@@ -110,7 +110,7 @@ namespace game
             _currentString++;
             // Keys are the base key plus a 1-based index, e.g. "intro" gives "intro1", "intro2".
             string textKey = _stringsKey + _currentString;
-            string text = _textReplaceController.GetTextByKey(textKey);
+            string text = TextCuter(_textReplaceController.GetTextByKey(textKey));
             (_isRightActive ? _textRight : _textLeft).text = text;
             if(_currentString <= _charactersSprites.Length)
                 (_isRightActive ? _persRight : _persLeft).sprite = _charactersSprites[_currentString-1];

@@ -62,7 +62,8 @@ namespace game
         public void DealDamage(float damage)
         {
             CurrentHp -= damage;
-            HpBar?.gameObject.SetActive(true);
+            // A dying enemy keeps its bar hidden.
+            HpBar?.gameObject.SetActive(StateMachine.CurrentState.Type != typeof(EnemyDieState));
 
             // The state check stops repeated hits on a dying enemy from restarting the die state.
             if (CurrentHp <= 0 && StateMachine.CurrentState.Type != typeof(EnemyDieState))

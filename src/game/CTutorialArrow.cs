@@ -16,6 +16,7 @@ namespace game
         void SetTransform()
         {
             transform.localScale = Vector3.one;       
+            transform.localRotation = Quaternion.identity;
             // Moves the arrow 2 units toward the camera on z so it draws in front of the target.
             transform.position = _objectToPoint.transform.position + new Vector3(0, 0, -2);
             // Flips the arrow near the top or right edge of the view; the limits are 4.5 for y and
@@ -28,7 +29,8 @@ namespace game
 
         private void Update()
         {
-            // Follows the target every frame; scale is reset first so the flip does not stick.
+            // Follows the target every frame; scale and rotation are reset first so the flip does
+            // not stick.
             SetTransform();
         }
 

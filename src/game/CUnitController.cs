@@ -162,10 +162,10 @@ namespace game
                 target.RequiredWorkerTypes
                     .ForEach(type =>
                     {
-                        // Chosen per type, but the same free worker can be picked for two entries
-                        // of one type, since AddTarget happens only after the loop.
+                        // Chosen per type; a worker already picked for this target is passed over,
+                        // since AddTarget happens only after the loop.
                         var targetPoint = target.Type==WorkerTarget.TargetType.OBJECT ? target.TargetObject.PlacePos : target.TargetEnemy.CurrentRoadPoint;
-                        var worker = GetFreeHero(type, targetPoint);
+                        var worker = GetFreeHero(type, targetPoint, workersList);
                         if (worker!=null) workersList.Add(worker);
                     });
                 if (workersList.Count == target.RequiredWorkerTypes.Count)
@@ -186,9 +186,9 @@ namespace game
         /// With zero or one candidate no search is run; otherwise the candidate with the fewest
         /// hops to the target wins.
         /// </summary>
-        private CWorker GetFreeHero(E_PEOPLE_TYPE type, Point targetPoint){
+        private CWorker GetFreeHero(E_PEOPLE_TYPE type, Point targetPoint, List<CWorker> picked){
             var list = _workers
-                .FindAll(worker => worker.IsFree() && CommonIncludes.IsPeopleTypesEqual(type, worker.WorkerType));
+                .FindAll(worker => worker.IsFree() && !picked.Contains(worker) && CommonIncludes.IsPeopleTypesEqual(type, worker.WorkerType));
             if (list.Count < 2) return list.ElementAtOrDefault(0);
             
             // Sets Weight to the hop count from targetPoint, or -1 where unreachable, so workers
@@ -210,13 +210,13 @@ namespace game
         public void CreateInitialWorkers()
         {
             var workersCount = _levelController.GetLevelConfig().InitialWorkersCount;
-            // Takes count points sorted by hop distance; throws if fewer reachable points than
-            // workers exist.
+            // Takes count points sorted by hop distance; with fewer reachable points than workers,
+            // the points are taken again from the first.
             var points = _waypoints.GetClosestFreePointsTo(DoorPoint, workersCount);
             while (workersCount > 0) {
                 workersCount--;
                 var newWorker = Instantiate(WorkerPrefab);
-                newWorker.SetCurrentPosition(points[workersCount].Position);
+                newWorker.SetCurrentPosition(points[workersCount % points.Count].Position);
             }
         }
 

@@ -26,10 +26,11 @@ namespace game{
 
         public List<Point> GetClosestFreePointsTo(Point point, int count) {
             MarkAllReachablePointFrom(point);
-            // Excludes the start point (0) and unreachable points (-1).
+            // Excludes the start point (0) and unreachable points (-1); fewer than count when fewer
+            // are reachable.
             var list = Points.FindAll(p => p.Weight>0);
             list.Sort(new PointComparer());
-            return list.GetRange(0, count);
+            return list.GetRange(0, Mathf.Min(count, list.Count));
         }
 
         public List<Point> GetPath(Vector3 startOffset, Point to){
@@ -181,7 +182,8 @@ namespace game{
 
         /// <summary>
         /// Weighted search from `from` where each step costs 1 plus 1000 per unit of danger, e.g.
-        /// danger 2 costs 2001, so danger is avoided unless there is no other way. It stops as soon
+        /// danger 2 costs 2001, so danger is avoided unless there is no other way; a negative danger
+        /// costs as none. It stops as soon
         /// as `to` is relaxed, which can be before its best cost is final.
         /// </summary>
         private void ReadWay(Point from, Point to) {
@@ -193,7 +195,7 @@ namespace game{
                 var node = list[0];
                 list.RemoveAt(0);
                 foreach (var n in node.Neighbours){
-                    var num = n.Danger*1000 + 1;
+                    var num = Mathf.Max(n.Danger, 0)*1000 + 1;
                     if (n.Weight > node.Weight + num){
                         n.Weight = node.Weight + num;
                         n.SearchParent = node;
@@ -209,8 +211,8 @@ namespace game{
         /// and it may already be queued.
         /// </summary>
         private void AddToList(List<Point> l, Point item){
-            var num = l.BinarySearch(item, new PointComparer());
             l.Remove(item);
+            var num = l.BinarySearch(item, new PointComparer());
             if (num < 0) 
                 l.Insert(~num, item);
             else

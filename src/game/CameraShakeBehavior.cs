@@ -10,13 +10,16 @@ namespace game {
         private Vector3 _originalPos;
 
         /// <summary>
-        /// The start position is captured on every call, so calling again during a shake captures
-        /// an offset position as the rest point.
+        /// The start position is captured when no shake runs; calling again during a shake restarts
+        /// it around the same rest point.
         /// </summary>
         public void Shake(float time)
         {
-            _originalPos = transform.localPosition;
-            StartCoroutine(CameraShake(time));
+            if (_cameraShakeCoroutine != null)
+                StopCoroutine(_cameraShakeCoroutine);
+            else
+                _originalPos = transform.localPosition;
+            _cameraShakeCoroutine = StartCoroutine(CameraShake(time));
         }
         
         private IEnumerator CameraShake(float time)
@@ -27,13 +30,13 @@ namespace game {
 
                 var newX = Random.Range(-1f, 1f) * Magnitude;
                 var newY = Random.Range(-1f, 1f) * Magnitude;
-                // The offset replaces x and y outright instead of adding to the original position,
-                // so the shake centres on local (0,0).
-                transform.localPosition = new Vector3(newX, newY, _originalPos.z);
+                // The offset is added to the original position, so the shake centres on it.
+                transform.localPosition = new Vector3(_originalPos.x + newX, _originalPos.y + newY, _originalPos.z);
                 yield return null;
             }
             
             transform.localPosition = _originalPos;
+            _cameraShakeCoroutine = null;
         }
     }
 }

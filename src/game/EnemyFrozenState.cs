@@ -39,9 +39,8 @@ namespace game
             // reaches 1.
             var maxTime = 3f;
             var passedTime = 0f;
-            // Reads the enemy's own animator, which OnStateEnter disabled and only OnStateExit
-            // enables again.
-            while (_enemy.Animator.GetCurrentAnimatorStateInfo(0).normalizedTime < 1f && passedTime <= maxTime)
+            // Reads the ice block's animator, which plays the hide animation.
+            while (iceblock.GetComponentInChildren<Animator>().GetCurrentAnimatorStateInfo(0).normalizedTime < 1f && passedTime <= maxTime)
             {
                 passedTime += Time.deltaTime;
                 yield return null;

@@ -10,20 +10,23 @@ namespace game
     public class EnemyMoveBackState : BaseState
     {
         private readonly CEnemy _enemy;
+        private readonly bool _isDefeated;
         
         public override Type Type => typeof(EnemyMoveBackState);
 
         public EnemyMoveBackState(CEnemy enemy)
         {
             _enemy = enemy;
+            // Made while the machine is still in the state it leaves.
+            _isDefeated = enemy.StateMachine.CurrentState?.Type == typeof(EnemyDieState);
         }
 
         public override IEnumerator Tick()
         {
             yield return _enemy.MoveToPoint(_enemy.SpawnPoint.RoadPoint, false);
-            // OnDefeated is also invoked here, so an enemy reaching this state through
-            // EnemyDieState raises it twice.
-            _enemy.OnDefeated.Invoke(_enemy);
+            // An enemy reaching this state through EnemyDieState has raised OnDefeated there.
+            if (!_isDefeated)
+                _enemy.OnDefeated.Invoke(_enemy);
             _enemy.SpawnPoint.PutEnemyBackToPool(_enemy);
         }
 

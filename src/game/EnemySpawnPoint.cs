@@ -228,7 +228,8 @@ namespace game
 			if (this.SpawnAnimator != null)
 			{
 				// With an animator the enemy spawns when its animation callback fires, and the
-				// listener is removed once the clip ends.
+				// listener is removed once the clip ends, or here when a stopped job left it.
+				SpawnAnimator.GetComponent<AnimationCallback>().CallbackEvent.RemoveListener(SpawnEnemy);
 				SpawnAnimator.GetComponent<AnimationCallback>().CallbackEvent.AddListener(SpawnEnemy);
 				this.SpawnAnimator.Play("Spawn");
 				// Waits a frame so the state info refers to the Spawn clip just started.

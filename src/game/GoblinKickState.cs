@@ -26,6 +26,9 @@ namespace game
 
             _goblin.SetDirection(_worker.transform.position, false);
             _goblin.Animator.Play("kick");
+            // Wait one frame so the state info reflects "kick" rather than the state playing
+            // before Play.
+            yield return null;
             
             // The capture happens at 40% of the kick animation, where the hit lands.
             while (_goblin.Animator.GetCurrentAnimatorStateInfo(0).normalizedTime < 0.4f)

@@ -24,8 +24,9 @@ namespace game
         {
             var nearPoint = CWaypoints.Instance.GetNearPoint(_config.TargetSpawnPosition.position);
             yield return _doe.MoveToPoint(nearPoint, true);
-            // The index moves on only after arrival, so the next main state reads the next config.
-            _doe.CurrentPointIndex++;
+            // The index moves on only after arrival, so the next main state reads the next config;
+            // after the last one it starts again from the first.
+            _doe.CurrentPointIndex = (_doe.CurrentPointIndex + 1) % _doe.PointsConfig.Count;
             _doe.StateMachine.SetState(new KireneanDoeMainState(_doe));
         }
 

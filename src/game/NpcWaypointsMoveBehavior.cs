@@ -66,9 +66,10 @@ namespace game
                     {
                         // Ping-pong turns at index 0. With 3 points: 0,1,2, then index 3 becomes 2
                         // and reverses, giving 1,0,1,2 and so on.
-                        if (_currentMoveIndex == 0)
+                        if (_currentMoveIndex <= 0)
                         {
                             _inverseMoveDirection = !_inverseMoveDirection;
+                            _currentMoveIndex = 0;
                         }
                 
                         // Going past the end steps back to the last point, so the last point is

@@ -47,8 +47,9 @@ namespace game {
 
 		public void Open() {
 			// A child can open only while its parent is the current panel, so a panel that is
-			// covered cannot spawn a second branch.
-			if (_parent != null && !_parent.IsCurrent) {
+			// covered cannot spawn a second branch. A panel already open opens again, as its
+			// child's Close does.
+			if (_parent != null && !_parent.IsCurrent && !gameObject.activeSelf) {
 				return;
 			}
 
@@ -56,9 +57,9 @@ namespace game {
 				_parent.IsChildActive = true;
 			}
 
-			if (PauseTimeWhileOpened) {
+			if (PauseTimeWhileOpened && !gameObject.activeSelf) {
 				// The previous scale is stored so that closing restores it, rather than forcing it
-				// back to 1.
+				// back to 1; a panel already open keeps the one it stored.
 				_lastTimeScale = Time.timeScale;
 				Time.timeScale = 0;
 			}

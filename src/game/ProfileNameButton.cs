@@ -28,6 +28,11 @@ namespace game {
 			}
 		}
 
+		private void OnDestroy() {
+			// The profile manager outlives the menu scene.
+			_profileManager.OnUserProfileChanged.RemoveListener(OnUserProfileChanged);
+		}
+
 		private void OnUserProfileChanged() {
 			_text.text = _textReplaceController.GetTextWithParameter(
 				"MainMenu_WelcomeTxt",

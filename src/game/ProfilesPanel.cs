@@ -169,8 +169,9 @@ namespace game {
 				GameModePanel.Open();
 			} else {
 				// The panel is closed first so that reloading reopens nothing stale before the
-				// error message is shown.
-				_self.Close();
+				// error message is shown; without a loaded profile it stays open to pick or create one.
+				if (_profileManager.IsProfileLoaded)
+					_self.Close();
 				ReloadPanelData();
 				ActivateMessagePanel("ErrorProfileCreation");
 			}

@@ -13,7 +13,7 @@ namespace game
         /// </summary>
         public void ShowManually(float timeToShow)
         {
-            if (gameObject.activeSelf)
+            if (gameObject.activeInHierarchy)
                 StartCoroutine(ShowBubbleCoroutine(timeToShow));
         }
 

@@ -59,9 +59,13 @@ namespace game
                 return sb.ToString();
             }
             sb.AppendLine(controller.GetTextByKey("Manual_advice"));
-            // When any guide string exists, at least two are expected: advice, then hint.
+            // The first guide string is the advice, the second the hint.
             sb.AppendLine(list[0]);
             sb.AppendLine();
+            if (list.Count < 2)
+            {
+                return sb.ToString();
+            }
             sb.AppendLine(controller.GetTextByKey("Manual_hint"));
             sb.AppendLine(list[1]);
             sb.AppendLine();

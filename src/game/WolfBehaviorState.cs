@@ -14,6 +14,7 @@ namespace game
         private readonly Wolf _wolf;
         private CWorker _target;
         private int _patrolIndex;
+        private bool _hasSummoned;
 
         public override Type Type => typeof(WolfBehaviorState);
 
@@ -62,8 +63,9 @@ namespace game
             _wolf.ReleaseWorkerTarget(_target);
 
             // Wolves that were themselves summoned never summon.
-            if (_wolf.SummonPrefab != null && !_wolf.IsSummoned)
+            if (_wolf.SummonPrefab != null && !_wolf.IsSummoned && !_hasSummoned)
             {
+                _hasSummoned = true;
                 yield return Summon();
             }
         }

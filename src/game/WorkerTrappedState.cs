@@ -1,6 +1,7 @@
 using System.Collections;
 using Interactable;
 using UnityEngine;
+using UnityEngine.Events;
 
 namespace game
 {
@@ -14,6 +15,7 @@ namespace game
 
         private readonly CWorker _worker;
         private readonly InteractableObject _trapInteractable;
+        private UnityAction _onTrapFinished;
         
         public override System.Type Type => typeof(WorkerTrappedState);
 
@@ -28,10 +30,12 @@ namespace game
             // The listener is attached a frame after entry.
             yield return null;
 
-            _trapInteractable.StatesApi.OnAllStatesFinished.AddListener(() => {
+            // Kept so that leaving the state removes it from the trap.
+            _onTrapFinished = () => {
                 _worker.StateMachine.SetState(new AwakeAnimationState(_worker));
                 return;
-            });
+            };
+            _trapInteractable.StatesApi.OnAllStatesFinished.AddListener(_onTrapFinished);
             
             // Keeps the state alive; exit comes only from the trap listener or an outside state
             // change.
@@ -56,6 +60,7 @@ namespace game
         public override void OnStateExit()
         {
             _worker.Collider.enabled = true;
+            _trapInteractable.StatesApi.OnAllStatesFinished.RemoveListener(_onTrapFinished);
             CLevelController.Instance.GetUnitController().RegisterWorker(_worker);
         }
     }

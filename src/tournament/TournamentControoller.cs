@@ -356,7 +356,7 @@ namespace tournament
         private void ShowGameResults()
         {
             this.knightLeft.transform.parent.gameObject.SetActive(false);
-            this.knightRight.transform.gameObject.SetActive(false);
+            this.knightRight.transform.parent.gameObject.SetActive(false);
             // Окончание стадии. Вывод результатов 
 
             bool playerWins = this.winCount > this.fightCount / 2;
@@ -547,6 +547,7 @@ namespace tournament
             // Every per-round value is reset here. TournamentSequence calls this at the start of
             // each round.
             this.AccelerationTime = 3;
+            this.ZeroOffset = new Vector2(0, 10);
 
             this.leftCurentDistance = this.StartDistance;
             this.rightCurentDistance = this.StartDistance;
@@ -819,6 +820,8 @@ namespace tournament
             // Stops the round chain before forcing three wins. totalPoints keeps whatever was
             // scored so far.
             StopAllCoroutines();
+            // The aiming slow motion may have been cut short.
+            Time.timeScale = 1;
             winCount = 3;
             this.wins = new bool[] { true, true, true };
             ShowGameResults();

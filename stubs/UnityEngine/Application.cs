@@ -14,6 +14,9 @@ namespace UnityEngine
             }
         }
 
+        // The platform the player runs on, as the host gives it.
+        public static RuntimePlatform platform => Host.Platform;
+
         // Data files shipped beside the program.
         public static string streamingAssetsPath => System.IO.Path.Combine(System.AppContext.BaseDirectory, "StreamingAssets");
 

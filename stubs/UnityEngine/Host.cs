@@ -10,6 +10,12 @@ namespace UnityEngine
         // Application.persistentDataPath and the folder of PlayerPrefs.
         public static string DataPath { get; set; } = Path.Combine(Path.GetTempPath(), "UnityStandIn");
 
+        // Application.platform: the machine's own unless the host sets another.
+        public static RuntimePlatform Platform { get; set; } = MachinePlatform();
+
+        private static RuntimePlatform MachinePlatform()
+            => OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : RuntimePlatform.LinuxPlayer;
+
         // Set by Application.Quit.
         public static bool QuitRequested { get; internal set; }
 
@@ -23,6 +29,7 @@ namespace UnityEngine
             Screen.SetResolution(1920, 1080, true);
             Random.InitState(0);
             QuitRequested = false;
+            Platform = MachinePlatform();
         }
 
         // One frame: input, pending Starts, Update, coroutines, LateUpdate, OnGUI, WaitForEndOfFrame, destroys, scene loads.

@@ -90,8 +90,10 @@ namespace Game.Tests
             camera.Shake(0.5f);
             Host.Run(0.2f);
             var p = camera.transform.localPosition;
-            Assert.True(p != new Vector3(1, 2, -10) && Mathf.Abs(p.x) <= 0.5f && Mathf.Abs(p.y) <= 0.5f && p.z == -10f);
-            Host.Run(0.4f);
+            Assert.True(p != new Vector3(1, 2, -10) && Mathf.Abs(p.x - 1) <= 0.5f && Mathf.Abs(p.y - 2) <= 0.5f && p.z == -10f);
+            // Shaken again before the end, it still comes to rest where it was.
+            camera.Shake(0.5f);
+            Host.Run(0.6f);
             Assert.True(camera.transform.localPosition == new Vector3(1, 2, -10));
         }
 
