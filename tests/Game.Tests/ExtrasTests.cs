@@ -420,6 +420,16 @@ namespace Game.Tests
             item.LevelNumber = 2;
             item.LevelObjectives = new ObjectivesDictionary();
             Assert.Equal(string.Join(nl, "Level_2_name", "", "", ""), item.GetWalkthroughText());
+
+            // Texts with one guide string for the level give its advice only.
+            var texts = _game.GetTextReplaceController();
+            var flags = BindingFlags.Instance | BindingFlags.NonPublic;
+            ((Dictionary<string, string>)typeof(TextReplaceController).GetField("_texts", flags).GetValue(texts))["guide_2_advice"] = "Mind the wolves.";
+            ((List<string>)typeof(TextReplaceController).GetField("_keys", flags).GetValue(texts)).Add("guide_2_advice");
+            item = ScriptableObject.CreateInstance<WalkthroughItem>();
+            item.LevelNumber = 2;
+            item.LevelObjectives = new ObjectivesDictionary();
+            Assert.Equal(string.Join(nl, "Level_2_name", "", "", "Advice:", "Mind the wolves.", "", ""), item.GetWalkthroughText());
         }
 
         [Fact]

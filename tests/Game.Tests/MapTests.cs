@@ -93,6 +93,11 @@ namespace Game.Tests
             // The map's scroll speed is raised once; the scroll panel names a level; the animated rak and cloud move.
             Assert.Equal(25f, map.Scroll.scrollSensitivity);
             Assert.Null(map.Scroll.GetComponent<ScrollViewSettings>());
+            // On a Mac it takes the Mac factor.
+            Host.Platform = RuntimePlatform.OSXPlayer;
+            var macScroll = new GameObject("MacScroll", typeof(RectTransform), typeof(ScrollRect), typeof(ScrollViewSettings)).GetComponent<ScrollRect>();
+            Host.Frame();
+            Assert.Equal(1f, macScroll.scrollSensitivity);
             var panel = map.Controller.GetComponentInChildren<ScrollPanelMap>(true);
             panel.SetText("Level_1");
             Assert.Equal("Gather food and wood, and build a house before the time runs out.", panel.transform.Find("Text").GetComponent<Text>().text);
