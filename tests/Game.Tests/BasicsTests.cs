@@ -70,8 +70,9 @@ namespace Game.Tests
 			var child = NewPanel("Child", root);
 			var grand = NewPanel("Grand", child);
 			var other = NewPanel("Other", root); // parents first: their Updates run first
-			int refreshed = 0;
+			int refreshed = 0, childRefreshed = 0;
 			root.OnPanelOpened.AddListener(() => refreshed++);
+			child.OnPanelOpened.AddListener(() => childRefreshed++);
 			Host.Frame();
 			child.Open();
 			Assert.True(child.IsCurrent && root.IsChildActive && !root.IsCurrent);
@@ -83,6 +84,7 @@ namespace Game.Tests
 			Assert.Equal((true, false, 0f), (grand.IsCurrent, child.IsCurrent, Time.timeScale));
 			Escape();
 			Assert.Equal((false, true, true, 0.5f), (grand.gameObject.activeSelf, child.IsCurrent, root.IsChildActive, Time.timeScale));
+			Assert.True(childRefreshed == 2 && Panel.SomePanelOpened); // the covered child opens again
 			Escape();
 			Assert.Equal((false, true, 1), (child.gameObject.activeSelf, root.IsCurrent, refreshed));
 			Escape(); // a root never closes
@@ -101,6 +103,12 @@ namespace Game.Tests
 			Assert.True(menu.IsCurrent);
 			Escape();
 			Assert.False(menu.gameObject.activeSelf);
+			var late = NewPanel("Late", NewPanel("Root2", null));
+			With(Go("OnEsc").AddComponent<PanelOnEsc>(), "_panel", late); // updates after its panel
+			Escape();
+			Assert.True(late.IsCurrent);
+			Escape();
+			Assert.False(late.gameObject.activeSelf);
 		}
 
 		[Fact]
@@ -167,6 +175,7 @@ namespace Game.Tests
 			Assert.False(a.GetComponent<Collider2D>().enabled);
 			a.InteractionLock = true;
 			a.IsInteractionDisabled = false;
+			Assert.Null(Record.Exception(() => bare.IsInteractionDisabled = true)); // no collider to switch
 			Release(0);
 			foreach (var x in new[] { a, bare, late })
 			{

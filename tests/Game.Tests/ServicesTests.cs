@@ -201,6 +201,11 @@ namespace Game.Tests
             gc.GetProfileManager().CreateProfile("Bert");
             var menu = BuildMenu();
             Assert.Equal("Welcome, Bert!", menu.Welcome.text);
+            // The menu scene unloads and loads again; the profile manager lives on.
+            var oldWelcome = menu.Welcome;
+            UnityEngine.Object.Destroy(menu.Root.gameObject);
+            Host.Frame();
+            menu = BuildMenu();
 
             menu.Profiles.Open();
             Host.Click(menu.Slots[0].gameObject);
@@ -208,6 +213,7 @@ namespace Game.Tests
 
             Assert.Equal("Anna", gc.GetProfileManager().CurrentProfileName);
             Assert.Equal("Welcome, Anna!", menu.Welcome.text);
+            Assert.Equal("Welcome, Bert!", oldWelcome.text);
             Assert.False(menu.Profiles.gameObject.activeSelf);
 
             gc = RestartGame();
@@ -253,6 +259,15 @@ namespace Game.Tests
             Assert.Equal("These profiles are damaged and have been removed: Bert", menu.MessageText.text);
             Assert.Equal(new[] { "Anna" }, pm.CommonGameData.ProfileNames);
             Assert.False(File.Exists(ProfileFile("Bert")));
+
+            // Without a loaded profile a failed creation keeps the panel open to pick or create one.
+            menu.Message.Close();
+            Directory.CreateDirectory(ProfileFile("Dora"));
+            Host.Click(menu.CreateButton.gameObject);
+            menu.Input.SendText("Dora");
+            Host.Click(menu.Ok.gameObject);
+            Assert.True(menu.Profiles.gameObject.activeSelf && menu.Message.gameObject.activeSelf);
+            Assert.Equal("The profile could not be created.", menu.MessageText.text);
         }
 
         [Fact]
