@@ -268,7 +268,7 @@ namespace Game.Tests
                 field = AddObject(c, "Field", "field", new Vector3(2, 6), State("grow", 1f, Res(), Res(), W), State("blocked", 1f, Res(), Res(), W));
                 var obj = Root(c, "Doe", typeof(Collider2D), typeof(InteractionController), typeof(StateController), typeof(InteractableObject), typeof(KirenianDoeWorkerController));
                 obj.transform.position = new Vector3(6, 6);
-                obj.GetComponent<StateController>().States.AddRange(new[] { State("chase", 0.5f, Res(), Res(), W), State("catch", 0.5f, Res(), Res(), W) });
+                obj.GetComponent<StateController>().States.AddRange(new[] { State("chase", 0.5f, Res(), Res(), W), State("chase", 0.5f, Res(), Res(), W), State("catch", 0.5f, Res(), Res(), W) });
                 doe = Character<KireneanDoe>(obj);
                 doe.ThreatZoneCollider = doe.GetComponent<SphereCollider>();
                 var point = new KireneanDoePointConfig { TargetField = field, TargetSpawnPosition = Root(c, "spawn").transform, TargetWaitPosition = Root(c, "wait").transform };
@@ -290,6 +290,13 @@ namespace Game.Tests
             Until(() => StateOf(doe) == typeof(KireneanDoeMainState));
             Assert.Equal(new Vector3(6, 4), (Vector3)(Vector2)doe.transform.position);
             Assert.Equal(1, doe.CurrentPointIndex);
+
+            // Chased back from its last point, it starts again at the first.
+            Until(Eating);
+            Click(doe.gameObject);
+            Until(() => StateOf(doe) == typeof(KireneanDoeMoveBackState));
+            Until(() => StateOf(doe) == typeof(KireneanDoeMainState));
+            Assert.Equal(0, doe.CurrentPointIndex);
 
             Until(Eating);
             Click(doe.gameObject);

@@ -133,6 +133,12 @@ namespace Game.Tests
             Until(() => Enemies(l).Count == 3);
             Assert.All(Enemies(l).Where(e => e != wolf), e => Assert.True(e.IsSummoned));
             Assert.Equal(progress, l.Tree.CurrentStateData.Transition.Progress);
+            // Its second hunt summons no more.
+            Click(l.Tree.gameObject);
+            Wait<WorkingState>(worker);
+            Wait<ScaredState>(worker);
+            Host.Run(5f);
+            Assert.Equal(3, Enemies(l).Count);
         }
 
         [Fact]

@@ -157,17 +157,26 @@ namespace Game.Tests
                 w.WeatherTimebar = w.GetComponent<Image>();
                 spawn = Spawner(c, Enemy<CEnemy>(c, WOLF), Top, Top, Fork);
                 spawn.TargetWeather = WeatherController.WeatherTypes.NIGHT;
+                // Its spawn animation outlasts the night; the enemy comes at the animation's callback.
+                spawn.SpawnAnimator = Child("anim", spawn.transform, typeof(Animator), typeof(AnimationCallback)).GetComponent<Animator>();
+                spawn.SpawnAnimator.SetStateLength("Spawn", 10f);
             });
+            var callback = spawn.SpawnAnimator.GetComponent<AnimationCallback>();
             StartLevel();
             Host.Run(0.9f);
             Assert.Empty(Enemies(l));
             Host.Run(0.2f);
+            callback.Callback();
             var enemy = Enemies(l).Single();
             Host.Run(3f);
             Is<EnemyMoveBackState>(enemy);
             Until(() => !enemy.gameObject.activeSelf);
             // Pooled at home, it is no longer among the active enemies.
             Assert.DoesNotContain(enemy, Enemies(l));
+            // Stopped by day during its animation, the job starts again by night: one callback, one enemy.
+            Until(() => l.Controller.WeatherController.ActiveWeather == WeatherController.WeatherTypes.NIGHT);
+            callback.Callback();
+            Assert.Single(Enemies(l));
         }
 
         [Fact]
@@ -243,6 +252,8 @@ namespace Game.Tests
             l.Controller.OnEnemyDefeated.AddListener(e => defeated++);
             StartLevel();
             var enemy = Enemies(l).Single();
+            var ownDefeats = 0;
+            enemy.OnDefeated.AddListener(e => ownDefeats++);
             Host.Run(1.5f);
             Is<EnemySpawnState>(enemy);
             Host.Run(1f);
@@ -255,8 +266,9 @@ namespace Game.Tests
             Assert.Equal(4f, enemy.Speed);
             Until(() => !enemy.gameObject.activeSelf);
             Assert.Equal(new Vector2(0, 2), (Vector2)enemy.transform.position);
-            // Its defeat was counted once, when it died.
+            // Its defeat was counted once, when it died, and raised once by the enemy itself.
             Assert.Equal(1, defeated);
+            Assert.Equal(1, ownDefeats);
         }
 
         [Fact]
