@@ -40,6 +40,13 @@ namespace Game.Tests
             Assert.True(points[1].IsDangerous);
             Assert.Equal(new[] { points[0], points[5], points[6], points[2] }, waypoints.GetPath(points[0], points[2]));
             Assert.Null(waypoints.GetRoadDangerousPoint(points[0], points[2]));
+
+            // Negative danger on the long way (5 and 6) costs as none: the way through it to the house is found.
+            var flowers = AddObject(l, "Flowers", "flowers", new Vector3(0, 2), State("bloom", 1f, Res(), Res()));
+            flowers.DangerWeight = -1;
+            points[6].AddObject(flowers);
+            Assert.Equal(new[] { points[0], points[5], points[6], points[2], points[4] },
+                waypoints.GetPath(points[0], points[4]));
         }
     }
 }

@@ -98,6 +98,13 @@ namespace Game.Tests
             Host.PointerEnter(l.Tree.gameObject);
             Host.Frame();
             Assert.Equal(new Vector3(4, 2, -25), l.Bubble.transform.position);
+
+            // A bubble that follows an object moves with it.
+            var walker = new GameObject("walker");
+            l.Bubble.ShowBubble(new BubbleInfo("walker", new Vector2(4, 2)) { FollowGameObject = walker });
+            walker.transform.position = new Vector3(2, 0);
+            Host.Frame();
+            Assert.Equal(new Vector3(2, 0, -25), l.Bubble.transform.position);
         }
 
         // A new road point joined to point `from`, for another object.

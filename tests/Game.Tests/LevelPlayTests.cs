@@ -33,6 +33,10 @@ namespace Game.Tests
             var l = Build(c =>
             {
                 c.Config.start_resorce.AddResource(c.Wood, 9);
+                // Two workers, and the upgrade needs both.
+                c.Config.InitialWorkersCount = 2;
+                var w = E_PEOPLE_TYPE.E_WORKER;
+                c.House.GetComponent<StateController>().States[1] = State("upgrade", 3f, Res((c.Wood, 3), (c.Food, 1)), Res((c.Gold, 2)), w, w);
                 var h = c.House.transform;
                 image = h.Find("image").GetComponent<SpriteRenderer>();
                 image.gameObject.AddComponent<OnStateChangeSpriteSwap>().StateSprites = new List<Sprite> { ground, house };
@@ -90,6 +94,7 @@ namespace Game.Tests
             Click(building.gameObject);
             Assert.Equal(1, l.Controller.GetResourceCount(l.Wood));
             Assert.Equal(2, l.Controller.GetResourceCount(l.Food));
+            Until(() => l.Units.GetWorkers().All(u => u.StateMachine.CurrentState is WorkingState));
             Until(() => building.CurrentStateData == null);
             Assert.Same(done, image.sprite);
             Assert.Equal("110", Marks());

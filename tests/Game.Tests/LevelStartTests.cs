@@ -5,6 +5,7 @@ using System.Reflection;
 using Example;
 using game;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -74,6 +75,22 @@ namespace Game.Tests
             Host.Run(1f);
             Assert.Equal(1, started);
             Assert.True(l.Timing.GameMainTimer > 0f);
+
+            // A line over 150 characters (a missing key shows as itself) shows up to a sentence end; Next shows the rest.
+            var line = string.Concat(Enumerable.Repeat("Wood is needed. ", 10));
+            l.Dialog.MainStart(new[] { new Sprite() }, line, true);
+            Assert.Equal(line.Substring(0, 143), panel.Find("Left/text").GetComponent<Text>().text);
+            LevelScene.Click(l.DialogNext.gameObject);
+            Assert.Equal(line.Substring(143) + "1", panel.Find("Left/text").GetComponent<Text>().text);
+            LevelScene.Click(l.DialogNext.gameObject);
+            Assert.False(panel.gameObject.activeSelf);
+
+            // A level with more workers than road points (5 besides the door) starts with all, the points taken again.
+            var crowded = LevelScene.BuildOnLoad(c => c.Config.InitialWorkersCount = 7);
+            SceneManager.LoadScene(LevelScene.SceneName);
+            Host.Run(0.5f);
+            Assert.Equal(7, crowded.Units.GetWorkers().Count);
+            Assert.Equal(5, crowded.Units.GetWorkers().Select(w => w.CurrentRoadPoint).Distinct().Count());
         }
 
         [Fact]
