@@ -62,11 +62,12 @@ namespace game
         public void DealDamage(float damage)
         {
             CurrentHp -= damage;
+            var isDying = StateMachine.CurrentState.Type == typeof(EnemyDieState);
             // A dying enemy keeps its bar hidden.
-            HpBar?.gameObject.SetActive(StateMachine.CurrentState.Type != typeof(EnemyDieState));
+            HpBar?.gameObject.SetActive(!isDying);
 
             // The state check stops repeated hits on a dying enemy from restarting the die state.
-            if (CurrentHp <= 0 && StateMachine.CurrentState.Type != typeof(EnemyDieState))
+            if (CurrentHp <= 0 && !isDying)
             {
                 HpBar?.gameObject.SetActive(false);
                 StateMachine.SetState(new EnemyDieState(this));

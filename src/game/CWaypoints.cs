@@ -183,8 +183,8 @@ namespace game{
         /// <summary>
         /// Weighted search from `from` where each step costs 1 plus 1000 per unit of danger, e.g.
         /// danger 2 costs 2001, so danger is avoided unless there is no other way; a negative danger
-        /// costs as none. It stops as soon
-        /// as `to` is relaxed, which can be before its best cost is final.
+        /// costs as none. It stops as soon as `to` is relaxed, which can be before its best cost is
+        /// final.
         /// </summary>
         private void ReadWay(Point from, Point to) {
             var list = new List<Point>();
