@@ -22,17 +22,17 @@ namespace game
         /// Picks a uniform spot along the perimeter: top, right, bottom, then left edge.
         /// </summary>
         protected override Vector3 GetRandomPoint (Rect rectangle) {
-            var num = Random.Range(0.0f, (rectangle.width + rectangle.height) * 2f);
-            if ((double) num < rectangle.width)
-                return new Vector3(rectangle.xMin + num, rectangle.yMax);
-            num -= rectangle.width;
-            if ((double) num < rectangle.height)
-                return new Vector3(rectangle.xMax, rectangle.yMin + num);
-            num -= rectangle.height;
-            if ((double) num < (double) rectangle.width)
-                return new Vector3(rectangle.xMin + num, rectangle.yMin);
-            num -= rectangle.width;
-            return new Vector3(rectangle.xMin, rectangle.yMin + num);
+            var distance = Random.Range(0.0f, (rectangle.width + rectangle.height) * 2f);
+            if (distance < rectangle.width)
+                return new Vector3(rectangle.xMin + distance, rectangle.yMax);
+            distance -= rectangle.width;
+            if (distance < rectangle.height)
+                return new Vector3(rectangle.xMax, rectangle.yMin + distance);
+            distance -= rectangle.height;
+            if (distance < rectangle.width)
+                return new Vector3(rectangle.xMin + distance, rectangle.yMin);
+            distance -= rectangle.width;
+            return new Vector3(rectangle.xMin, rectangle.yMin + distance);
         }
     }
 }
