@@ -48,15 +48,15 @@ namespace game
                 SetOrientation(startPos, randomPoint);
                 _animator.SetFloat("speed", speed);
                 var t = 0f;
-                // Despite the name this is progress per second: speed / distance. E.g. speed 0.5
+                // This is progress per second: speed / distance. E.g. speed 0.5
                 // over 2 units gives 0.25, taking 4 seconds. A zero distance yields infinity and
                 // ends the walk in one frame.
-                var time = speed / (startPos - randomPoint).magnitude;
+                var progressPerSecond = speed / (startPos - randomPoint).magnitude;
                 while (t < 1)
                 {
                     transform.localPosition = Vector3.Lerp(startPos, randomPoint, t);
                     yield return null;
-                    t += Time.deltaTime*time;
+                    t += Time.deltaTime*progressPerSecond;
                 }
                 transform.localPosition = randomPoint;
                 _animator.SetFloat("speed", 0f);
@@ -65,9 +65,9 @@ namespace game
         }
 
         protected virtual Vector3 GetRandomPoint(Rect rectangle){
-            var y = Random.Range(rectangle.min.x, rectangle.max.x);
-            var x = Random.Range(rectangle.min.y, rectangle.max.y);
-            return new Vector3(y, x);
+            var x = Random.Range(rectangle.min.x, rectangle.max.x);
+            var y = Random.Range(rectangle.min.y, rectangle.max.y);
+            return new Vector3(x, y);
         }
     }
 }
