@@ -99,9 +99,8 @@ namespace game
 
         private void ApplyAllLevelAwards()
         {
-            bool m_isCollectorMode = GameController.Instance.IsCollectorMode;
             // The final level differs by mode: 60 in collector mode, otherwise 45.
-            int lastLevelNumber = m_isCollectorMode ? 60 : 45;
+            int lastLevelNumber = GameController.Instance.IsCollectorMode ? 60 : 45;
             LevelStatistics lastLevelStatistics = _profile.GetLevelStats(lastLevelNumber);
             CAwardsController awardsController = GameController.Instance.GetAwardsController();
 
@@ -116,8 +115,8 @@ namespace game
 
             if (!_profile.IsAwardCompleted(AwardType.X_TOURNAMENTS))
             {
-                var cardLevels = new List<int> { 401, 402, 403, 404 };
-                if (cardLevels.All(lvlNum => _profile.GetLevelStats(lvlNum).Medal > 0))
+                var tournamentLevels = new List<int> { 401, 402, 403, 404 };
+                if (tournamentLevels.All(lvlNum => _profile.GetLevelStats(lvlNum).Medal > 0))
                     awardsController.SetAwardCompleted(AwardType.X_TOURNAMENTS);
             }
 
