@@ -11,7 +11,7 @@ namespace game
         {
             // Progress is recorded before the check, so the award that this call pushes over its
             // threshold is completed in the same call.
-            _profile.AddCollectable((AwardCollectableType)collectableType, progressAmount);
+            _profile.AddCollectable(collectableType, progressAmount);
 
             // Only awards of this collectable type that are not yet completed are checked;
             // completed ones are never set again.
