@@ -53,8 +53,7 @@ namespace game
             _transform.position = _interpolation.CurentPosition;
 
             // Screen-plane velocity is mapped to a horizontal heading, with y stretched by √2.
-            var q = Quaternion.FromToRotation(Vector3.left, new Vector3(_interpolation.CurentSpeed.x, 0, _interpolation.CurentSpeed.y * _sqrt2));
-            _transform.localRotation = q;
+            _transform.localRotation = Quaternion.FromToRotation(Vector3.left, new Vector3(_interpolation.CurentSpeed.x, 0, _interpolation.CurentSpeed.y * _sqrt2));
         }
 
         private bool IsFarFarAway()
@@ -71,10 +70,10 @@ namespace game
             var p1 = RandomOutCamPosition();
             var destinatonPoint = RandomOutCamPosition();
 
-            var center = (destinatonPoint - p1) / 2.0f;
-            var normale = new Vector3(center.y, -center.x) * UnityEngine.Random.Range(0f, 1f);
+            var halfSpan = (destinatonPoint - p1) / 2.0f;
+            var normale = new Vector3(halfSpan.y, -halfSpan.x) * UnityEngine.Random.Range(0f, 1f);
 
-            var midleP = p1 + center - normale;
+            var midleP = p1 + halfSpan - normale;
 
             p1.z = _stableZ;
             destinatonPoint.z = _stableZ;
