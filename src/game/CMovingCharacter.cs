@@ -225,8 +225,7 @@ namespace game
             // Drops the last point, so the character stops one waypoint short of the target.
             if (considerDanger)
             {
-                var index = Road.Count - 1;
-                Road.RemoveAt(index);
+                Road.RemoveAt(Road.Count - 1);
             }
 
             PrepareMovement();
@@ -296,10 +295,10 @@ namespace game
             }
         }
 
-        public void SetEffectByName(ParticleEffects type, bool b)
+        public void SetEffectByName(ParticleEffects type, bool isOn)
         {
-            _particleEffectsStatuses[type] = b;
-            SetParticleEffect(type, b);
+            _particleEffectsStatuses[type] = isOn;
+            SetParticleEffect(type, isOn);
         }
 
         public virtual void StopMoving()
@@ -321,12 +320,12 @@ namespace game
             }
         }
 
-        private void SetVisible(bool b)
+        private void SetVisible(bool isVisible)
         {
-            _allRenderers.ForEach(r => r.enabled = b);
+            _allRenderers.ForEach(r => r.enabled = isVisible);
             // Hiding turns only renderers off; on showing, particle objects marked on are
             // reactivated.
-            if (!b) return;
+            if (!isVisible) return;
             
             foreach (var kvp in _particleEffectsStatuses)
             {
@@ -498,8 +497,7 @@ namespace game
         {
             CurrentRoadPoint = Road[CurrentRoadIndex];
             CurrentRoadIndex++;
-            var nextPoint = Road[CurrentRoadIndex];
-            return nextPoint;
+            return Road[CurrentRoadIndex];
         }
 
         public enum ParticleEffects
