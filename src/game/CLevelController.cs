@@ -181,77 +181,77 @@ namespace game
 
         private void ApplyAwards()
         {
-            var inst = _gameController.GetAwardsController();
-            var foodAward = inst.GetAwardInfo(AwardType.FOOD_X);
-            var foodOnLevelAward = inst.GetAwardInfo(AwardType.FOOD_X_ON_LEVEL_Y);
+            var awardsController = _gameController.GetAwardsController();
+            var foodAward = awardsController.GetAwardInfo(AwardType.FOOD_X);
+            var foodOnLevelAward = awardsController.GetAwardInfo(AwardType.FOOD_X_ON_LEVEL_Y);
             // BaseResources is indexed by position: 0 is checked for the food awards, 1 for wood,
             // 2 for gold and 3 for mana, so the inspector order must match.
             if (foodAward != null && Resources[BaseResources[0]] >= foodAward.CollectableAmount)
             {
-                inst.SetAwardCompleted(AwardType.FOOD_X);
+                awardsController.SetAwardCompleted(AwardType.FOOD_X);
             }
             if (foodOnLevelAward != null && Resources[BaseResources[0]] >= foodOnLevelAward.CollectableAmount &&
                 _gameController.CurrentLevelNumber == foodOnLevelAward.IntParam)
             {
-                inst.SetAwardCompleted(AwardType.FOOD_X_ON_LEVEL_Y);
+                awardsController.SetAwardCompleted(AwardType.FOOD_X_ON_LEVEL_Y);
             }
             
-            var goldAward = inst.GetAwardInfo(AwardType.GOLD_X);
-            var goldOnLevelAward = inst.GetAwardInfo(AwardType.GOLD_X_ON_LEVEL_Y);
+            var goldAward = awardsController.GetAwardInfo(AwardType.GOLD_X);
+            var goldOnLevelAward = awardsController.GetAwardInfo(AwardType.GOLD_X_ON_LEVEL_Y);
             if (goldAward != null && Resources[BaseResources[2]] >= goldAward.CollectableAmount)
             {
-                inst.SetAwardCompleted(AwardType.GOLD_X);
+                awardsController.SetAwardCompleted(AwardType.GOLD_X);
             }
             if (goldOnLevelAward != null && Resources[BaseResources[2]] >= goldOnLevelAward.CollectableAmount &&
                 _gameController.CurrentLevelNumber == goldOnLevelAward.IntParam)
             {
-                inst.SetAwardCompleted(AwardType.GOLD_X_ON_LEVEL_Y);
+                awardsController.SetAwardCompleted(AwardType.GOLD_X_ON_LEVEL_Y);
             }
             
-            var manaAward = inst.GetAwardInfo(AwardType.MANA_X);
-            var manaOnLevelAward = inst.GetAwardInfo(AwardType.MANA_X_ON_LEVEL_Y);
+            var manaAward = awardsController.GetAwardInfo(AwardType.MANA_X);
+            var manaOnLevelAward = awardsController.GetAwardInfo(AwardType.MANA_X_ON_LEVEL_Y);
             if (manaAward != null && Resources[BaseResources[3]] >= manaAward.CollectableAmount)
             {
-                inst.SetAwardCompleted(AwardType.MANA_X);
+                awardsController.SetAwardCompleted(AwardType.MANA_X);
             }
             if (manaOnLevelAward != null && Resources[BaseResources[3]] >= manaOnLevelAward.CollectableAmount &&
                 _gameController.CurrentLevelNumber == manaOnLevelAward.IntParam)
             {
-                inst.SetAwardCompleted(AwardType.MANA_X_ON_LEVEL_Y);
+                awardsController.SetAwardCompleted(AwardType.MANA_X_ON_LEVEL_Y);
             }
             
-            var woodAward = inst.GetAwardInfo(AwardType.WOOD_X);
+            var woodAward = awardsController.GetAwardInfo(AwardType.WOOD_X);
             if (woodAward != null && Resources[BaseResources[1]] >= woodAward.CollectableAmount)
             {
-                inst.SetAwardCompleted(AwardType.WOOD_X);
+                awardsController.SetAwardCompleted(AwardType.WOOD_X);
             }
             
-            var cutXLevelYAward = inst.GetAwardInfo(AwardType.CUT_X_WOOD_LEVEL_Y);
+            var cutXLevelYAward = awardsController.GetAwardInfo(AwardType.CUT_X_WOOD_LEVEL_Y);
             if (cutXLevelYAward != null && _gameController.CurrentLevelNumber == cutXLevelYAward.IntParam)
             {
                 // Counts trees whose current state is "grow" against the award amount.
                 if (QueryInteractableObjectsByTag("tree").Count(t => t.StatesApi.CurrentStateData.StateName == "grow") >= 
                     cutXLevelYAward.CollectableAmount)
                 {
-                    inst.SetAwardCompleted(AwardType.CUT_X_WOOD_LEVEL_Y);
+                    awardsController.SetAwardCompleted(AwardType.CUT_X_WOOD_LEVEL_Y);
                 }
             }
             
-            var workersAwards = inst.GetAwardInfo(AwardType.WORKERS_X);
+            var workersAwards = awardsController.GetAwardInfo(AwardType.WORKERS_X);
             var workers = _unitController.GetWorkers(false);
             int workersCount = workers.Count(w => w.WorkerType == E_PEOPLE_TYPE.E_WORKER);
             int mercenariesCount = workers.Count(w => w.WorkerType == E_PEOPLE_TYPE.E_MERCENARY);
             // Workers and mercenaries count together toward this award; other worker types do not.
             if (workersAwards != null && workersCount + mercenariesCount >= workersAwards.CollectableAmount)
             {
-                inst.SetAwardCompleted(AwardType.WORKERS_X);
+                awardsController.SetAwardCompleted(AwardType.WORKERS_X);
             }
             
-            var workersXLevelY = inst.GetAwardInfo(AwardType.WORKERS_X_LEVEL_Y);
+            var workersXLevelY = awardsController.GetAwardInfo(AwardType.WORKERS_X_LEVEL_Y);
             if (workersXLevelY != null && _gameController.CurrentLevelNumber == workersXLevelY.IntParam &&
                 _unitController.GetWorkers(true).Count >= workersXLevelY.CollectableAmount)
             {
-                inst.SetAwardCompleted(AwardType.WORKERS_X_LEVEL_Y);
+                awardsController.SetAwardCompleted(AwardType.WORKERS_X_LEVEL_Y);
             }
         }
 
@@ -531,9 +531,9 @@ namespace game
         {
             var activeScene = _sceneManager.ActiveScene;
             var allObjects = activeScene.GetRootGameObjects();
-            foreach (var instance in allObjects)
+            foreach (var rootObject in allObjects)
             {
-                _levelObjects.AddRange(instance.GetComponentsInChildren<InteractableObject>(true));
+                _levelObjects.AddRange(rootObject.GetComponentsInChildren<InteractableObject>(true));
             }
         }
     }
