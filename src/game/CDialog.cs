@@ -149,8 +149,8 @@ namespace game
             }
             int index;
             string addPart;
-            var indicesOfEndOfSentences = text.LastIndexOfAny(new[] {'.', '!', '?', ';'}, _maxLength);
-            if (indicesOfEndOfSentences < 0)
+            var sentenceEndIndex = text.LastIndexOfAny(new[] {'.', '!', '?', ';'}, _maxLength);
+            if (sentenceEndIndex < 0)
             {
                 index = text.LastIndexOf(',', _maxLength);
                 if (index < 0)
@@ -165,7 +165,7 @@ namespace game
             }
             else
             {
-                index = indicesOfEndOfSentences;
+                index = sentenceEndIndex;
                 // The cut drops the punctuation mark at the index, so it is appended back here.
                 addPart = "" + text[index];
             }
