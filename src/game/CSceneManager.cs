@@ -49,8 +49,7 @@ namespace game
 
         public void MoveToRelatedMapScene()
         {
-            var newScene = LastMapScene ?? "MapScene";
-            MoveToScene(newScene, immediately: false);
+            MoveToScene(LastMapScene ?? "MapScene", immediately: false);
         }
 
         public void MoveToScene(string sceneName, bool immediately)
@@ -72,14 +71,12 @@ namespace game
 
         public void LoadLevel(int lvlNumber)
         {
-            var sceneName = "Level_" + lvlNumber;
-            MoveToScene(sceneName, immediately: false);
+            MoveToScene("Level_" + lvlNumber, immediately: false);
         }
 
         public void RestartCurrentScene()
         {
-            var sceneName = SceneManager.GetActiveScene().name;
-            MoveToScene(sceneName, immediately: false);
+            MoveToScene(SceneManager.GetActiveScene().name, immediately: false);
         }
 
         public void StartLoading()

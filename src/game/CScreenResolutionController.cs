@@ -19,8 +19,7 @@ namespace game
         {
             _gameController = GameController.Instance;
             _profileManager = _gameController.GetProfileManager();
-            bool fS = _profileManager.CommonGameData.IsFullScreen;
-            StartCoroutine(CheckWindowHeght(fS));
+            StartCoroutine(CheckWindowHeght(_profileManager.CommonGameData.IsFullScreen));
         }
 
         private void SetFullScreen()

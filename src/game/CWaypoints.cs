@@ -35,15 +35,13 @@ namespace game{
 
         public List<Point> GetPath(Vector3 startOffset, Point to){
             var from = GetNearPoint(startOffset);
-            var path = GetPath(from, to);
-            return path;
+            return GetPath(from, to);
         }
 
         public List<Point> GetPath(Vector3 startOffset, Vector3 endOffset){
             var from = GetNearPoint(startOffset);
             var to = GetNearPoint(endOffset);
-            var path = GetPath(from, to);
-            return path;
+            return GetPath(from, to);
         }
 
         /// <summary>

@@ -26,9 +26,8 @@ namespace game
             // StateName. An empty StateName disables that check.
             if (state == null || (!string.IsNullOrEmpty(StateName) && state.StateName == StateName))
                 return;
-            ResourceList resourceList = state.Price.Resources;
 
-            if (_levelController.EnoughResources(resourceList))
+            if (_levelController.EnoughResources(state.Price.Resources))
             {
                 Trigger();
                 // Unsubscribes after the first success, so a later shortage no longer resets
