@@ -63,13 +63,13 @@ namespace game{
         }
 
         public Point GetRandomFreePoint(Point current, bool isEnemy = false){
-            var l = new List<Point>(Points);
-            l.Remove(current);
-            while (l.Count > 0){
-                var t = l[UnityEngine.Random.Range(0, l.Count)];
-                // Endpoints are ignored by the road check, so t itself is tested separately.
-                if (!t.IsDangerous && GetRoadDangerousPoint(current, t, isEnemy) == null) return t;
-                l.Remove(t);
+            var candidates = new List<Point>(Points);
+            candidates.Remove(current);
+            while (candidates.Count > 0){
+                var candidate = candidates[UnityEngine.Random.Range(0, candidates.Count)];
+                // Endpoints are ignored by the road check, so the candidate itself is tested separately.
+                if (!candidate.IsDangerous && GetRoadDangerousPoint(current, candidate, isEnemy) == null) return candidate;
+                candidates.Remove(candidate);
             }
             return null;
         }
@@ -193,9 +193,9 @@ namespace game{
                 var node = list[0];
                 list.RemoveAt(0);
                 foreach (var n in node.Neighbours){
-                    var num = Mathf.Max(n.Danger, 0)*1000 + 1;
-                    if (n.Weight > node.Weight + num){
-                        n.Weight = node.Weight + num;
+                    var stepCost = Mathf.Max(n.Danger, 0)*1000 + 1;
+                    if (n.Weight > node.Weight + stepCost){
+                        n.Weight = node.Weight + stepCost;
                         n.SearchParent = node;
                         AddToList(list, n);
                     }
@@ -208,13 +208,13 @@ namespace game{
         /// Keeps the list sorted by Weight; the item is removed first since its weight just dropped
         /// and it may already be queued.
         /// </summary>
-        private void AddToList(List<Point> l, Point item){
-            l.Remove(item);
-            var num = l.BinarySearch(item, new PointComparer());
-            if (num < 0) 
-                l.Insert(~num, item);
+        private void AddToList(List<Point> list, Point item){
+            list.Remove(item);
+            var index = list.BinarySearch(item, new PointComparer());
+            if (index < 0) 
+                list.Insert(~index, item);
             else
-                l.Insert(num, item);
+                list.Insert(index, item);
         }
 
         private IEnumerator ShowRoadDanger(List<Point> road) {
@@ -258,8 +258,8 @@ namespace game{
         /// negative ones.
         /// </summary>
         public bool IsDangerous => Objects.ToList()
-            .Find(uObj => uObj.DangerWeight > 0)!= null;
-        public int Danger => Objects.Sum(obj => obj.DangerWeight);
+            .Find(interactable => interactable.DangerWeight > 0)!= null;
+        public int Danger => Objects.Sum(interactable => interactable.DangerWeight);
 
         public Point AddObject(Interactable.InteractableObject obj) {
             Objects.Add(obj);
