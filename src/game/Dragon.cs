@@ -23,11 +23,11 @@ namespace game
 
                 // Flies from just past the lower-left corner of the view to just past the
                 // upper-right one, so it enters and leaves off screen.
-                var yPos = Camera.main.ViewportToWorldPoint(new Vector3(-0.1f, -0.1f));
+                var startPoint = Camera.main.ViewportToWorldPoint(new Vector3(-0.1f, -0.1f));
 
-                var xPos = Camera.main.ViewportToWorldPoint(new Vector3(1.1f, 1.1f));
+                var destinationPoint = Camera.main.ViewportToWorldPoint(new Vector3(1.1f, 1.1f));
 
-                StateMachine.SetState(new DragonFlyState(this, yPos, xPos));
+                StateMachine.SetState(new DragonFlyState(this, startPoint, destinationPoint));
             }
             else if (Type == DragonBehaviorType.CAGED)
             {                
@@ -50,11 +50,11 @@ namespace game
         {
             StartRotation = Quaternion.Euler(0, -90, 35.7f);
 
-            var yPos = transform.position;
+            var startPoint = transform.position;
 
-            var xPos = Camera.main.ViewportToWorldPoint(new Vector3(1.1f, 1.1f));
+            var destinationPoint = Camera.main.ViewportToWorldPoint(new Vector3(1.1f, 1.1f));
 
-            StateMachine.SetState(new DragonFlyState(this, yPos, xPos));
+            StateMachine.SetState(new DragonFlyState(this, startPoint, destinationPoint));
         }
 
         /// <summary>
