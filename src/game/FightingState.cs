@@ -75,7 +75,7 @@ namespace game
             }
         }
 
-        private void OnEnemyDefeated(CEnemy arg0)
+        private void OnEnemyDefeated(CEnemy enemy)
         {
             // The state is left first, which removes the listener. The award is counted only for a
             // hero who kills a skeleton.
