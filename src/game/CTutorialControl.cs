@@ -78,16 +78,16 @@ namespace game
             if (_currentHintIndex < _hints.Count - 1)
             {
                 _currentHintIndex++;
-                var hint2 = _hints[_currentHintIndex];
+                var nextHint = _hints[_currentHintIndex];
 
-                if (hint2.IsUncompletedShowTriggersExists())
+                if (nextHint.IsUncompletedShowTriggersExists())
                 {
-                    _waitingQueue.Add(hint2);
+                    _waitingQueue.Add(nextHint);
                     // Hints that are not ready are queued and the next one is tried; the recursion
                     // ends when the index reaches the end.
                     return GetNextHint();
                 }
-                return hint2;
+                return nextHint;
             }
             
 

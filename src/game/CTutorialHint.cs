@@ -170,13 +170,13 @@ namespace game
                 }
             }
 
-            foreach (var objParam in ObjectsToPoint)
+            foreach (var objectToPoint in ObjectsToPoint)
             {
                 bool disableByDifficulty = DisableForEasyMode && GameController.Instance.Profile.Difficulty == Difficulty.Easy;
                 // A null or inactive target, or easy difficulty when DisableForEasyMode is set,
                 // hides the whole hint at once. Arrows already created for earlier targets are
                 // still in the list and Hide deactivates them.
-                if ((objParam == null || !objParam.gameObject.activeSelf) || disableByDifficulty)
+                if ((objectToPoint == null || !objectToPoint.gameObject.activeSelf) || disableByDifficulty)
                 {
                     Hide();
                     return;
@@ -185,7 +185,7 @@ namespace game
                 // Arrows are parented next to the hint, not under it, so deactivating the hint
                 // alone would leave them visible. Hide turns them off one by one.
                 CTutorialArrow arrow = Instantiate(TutorialArrowPrefab, transform.parent);
-                arrow.Initialize(objParam);
+                arrow.Initialize(objectToPoint);
                 _tutorialArrows.Add(arrow);
             }
         }
