@@ -117,7 +117,7 @@ namespace game
                 }
                 return false;
             }
-            return _workers.FindAll(w => w.WorkerType == type).ToList().Count > 0;
+            return _workers.FindAll(w => w.WorkerType == type).Count > 0;
         }
 
         public List<CWorker> GetWorkersInZone(Bounds zone, bool onlyWorkers = true) {
