@@ -42,7 +42,7 @@ namespace game
 
             int rotation = Shader.PropertyToID("_R");
             int color = Shader.PropertyToID("_TintColor");
-            Material mat = ((SpriteRenderer)transform.GetComponent<SpriteRenderer>()).material;
+            Material mat = transform.GetComponent<SpriteRenderer>().material;
 
             float startR = transform.rotation.eulerAngles.z;
             startR = startR > 180 ? startR - 360 : startR;
@@ -73,7 +73,7 @@ namespace game
                 angel = angel > 180 ? angel - 360 : angel;
                 // Converted to radians relative to the start; the shader _R target is offset by
                 // the current rotation so the inner image keeps its state angle.
-                angel = Mathf.PI / 180* (angel - startR);
+                angel = Mathf.Deg2Rad * (angel - startR);
                 float difColor = mat.GetFloat(rotation) - (secondImageStates[secondState]-angel);
                 if (difColor != 0)
                 {
