@@ -74,14 +74,14 @@ namespace game
                 // Converted to radians relative to the start; the shader _R target is offset by
                 // the current rotation so the inner image keeps its state angle.
                 angel = Mathf.Deg2Rad * (angel - startR);
-                float difColor = mat.GetFloat(rotation) - (secondImageStates[secondState]-angel);
-                if (difColor != 0)
+                float difR = mat.GetFloat(rotation) - (secondImageStates[secondState]-angel);
+                if (difR != 0)
                 {
                     // Moves _R toward the target at twice the rotation speed, snapping once within
                     // one step.
                     float tValue = RotationSpeed * Time.deltaTime * 2;
-                    if (tValue < Mathf.Abs(difColor))
-                        mat.SetFloat(rotation, mat.GetFloat(rotation) - tValue * Mathf.Sign(difColor));
+                    if (tValue < Mathf.Abs(difR))
+                        mat.SetFloat(rotation, mat.GetFloat(rotation) - tValue * Mathf.Sign(difR));
                     else
                         mat.SetFloat(rotation, secondImageStates[secondState] - angel);
                 }
