@@ -122,13 +122,11 @@ namespace game
 			this.StartCoroutine(this.GenerateResources());
 		}
 
-		public void DisableRenderers(bool b)
+		public void DisableRenderers(bool disable)
 		{
-		   var renderers = GetComponentsInChildren<Renderer>(true);
-		    
-			foreach (var r in renderers)
+			foreach (var r in GetComponentsInChildren<Renderer>(true))
 			{
-				r.enabled = !b;
+				r.enabled = !disable;
 			}
 		}
 
@@ -149,8 +147,7 @@ namespace game
 			{
 				timePassed += Time.deltaTime;
 				// The sine factor completes two full cycles in the half second.
-				float num = 1f + A * Mathf.Sin(25.132742f * timePassed);
-				this.transform.localScale = startLocalScale * num;
+				this.transform.localScale = startLocalScale * (1f + A * Mathf.Sin(25.132742f * timePassed));
 				yield return null;
 			}
 			// Restores the exact scale, since the last frame may leave it a little off.
@@ -171,9 +168,8 @@ namespace game
 					timePassed += Time.deltaTime;
 					// An arc that is 0 at the start and end of each 0.7 s pulse and peaks in the
 					// middle at amplitudeCoeff, so the tint goes at most 40 percent toward color.
-					float num = -timePassed * (timePassed - highlightTime) / Mathf.Pow(highlightTime / 2f, 2f) * amplitudeCoeff;
-					Color tintColor = Color.Lerp(this._normalColor, color, num);
-					this.SetTempColor(tintColor);
+					float tintAmount = -timePassed * (timePassed - highlightTime) / Mathf.Pow(highlightTime / 2f, 2f) * amplitudeCoeff;
+					this.SetTempColor(Color.Lerp(this._normalColor, color, tintAmount));
 					yield return null;
 				}
 			}
@@ -220,15 +216,15 @@ namespace game
 
 			var currentSprite = _spriteRenderer.sprite;
 			
-			Vector3 v = base.transform.position;
-			v *= currentSprite.pixelsPerUnit;
-			v += new Vector3(currentSprite.rect.size.x%2.5f,currentSprite.rect.size.y%2.5f);
-			v += new Vector3(currentSprite.rect.size.x%currentSprite.pivot.x,currentSprite.rect.size.y%currentSprite.pivot.y);
+			Vector3 pixelPosition = base.transform.position;
+			pixelPosition *= currentSprite.pixelsPerUnit;
+			pixelPosition += new Vector3(currentSprite.rect.size.x%2.5f,currentSprite.rect.size.y%2.5f);
+			pixelPosition += new Vector3(currentSprite.rect.size.x%currentSprite.pivot.x,currentSprite.rect.size.y%currentSprite.pivot.y);
 
-			// n is the sub-pixel remainder, converted back to world units before subtracting.
-			Vector3 n = (v - new Vector3( Mathf.Round(v.x), Mathf.Round(v.y), v.z));
-			n /= currentSprite.pixelsPerUnit;
-			base.transform.position -= n;
+			// subPixelOffset is the sub-pixel remainder, converted back to world units before subtracting.
+			Vector3 subPixelOffset = (pixelPosition - new Vector3( Mathf.Round(pixelPosition.x), Mathf.Round(pixelPosition.y), pixelPosition.z));
+			subPixelOffset /= currentSprite.pixelsPerUnit;
+			base.transform.position -= subPixelOffset;
 		}
 	}
 }
