@@ -37,11 +37,7 @@ namespace game
 
         public void OnPointerEnter(PointerEventData eventData)
         {
-            var textPlaceholders = GameController.Instance.GetTextReplaceController();
-
-            var text = textPlaceholders.GetTextByKey("map_cartoon");
-
-            MapSceneBubble.Instance.Show(text, transform.position);
+            MapSceneBubble.Instance.Show(GameController.Instance.GetTextReplaceController().GetTextByKey("map_cartoon"), transform.position);
         }
 
         public void OnPointerExit(PointerEventData eventData)

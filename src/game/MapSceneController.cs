@@ -108,8 +108,7 @@ namespace game
                         var lastLoaded = _gc.Profile.GetIntParam("last_loaded_level");
                         // The last played level picks the view. Levels 46 to 60 open the collector
                         // view and all others the standard one.
-                        bool isStandardView = lastLoaded < 46 || lastLoaded > 60;
-                        SwitchToView(isStandardView);
+                        SwitchToView(lastLoaded < 46 || lastLoaded > 60);
                     }
                 }
             }
@@ -221,8 +220,7 @@ namespace game
         private void SetSelectionPointer(MapButton mapButton)
         {
             Finger.transform.position = mapButton.transform.position;
-            var fingerImage = Finger.GetComponentInChildren<Image>();
-            fingerImage.sprite = mapButton.SelectionSprite;
+            Finger.GetComponentInChildren<Image>().sprite = mapButton.SelectionSprite;
             Finger.gameObject.SetActive(true);
         }
 
@@ -331,9 +329,7 @@ namespace game
 
             // Picks the first level without a medal; if all are done, it replays the last. Throws
             // on an empty list.
-            var button = levels.Find(b => b.Stats.Medal == 0) ?? levels.Last();
-
-            PlayLevel(button);
+            PlayLevel(levels.Find(b => b.Stats.Medal == 0) ?? levels.Last());
         }
 
         public void PlayLevel(MapButton clickedLevel)
