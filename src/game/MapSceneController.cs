@@ -290,7 +290,7 @@ namespace game
 
             // Button and pointer start invisible, then scale and fade in over 1 second after a 0.5
             // second delay.
-            buttonRect.localScale = new Vector3(0, 0, 0);
+            buttonRect.localScale = Vector3.zero;
             fingerImage.color = new Color(1, 1, 1, 0);
 
             this.ExecAfterDelay(() =>
