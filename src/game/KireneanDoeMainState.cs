@@ -30,8 +30,7 @@ namespace game
             _doe.SetCurrentPosition(_config.TargetSpawnPosition.position);
             yield return null;
             
-            var nearWaitPoint = _waypoints.GetNearPoint(_config.TargetWaitPosition.position);
-            yield return _doe.MoveToPoint(nearWaitPoint, true);
+            yield return _doe.MoveToPoint(_waypoints.GetNearPoint(_config.TargetWaitPosition.position), true);
 
             // Stops and faces forward once, then polls every second until the road to the field
             // clears.

@@ -22,8 +22,7 @@ namespace game
 
         public override IEnumerator Tick()
         {
-            var nearPoint = CWaypoints.Instance.GetNearPoint(_config.TargetSpawnPosition.position);
-            yield return _doe.MoveToPoint(nearPoint, true);
+            yield return _doe.MoveToPoint(CWaypoints.Instance.GetNearPoint(_config.TargetSpawnPosition.position), true);
             // The index moves on only after arrival, so the next main state reads the next config;
             // after the last one it starts again from the first.
             _doe.CurrentPointIndex = (_doe.CurrentPointIndex + 1) % _doe.PointsConfig.Count;

@@ -87,8 +87,7 @@ namespace game
                 }
 
                 // Small circular drift of radius 0.1 around the start position.
-                Vector3 shift = new Vector3(Mathf.Sin(Time.time * RotationSpeed), Mathf.Cos(Time.time * RotationSpeed)) / 10;
-                transform.position = centrPosition + shift;
+                transform.position = centrPosition + new Vector3(Mathf.Sin(Time.time * RotationSpeed), Mathf.Cos(Time.time * RotationSpeed)) / 10;
 
                 leftChild.LookAt(leftDirection, Vector3.up);
                 rightChild.LookAt(rightDirection, Vector3.up);

@@ -74,8 +74,7 @@ namespace game
             // Drops this mummy's claim so a destroyed mummy does not block the building forever.
             if (BuildingTargetToEnemyDict.ContainsValue(this))
             {
-                var target = BuildingTargetToEnemyDict.FirstOrDefault(pair => pair.Value == this).Key;
-                BuildingTargetToEnemyDict.Remove(target);
+                BuildingTargetToEnemyDict.Remove(BuildingTargetToEnemyDict.FirstOrDefault(pair => pair.Value == this).Key);
             }
         }
     }

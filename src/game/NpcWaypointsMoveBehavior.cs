@@ -99,8 +99,7 @@ namespace game
                             if (UnityEngine.Random.Range(0.0f, 1f) <= tuple.Value)
                             {
                                 //play animation
-                                string animName = tuple.Key;
-                                _character.Animator.Play(animName);
+                                _character.Animator.Play(tuple.Key);
                                 yield return null;
                                 while (_character.Animator.GetCurrentAnimatorStateInfo(0).normalizedTime < 1)
                                 {

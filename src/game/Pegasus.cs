@@ -49,8 +49,7 @@ namespace game
         {
             if (QuestPoint != null)
             {
-                Point point = CWaypoints.Instance.GetNearPoint(QuestPoint.position);
-                StateMachine.SetState(new UnicornCoachState(this, point, QuestRotateTo));
+                StateMachine.SetState(new UnicornCoachState(this, CWaypoints.Instance.GetNearPoint(QuestPoint.position), QuestRotateTo));
             }
         }
 
