@@ -40,7 +40,7 @@ namespace game
             }
         }
 
-        void OnStateCompleted(StateInfo arg0)
+        void OnStateCompleted(StateInfo stateInfo)
         {
             OnStateCompleted();
         }

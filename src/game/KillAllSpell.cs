@@ -8,8 +8,8 @@ namespace game
         public void Activate()
         {
             // 1000 damage is applied to each enemy; null entries are skipped.
-            foreach (var c in CLevelController.Instance.GetUnitController().GetEnemies())
-                c?.DealDamage(1000f);
+            foreach (var enemy in CLevelController.Instance.GetUnitController().GetEnemies())
+                enemy?.DealDamage(1000f);
         }
     }
 }

@@ -10,11 +10,11 @@ namespace game
         /// </summary>
         void Start()
         {
-            IPlayerProfile pp = GameController.Instance.Profile;
-            StateData sd = GetComponent<InteractableObject>()?.StatesApi.GetStateByName("cooldown");
-            if (pp.IsBonusActive(BonusTypes.NEGATIVE_EFFECTS_COOLDOWN_DOWN) && sd != null)
+            IPlayerProfile profile = GameController.Instance.Profile;
+            StateData cooldownState = GetComponent<InteractableObject>()?.StatesApi.GetStateByName("cooldown");
+            if (profile.IsBonusActive(BonusTypes.NEGATIVE_EFFECTS_COOLDOWN_DOWN) && cooldownState != null)
             {
-                sd.WorkTime /= 2;
+                cooldownState.WorkTime /= 2;
             }
         }
     }

@@ -61,7 +61,7 @@ namespace game
             _enemy.OnDefeated.RemoveListener(OnEnemyDefeated);
         }
 
-        private void OnEnemyDefeated(CEnemy arg0)
+        private void OnEnemyDefeated(CEnemy enemy)
         {
             _pegasus.StateMachine.SetState(new PegasusPatrolState(_pegasus));
         }
