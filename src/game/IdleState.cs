@@ -72,12 +72,12 @@ namespace game
             CLevelController.Instance.GetUnitController().RegisterWorker(_worker);
 
             // The scared flag is read and cleared here so it affects only the next bag drop.
-            bool useRespawnForDrop = _worker.WasScaredRecently;
+            bool useBaseDropPoint = _worker.WasScaredRecently;
             _worker.WasScaredRecently = false;
 
             if (_worker.Bag != null)
             {
-                _worker.StateMachine.SetState(new MoveWithBagState(_worker, useRespawnForDrop));
+                _worker.StateMachine.SetState(new MoveWithBagState(_worker, useBaseDropPoint));
                 return;
             }
 
