@@ -13,7 +13,7 @@ namespace game
 
         private CLevelController _levelController;
         private StateData _targetState;
-        private bool _currentState;
+        private bool _isOn;
 
         /// <summary>
         /// Start rather than Awake, so the interactable's states are set up before the lookup.
@@ -42,17 +42,17 @@ namespace game
             {
                 // Events fire only on change, so repeated resource updates do not invoke the same
                 // trigger twice.
-                if (_currentState)
+                if (_isOn)
                 {
-                    _currentState = false;
+                    _isOn = false;
                     TriggerOff.Invoke();
                 }
             }
             else
             {
-                if (!_currentState)
+                if (!_isOn)
                 {
-                    _currentState = true;
+                    _isOn = true;
                     TriggerOn.Invoke();
                 }
             }
