@@ -53,29 +53,29 @@ namespace game
             sb.AppendLine();
             // Finds the strings whose key contains "guide_<level>_"; with level 3 that matches
             // "guide_3_".
-            List<string> list = controller.GetStringsContains(String.Format("{0}_{1}_", StepKey, LevelNumber));
-            if (list.Count == 0)
+            List<string> guideStrings = controller.GetStringsContains(String.Format("{0}_{1}_", StepKey, LevelNumber));
+            if (guideStrings.Count == 0)
             {
                 return sb.ToString();
             }
             sb.AppendLine(controller.GetTextByKey("Manual_advice"));
             // The first guide string is the advice, the second the hint.
-            sb.AppendLine(list[0]);
+            sb.AppendLine(guideStrings[0]);
             sb.AppendLine();
-            if (list.Count < 2)
+            if (guideStrings.Count < 2)
             {
                 return sb.ToString();
             }
             sb.AppendLine(controller.GetTextByKey("Manual_hint"));
-            sb.AppendLine(list[1]);
+            sb.AppendLine(guideStrings[1]);
             sb.AppendLine();
             sb.AppendLine(controller.GetTextByKey("Manual_strategy"));
             // The rest are numbered strategy steps starting at 1.
-            for (int i = 2; i < list.Count; i++)
+            for (int i = 2; i < guideStrings.Count; i++)
             {
                 sb.Append(i - 1);
                 sb.Append(") ");
-                sb.AppendLine(list[i]);
+                sb.AppendLine(guideStrings[i]);
             }
 
             return sb.ToString();
