@@ -61,8 +61,7 @@ namespace game {
 		private void ShufflePosition() {
 			var x = Random.Range(SpawnZoneCorners[0].x, SpawnZoneCorners[2].x);
 			var y = Random.Range(SpawnZoneCorners[0].y, SpawnZoneCorners[2].y);
-			var position = new Vector2(x, y);
-			_rect.position = position;
+			_rect.position = new Vector2(x, y);
 		}
 
 		public void OnBeginDrag(PointerEventData eventData) {

@@ -19,8 +19,7 @@ namespace game
         
         public override IEnumerator Tick()
         {
-            var rotation = _worker.transform.rotation;
-            var fromRotation = rotation.eulerAngles;
+            var fromRotation = _worker.transform.rotation.eulerAngles;
             var toPos = _worker.HomePoint.Position;
             var fromPos = _worker.transform.position;
             float flyTimer = 1f;
@@ -29,9 +28,7 @@ namespace game
             while (elapsedTime < flyTimer)
             {
                 elapsedTime += Time.deltaTime;
-                var pos = Vector3.Lerp(fromPos, toPos, (elapsedTime / flyTimer));
-
-                _worker.SetCurrentPosition(pos);
+                _worker.SetCurrentPosition(Vector3.Lerp(fromPos, toPos, (elapsedTime / flyTimer)));
                 // Adds 1500 degrees over the flight, about four full turns; e.g. halfway gives 750
                 // % 360 = 30 degrees past the start.
                 float newY = Mathf.Lerp(fromRotation.y, fromRotation.y + 1500, (elapsedTime / flyTimer)) % 360;
