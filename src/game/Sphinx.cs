@@ -44,6 +44,6 @@ namespace game
         /// <summary>
         /// Adapter so the event with an argument can reuse the overload without arguments.
         /// </summary>
-        private void OnStateCompleted(StateInfo arg0) => OnStateCompleted();
+        private void OnStateCompleted(StateInfo stateInfo) => OnStateCompleted();
     }
 }
