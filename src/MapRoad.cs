@@ -21,7 +21,7 @@ public class MapRoad : MonoBehaviour
         while (currentLength < length)
         {
             Vector3 point = path.GetPointAtDistance(currentLength);
-            var p = Instantiate(RoadPointPrefab, point, Quaternion.identity, RoadPointsHolder.transform);
+            Instantiate(RoadPointPrefab, point, Quaternion.identity, RoadPointsHolder.transform);
             currentLength += spacing;
         }
     }
@@ -40,7 +40,7 @@ public class MapRoad : MonoBehaviour
         while (dst < length)
         {
             Vector3 point = path.GetPointAtDistance(dst);
-            GameObject temp = Instantiate(RoadPointPrefab, point, Quaternion.identity, RoadPointsHolder.transform);
+            Instantiate(RoadPointPrefab, point, Quaternion.identity, RoadPointsHolder.transform);
             dst += spacing;
             yield return new WaitForSeconds(timeStep);
         }
