@@ -30,6 +30,6 @@ public class AnimationDirectorZControl: MonoBehaviour
             
         }
         
-        _previousPos = (Vector2)transform.position;
+        _previousPos = transform.position;
     }
 }
