@@ -14,9 +14,9 @@ public class ScrollPanelMap : MonoBehaviour
         Text headText = transform.Find("Header").GetComponent<Text>();
         Text text = transform.Find("Text").GetComponent<Text>();
 
-        game.TextReplaceController _textReplaceController = game.GameController.Instance.GetTextReplaceController();
+        game.TextReplaceController textReplaceController = game.GameController.Instance.GetTextReplaceController();
 
-        headText.text = _textReplaceController.GetTextByKey(key + "_name");
-        text.text = _textReplaceController.GetTextByKey(key + "_text");
+        headText.text = textReplaceController.GetTextByKey(key + "_name");
+        text.text = textReplaceController.GetTextByKey(key + "_text");
     }
 }
