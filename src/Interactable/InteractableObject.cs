@@ -297,7 +297,7 @@ namespace Interactable
             // single-worker cost; other controllers use the full price.
             if (_workerController.GetType() == typeof(QuestWorkerController))
             {
-                hasCurResources = _levelController.EnoughResources(((object)_workerController as QuestWorkerController).GetSingleWorkerCost());
+                hasCurResources = _levelController.EnoughResources((_workerController as QuestWorkerController).GetSingleWorkerCost());
             }
             else
             {
