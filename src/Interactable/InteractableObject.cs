@@ -305,12 +305,12 @@ namespace Interactable
             }
             
             // Only the first required worker type is checked.
-            bool hasCurResourcesToSpendMoney = CurrentStateData.RequiredWorkers.Count == 0 ||
-                                               _levelController.GetUnitController().WorkerCanCame(CurrentStateData.RequiredWorkers.First().WorkerType, PlacePos, false);
+            bool workerCanCome = CurrentStateData.RequiredWorkers.Count == 0 ||
+                                 _levelController.GetUnitController().WorkerCanCame(CurrentStateData.RequiredWorkers.First().WorkerType, PlacePos, false);
             bool hasReqRes = CurrentStateData.RequiredResSprites.All(s =>
                 _levelController.Resources.ContainsKey(s));
 
-            return hasCurResources && hasCurResourcesToSpendMoney && hasReqRes;
+            return hasCurResources && workerCanCome && hasReqRes;
         }
 
         private void ShowHitCircle()
