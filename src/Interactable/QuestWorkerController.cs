@@ -38,9 +38,8 @@ namespace Interactable
             var pair = Self.CurrentStateData.Price.Resources.First();
 
             var resList = new ResourceList();
-            var resCount = ResourcesPerSecond;
 
-            resList.AddResource(pair.Key, resCount);
+            resList.AddResource(pair.Key, ResourcesPerSecond);
             return resList;
         }
 
