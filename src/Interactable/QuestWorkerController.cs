@@ -174,7 +174,7 @@ namespace Interactable
             }
         }
 
-        private void InitWorkplaces(StateInfo arg0)
+        private void InitWorkplaces(StateInfo stateInfo)
         {
             var workersCount = Self.CurrentStateData.RequiredWorkers.Count;
 
