@@ -456,9 +456,9 @@ namespace tournament
             string name = this.lastLose != this.fightNumber ? this.GGName : this.GetEnemyName(this.fightNumber);
 
             roundEndPanel.Find("panel_background/panel_body/message/Winer").GetComponent<Text>().text = name;
-            int points1 = pointsFromResult(result);
+            int points = pointsFromResult(result);
             roundEndPanel.Find("panel_background/panel_body/message/Body").GetComponent<Text>().text =
-                points1 <= 0 ? "" : _textReplaceController.GetTextWithParameter<int>("Points", points1);
+                points <= 0 ? "" : _textReplaceController.GetTextWithParameter<int>("Points", points);
 
             yield return new WaitForSeconds(3);
             roundEndPanel.gameObject.SetActive(false);
