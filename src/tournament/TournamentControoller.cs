@@ -483,11 +483,11 @@ namespace tournament
             Transform startPanel = this.transform.Find("Canvas").Find("Start");
             startPanel.gameObject.SetActive(true);
             string current = this.fightNumber.ToString() + "/" + this.fightCount.ToString();
-            Transform body = startPanel.transform.Find("panel_background/panel_body/message/Head");
-            body.GetComponent<Text>().text = _textReplaceController.GetTextWithParameter<string>("RoyalTournament", current);
+            Transform head = startPanel.transform.Find("panel_background/panel_body/message/Head");
+            head.GetComponent<Text>().text = _textReplaceController.GetTextWithParameter<string>("RoyalTournament", current);
             
             string name = this.GetEnemyName(this.fightNumber);
-            body.Find("Body").GetComponent<Text>().text = _textReplaceController.GetTextWithParameter<string>("JohnVS", name);
+            head.Find("Body").GetComponent<Text>().text = _textReplaceController.GetTextWithParameter<string>("JohnVS", name);
 
             yield return new WaitForSeconds(3);
             startPanel.gameObject.SetActive(false);
