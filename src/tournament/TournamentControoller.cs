@@ -312,7 +312,7 @@ namespace tournament
             this.pointsFromResult(result);
             // Treats FightResult values below 4 as player wins. Reordering that enum changes who
             // wins a round.
-            this.wins[this.fightNumber - 1] = ((int)result) < 4;
+            this.wins[this.fightNumber - 1] = result < FightResult.LEFT_FALL;
             if (this.wins[this.fightNumber - 1])
             {
                 this.winCount++;
