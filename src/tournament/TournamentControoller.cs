@@ -310,8 +310,8 @@ namespace tournament
             // The return value is dropped here. Points are added to totalPoints only after the
             // round-end panel.
             this.pointsFromResult(result);
-            // Treats FightResult values below 4 as player wins. Reordering that enum changes who
-            // wins a round.
+            // Treats FightResult values before LEFT_FALL as player wins. Reordering that enum changes
+            // who wins a round.
             this.wins[this.fightNumber - 1] = result < FightResult.LEFT_FALL;
             if (this.wins[this.fightNumber - 1])
             {
